@@ -1,0 +1,1320 @@
+// Stand-in for the Autodesk Revit API (geometry part), written so the add-in can build and run without Revit. This is not Revit itself.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using static Autodesk.Revit.DB.StandInGeometryMath;
+
+namespace Autodesk.Revit.DB
+{
+    // Tolerances and small helpers shared by the geometry types below.
+    internal static class StandInGeometryMath
+    {
+        // Revit's default tolerance for IsAlmostEqualTo and similar checks.
+        internal const double Tolerance = 1.0e-9;
+
+        // Application.ShortCurveTolerance and Application.VertexTolerance, in feet.
+        internal const double ShortCurveTolerance = 0.00256026455729167;
+        internal const double VertexTolerance = 0.0005233832795;
+
+        internal const double TwoPi = 2 * Math.PI;
+
+        internal static void NotNull(object value, string name)
+        {
+            if (value == null)
+            {
+                throw new ArgumentNullException(name);
+            }
+        }
+
+        // Maps an angle into [0, 2π).
+        internal static double Mod2Pi(double angle)
+        {
+            double a = angle % TwoPi;
+            return a < 0 ? a + TwoPi : a;
+        }
+
+        internal static Exception TooShort()
+        {
+            return new Autodesk.Revit.Exceptions.ArgumentsInconsistentException(
+                "Curve length is too small for Revit's tolerance (as identified by Application.ShortCurveTolerance).");
+        }
+    }
+
+    public enum SetComparisonResult
+    {
+        LeftEmpty = 1,
+        RightEmpty = 2,
+        BothEmpty = 3,
+        Disjoint = 4,
+        Overlap = 8,
+        Subset = 16,
+        Superset = 32,
+        Equal = 64
+    }
+
+    public partial class XYZ
+    {
+        public XYZ()
+        {
+        }
+
+        public XYZ(double x, double y, double z)
+        {
+            X = x;
+            Y = y;
+            Z = z;
+        }
+
+        public double X { get; }
+        public double Y { get; }
+        public double Z { get; }
+
+        public static XYZ Zero => new XYZ(0, 0, 0);
+        public static XYZ BasisX => new XYZ(1, 0, 0);
+        public static XYZ BasisY => new XYZ(0, 1, 0);
+        public static XYZ BasisZ => new XYZ(0, 0, 1);
+
+        public double this[int idx]
+        {
+            get
+            {
+                switch (idx)
+                {
+                    case 0: return X;
+                    case 1: return Y;
+                    case 2: return Z;
+                    default: throw new ArgumentOutOfRangeException(nameof(idx), "The index must be 0, 1 or 2.");
+                }
+            }
+        }
+
+        public XYZ Add(XYZ source)
+        {
+            NotNull(source, nameof(source));
+            return new XYZ(X + source.X, Y + source.Y, Z + source.Z);
+        }
+
+        public XYZ Subtract(XYZ source)
+        {
+            NotNull(source, nameof(source));
+            return new XYZ(X - source.X, Y - source.Y, Z - source.Z);
+        }
+
+        public XYZ Multiply(double value) => new XYZ(X * value, Y * value, Z * value);
+
+        public XYZ Divide(double value)
+        {
+            if (value == 0)
+            {
+                throw new DivideByZeroException("The divisor is zero.");
+            }
+            return new XYZ(X / value, Y / value, Z / value);
+        }
+
+        public XYZ Negate() => new XYZ(-X, -Y, -Z);
+
+        // A vector that is almost zero normalizes to zero, as in Revit.
+        public XYZ Normalize()
+        {
+            double length = GetLength();
+            return length < Tolerance ? Zero : new XYZ(X / length, Y / length, Z / length);
+        }
+
+        public double GetLength() => Math.Sqrt(X * X + Y * Y + Z * Z);
+
+        public bool IsZeroLength() => GetLength() < Tolerance;
+
+        public bool IsUnitLength() => Math.Abs(GetLength() - 1) < Tolerance;
+
+        public double DotProduct(XYZ source)
+        {
+            NotNull(source, nameof(source));
+            return X * source.X + Y * source.Y + Z * source.Z;
+        }
+
+        public XYZ CrossProduct(XYZ source)
+        {
+            NotNull(source, nameof(source));
+            return new XYZ(Y * source.Z - Z * source.Y, Z * source.X - X * source.Z, X * source.Y - Y * source.X);
+        }
+
+        public double TripleProduct(XYZ middle, XYZ right)
+        {
+            NotNull(middle, nameof(middle));
+            return DotProduct(middle.CrossProduct(right));
+        }
+
+        public double DistanceTo(XYZ source) => Subtract(source).GetLength();
+
+        // Angle between the two vectors, in [0, π].
+        public double AngleTo(XYZ source) => Math.Atan2(CrossProduct(source).GetLength(), DotProduct(source));
+
+        // Counterclockwise angle about normal from this vector to right, both projected onto the plane; in [0, 2π).
+        public double AngleOnPlaneTo(XYZ right, XYZ normal)
+        {
+            NotNull(right, nameof(right));
+            NotNull(normal, nameof(normal));
+            XYZ n = normal.Normalize();
+            XYZ a = Subtract(n.Multiply(DotProduct(n)));
+            XYZ b = right.Subtract(n.Multiply(right.DotProduct(n)));
+            double angle = Math.Atan2(a.CrossProduct(b).DotProduct(n), a.DotProduct(b));
+            return angle < 0 ? angle + TwoPi : angle;
+        }
+
+        public bool IsAlmostEqualTo(XYZ source) => IsAlmostEqualTo(source, Tolerance);
+
+        public bool IsAlmostEqualTo(XYZ source, double tolerance)
+        {
+            NotNull(source, nameof(source));
+            if (tolerance < 0)
+            {
+                throw new ArgumentException("The tolerance must not be negative.", nameof(tolerance));
+            }
+            return DistanceTo(source) <= tolerance;
+        }
+
+        public static XYZ operator +(XYZ left, XYZ right)
+        {
+            NotNull(left, nameof(left));
+            return left.Add(right);
+        }
+
+        public static XYZ operator -(XYZ left, XYZ right)
+        {
+            NotNull(left, nameof(left));
+            return left.Subtract(right);
+        }
+
+        public static XYZ operator -(XYZ source)
+        {
+            NotNull(source, nameof(source));
+            return source.Negate();
+        }
+
+        public static XYZ operator *(XYZ left, double value)
+        {
+            NotNull(left, nameof(left));
+            return left.Multiply(value);
+        }
+
+        public static XYZ operator *(double value, XYZ right)
+        {
+            NotNull(right, nameof(right));
+            return right.Multiply(value);
+        }
+
+        public static XYZ operator /(XYZ left, double value)
+        {
+            NotNull(left, nameof(left));
+            return left.Divide(value);
+        }
+
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F9}, {1:F9}, {2:F9})", X, Y, Z);
+    }
+
+    public partial class Plane
+    {
+        private Plane(XYZ origin, XYZ xVec, XYZ yVec, XYZ normal)
+        {
+            Origin = origin;
+            XVec = xVec;
+            YVec = yVec;
+            Normal = normal;
+        }
+
+        public XYZ Origin { get; }
+        public XYZ XVec { get; }
+        public XYZ YVec { get; }
+        public XYZ Normal { get; }
+
+        // The in-plane axes follow the "arbitrary axis" rule: X is (Y or Z) × normal, Y is normal × X.
+        public static Plane CreateByNormalAndOrigin(XYZ normal, XYZ origin)
+        {
+            NotNull(normal, nameof(normal));
+            NotNull(origin, nameof(origin));
+            if (normal.IsZeroLength())
+            {
+                throw new ArgumentException("The normal has zero length.", nameof(normal));
+            }
+            XYZ n = normal.Normalize();
+            XYZ helper = Math.Abs(n.X) < 1.0 / 64 && Math.Abs(n.Y) < 1.0 / 64 ? XYZ.BasisY : XYZ.BasisZ;
+            XYZ x = helper.CrossProduct(n).Normalize();
+            return new Plane(origin, x, n.CrossProduct(x), n);
+        }
+
+        public static Plane CreateByOriginAndBasis(XYZ origin, XYZ basisX, XYZ basisY)
+        {
+            NotNull(origin, nameof(origin));
+            NotNull(basisX, nameof(basisX));
+            NotNull(basisY, nameof(basisY));
+            if (!basisX.IsUnitLength() || !basisY.IsUnitLength())
+            {
+                throw new ArgumentException("The basis vectors must be normalized.");
+            }
+            if (Math.Abs(basisX.DotProduct(basisY)) > Tolerance)
+            {
+                throw new ArgumentException("The basis vectors must be orthogonal.");
+            }
+            return new Plane(origin, basisX, basisY, basisX.CrossProduct(basisY));
+        }
+
+        public static Plane CreateByThreePoints(XYZ point1, XYZ point2, XYZ point3)
+        {
+            NotNull(point1, nameof(point1));
+            NotNull(point2, nameof(point2));
+            NotNull(point3, nameof(point3));
+            XYZ u = point2 - point1;
+            XYZ v = point3 - point1;
+            XYZ n = u.CrossProduct(v);
+            if (n.GetLength() <= Tolerance * Math.Max(1, u.GetLength() * v.GetLength()))
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("The three points are coincident or colinear.");
+            }
+            n = n.Normalize();
+            XYZ x = u.Normalize();
+            return new Plane(point1, x, n.CrossProduct(x), n);
+        }
+    }
+
+    // An affine transform: a point p maps to Origin + p.X * BasisX + p.Y * BasisY + p.Z * BasisZ.
+    public partial class Transform
+    {
+        private XYZ origin = XYZ.Zero;
+        private XYZ basisX = XYZ.BasisX;
+        private XYZ basisY = XYZ.BasisY;
+        private XYZ basisZ = XYZ.BasisZ;
+
+        internal Transform()
+        {
+        }
+
+        public Transform(Transform source)
+        {
+            NotNull(source, nameof(source));
+            origin = source.origin;
+            basisX = source.basisX;
+            basisY = source.basisY;
+            basisZ = source.basisZ;
+        }
+
+        private Transform(XYZ origin, XYZ basisX, XYZ basisY, XYZ basisZ)
+        {
+            this.origin = origin;
+            this.basisX = basisX;
+            this.basisY = basisY;
+            this.basisZ = basisZ;
+        }
+
+        public static Transform Identity => new Transform();
+
+        public XYZ Origin
+        {
+            get { return origin; }
+            set { NotNull(value, nameof(value)); origin = value; }
+        }
+
+        public XYZ BasisX
+        {
+            get { return basisX; }
+            set { NotNull(value, nameof(value)); basisX = value; }
+        }
+
+        public XYZ BasisY
+        {
+            get { return basisY; }
+            set { NotNull(value, nameof(value)); basisY = value; }
+        }
+
+        public XYZ BasisZ
+        {
+            get { return basisZ; }
+            set { NotNull(value, nameof(value)); basisZ = value; }
+        }
+
+        public bool IsTranslation =>
+            basisX.IsAlmostEqualTo(XYZ.BasisX) && basisY.IsAlmostEqualTo(XYZ.BasisY) && basisZ.IsAlmostEqualTo(XYZ.BasisZ);
+
+        public bool IsIdentity => IsTranslation && origin.IsAlmostEqualTo(XYZ.Zero);
+
+        public double Determinant => basisX.TripleProduct(basisY, basisZ);
+
+        public bool HasReflection => Determinant < 0;
+
+        public double Scale => basisX.GetLength();
+
+        // Conformal: the basis vectors are mutually perpendicular and of equal length.
+        public bool IsConformal
+        {
+            get
+            {
+                double s = basisX.GetLength();
+                double tol = Tolerance * Math.Max(1, s * s);
+                return s > Tolerance
+                    && Math.Abs(basisY.GetLength() - s) <= tol && Math.Abs(basisZ.GetLength() - s) <= tol
+                    && Math.Abs(basisX.DotProduct(basisY)) <= tol && Math.Abs(basisY.DotProduct(basisZ)) <= tol
+                    && Math.Abs(basisZ.DotProduct(basisX)) <= tol;
+            }
+        }
+
+        // The inverse matrix has the rows (Y×Z, Z×X, X×Y) / determinant.
+        public Transform Inverse
+        {
+            get
+            {
+                double det = Determinant;
+                if (Math.Abs(det) < Tolerance)
+                {
+                    throw new InvalidOperationException("The transform is not invertible.");
+                }
+                XYZ r0 = basisY.CrossProduct(basisZ) / det;
+                XYZ r1 = basisZ.CrossProduct(basisX) / det;
+                XYZ r2 = basisX.CrossProduct(basisY) / det;
+                var inverse = new Transform(XYZ.Zero, new XYZ(r0.X, r1.X, r2.X), new XYZ(r0.Y, r1.Y, r2.Y), new XYZ(r0.Z, r1.Z, r2.Z));
+                inverse.origin = -inverse.OfVector(origin);
+                return inverse;
+            }
+        }
+
+        public static Transform CreateTranslation(XYZ vector)
+        {
+            NotNull(vector, nameof(vector));
+            return new Transform { origin = vector };
+        }
+
+        public static Transform CreateRotation(XYZ axis, double angle) => CreateRotationAtPoint(axis, angle, XYZ.Zero);
+
+        // Rotation by angle (right-hand rule) about the axis through origin, by Rodrigues' formula.
+        public static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
+        {
+            NotNull(axis, nameof(axis));
+            NotNull(origin, nameof(origin));
+            if (axis.IsZeroLength())
+            {
+                throw new ArgumentException("The rotation axis has zero length.", nameof(axis));
+            }
+            XYZ k = axis.Normalize();
+            double cos = Math.Cos(angle);
+            double sin = Math.Sin(angle);
+            Func<XYZ, XYZ> rotate = v => v * cos + k.CrossProduct(v) * sin + k * (k.DotProduct(v) * (1 - cos));
+            var result = new Transform(XYZ.Zero, rotate(XYZ.BasisX), rotate(XYZ.BasisY), rotate(XYZ.BasisZ));
+            result.origin = origin - result.OfVector(origin);
+            return result;
+        }
+
+        // Mirror across the plane: p maps to p - 2((p - o)·n)n.
+        public static Transform CreateReflection(Plane plane)
+        {
+            NotNull(plane, nameof(plane));
+            XYZ n = plane.Normal.Normalize();
+            Func<XYZ, XYZ> reflect = v => v - n * (2 * n.DotProduct(v));
+            return new Transform(n * (2 * n.DotProduct(plane.Origin)), reflect(XYZ.BasisX), reflect(XYZ.BasisY), reflect(XYZ.BasisZ));
+        }
+
+        public XYZ OfPoint(XYZ point)
+        {
+            NotNull(point, nameof(point));
+            return origin + OfVector(point);
+        }
+
+        public XYZ OfVector(XYZ vec)
+        {
+            NotNull(vec, nameof(vec));
+            return basisX * vec.X + basisY * vec.Y + basisZ * vec.Z;
+        }
+
+        // this * right: right is applied first.
+        public Transform Multiply(Transform right)
+        {
+            NotNull(right, nameof(right));
+            return new Transform(OfPoint(right.origin), OfVector(right.basisX), OfVector(right.basisY), OfVector(right.basisZ));
+        }
+
+        public bool AlmostEqual(Transform right)
+        {
+            NotNull(right, nameof(right));
+            return origin.IsAlmostEqualTo(right.origin) && basisX.IsAlmostEqualTo(right.basisX)
+                && basisY.IsAlmostEqualTo(right.basisY) && basisZ.IsAlmostEqualTo(right.basisZ);
+        }
+
+        public Transform ScaleBasis(double scale) => new Transform(origin, basisX * scale, basisY * scale, basisZ * scale);
+
+        public Transform ScaleBasisAndOrigin(double scale) => new Transform(origin * scale, basisX * scale, basisY * scale, basisZ * scale);
+
+        public static Transform operator *(Transform left, Transform right)
+        {
+            NotNull(left, nameof(left));
+            return left.Multiply(right);
+        }
+    }
+
+    public class BoundingBoxXYZ
+    {
+        private XYZ min = XYZ.Zero;
+        private XYZ max = XYZ.Zero;
+        private Transform transform = Transform.Identity;
+
+        public BoundingBoxXYZ()
+        {
+        }
+
+        public XYZ Min
+        {
+            get { return min; }
+            set { NotNull(value, nameof(value)); min = value; }
+        }
+
+        public XYZ Max
+        {
+            get { return max; }
+            set { NotNull(value, nameof(value)); max = value; }
+        }
+
+        // Maps the box's own coordinates (Min, Max) to model coordinates. Copies in and out, as Revit does.
+        public Transform Transform
+        {
+            get
+            {
+                return new Transform(transform);
+            }
+            set
+            {
+                NotNull(value, nameof(value));
+                if (!value.IsConformal)
+                {
+                    throw new ArgumentException("The transform is not conformal.", nameof(value));
+                }
+                transform = new Transform(value);
+            }
+        }
+
+        public bool Enabled { get; set; } = true;
+    }
+
+    public partial class IntersectionResult
+    {
+        public IntersectionResult()
+        {
+        }
+
+        internal IntersectionResult(XYZ point, double parameter, double distance)
+        {
+            XYZPoint = point;
+            Parameter = parameter;
+            Distance = distance;
+        }
+
+        public XYZ XYZPoint { get; internal set; }
+
+        // Raw parameter on the curve (for Curve.Intersect: on the curve Intersect was called on).
+        public double Parameter { get; internal set; }
+
+        public double Distance { get; internal set; }
+
+        // For Curve.Intersect: the raw parameter on the argument curve (Revit reports it as UVPoint.V).
+        internal double OtherParameter { get; set; }
+    }
+
+    public class IntersectionResultArray : IEnumerable
+    {
+        private readonly List<IntersectionResult> items = new List<IntersectionResult>();
+
+        public IntersectionResultArray()
+        {
+        }
+
+        public int Size => items.Count;
+
+        public bool IsEmpty => items.Count == 0;
+
+        public IntersectionResult get_Item(int index) => items[index];
+
+        public void set_Item(int index, IntersectionResult item) => items[index] = item;
+
+        public void Append(IntersectionResult item) => items.Add(item);
+
+        public void Insert(IntersectionResult item, int index) => items.Insert(index, item);
+
+        public void Clear() => items.Clear();
+
+        public IEnumerator GetEnumerator() => items.GetEnumerator();
+    }
+
+    public abstract partial class GeometryObject
+    {
+    }
+
+    // Curves are parameterized by a raw parameter t over [startParam, endParam]: arc length for lines, angle for arcs.
+    public abstract partial class Curve : GeometryObject
+    {
+        internal double startParam;
+        internal double endParam;
+        internal bool isBound;
+
+        internal abstract XYZ EvaluateRaw(double parameter);
+
+        // Raw parameter of the point of this curve (within its bounds) nearest to point.
+        internal abstract double ClosestParameter(XYZ point);
+
+        internal abstract double LengthPerParameter { get; }
+
+        internal abstract Curve TransformedCopy(Transform transform);
+
+        internal abstract Curve ReversedCopy();
+
+        internal abstract int TessellationSegments();
+
+        public bool IsBound => isBound;
+
+        // Curves handed out by elements are read-only; Clone gives a modifiable copy.
+        public bool IsReadOnly { get; internal set; }
+
+        internal virtual bool IsCyclicCurve => false;
+
+        public bool IsCyclic => IsCyclicCurve;
+
+        public double Period
+        {
+            get
+            {
+                if (!IsCyclic)
+                {
+                    throw new InvalidOperationException("The curve is not cyclic.");
+                }
+                return TwoPi;
+            }
+        }
+
+        public double Length => isBound || IsCyclic ? (endParam - startParam) * LengthPerParameter : double.PositiveInfinity;
+
+        public double ApproximateLength => Length;
+
+        public XYZ GetEndPoint(int index)
+        {
+            CheckEndIndex(index);
+            if (!isBound)
+            {
+                throw new InvalidOperationException("The curve is unbound.");
+            }
+            return EvaluateRaw(index == 0 ? startParam : endParam);
+        }
+
+        public double GetEndParameter(int index)
+        {
+            CheckEndIndex(index);
+            return index == 0 ? startParam : endParam;
+        }
+
+        public XYZ Evaluate(double parameter, bool normalized) => EvaluateRaw(normalized ? ComputeRawParameter(parameter) : parameter);
+
+        public double ComputeRawParameter(double normalizedParameter)
+        {
+            CheckFiniteRange();
+            return startParam + normalizedParameter * (endParam - startParam);
+        }
+
+        public double ComputeNormalizedParameter(double rawParameter)
+        {
+            CheckFiniteRange();
+            return (rawParameter - startParam) / (endParam - startParam);
+        }
+
+        // Nearest point of the curve (end points included for bound curves), its raw parameter and distance.
+        public IntersectionResult Project(XYZ point)
+        {
+            NotNull(point, nameof(point));
+            double t = ClosestParameter(point);
+            XYZ nearest = EvaluateRaw(t);
+            return new IntersectionResult(nearest, t, nearest.DistanceTo(point));
+        }
+
+        public double Distance(XYZ point) => Project(point).Distance;
+
+        public Curve Clone()
+        {
+            var copy = (Curve)MemberwiseClone();
+            copy.IsReadOnly = false;
+            return copy;
+        }
+
+        public Curve CreateTransformed(Transform transform)
+        {
+            NotNull(transform, nameof(transform));
+            return TransformedCopy(transform);
+        }
+
+        public Curve CreateReversed() => ReversedCopy();
+
+        public void MakeBound(double startParameter, double endParameter)
+        {
+            CheckWritable();
+            if (!(endParameter > startParameter) || double.IsInfinity(startParameter) || double.IsInfinity(endParameter))
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("The end parameter must be greater than the start parameter.");
+            }
+            if (IsCyclic && endParameter - startParameter >= TwoPi)
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("The parameter range must be less than one period.");
+            }
+            if ((endParameter - startParameter) * LengthPerParameter < ShortCurveTolerance)
+            {
+                throw TooShort();
+            }
+            startParam = startParameter;
+            endParam = endParameter;
+            isBound = true;
+        }
+
+        public void MakeUnbound()
+        {
+            CheckWritable();
+            isBound = false;
+            if (IsCyclic)
+            {
+                endParam = startParam + TwoPi;
+            }
+            else
+            {
+                startParam = double.NegativeInfinity;
+                endParam = double.PositiveInfinity;
+            }
+        }
+
+        public IList<XYZ> Tessellate()
+        {
+            CheckFiniteRange();
+            int segments = TessellationSegments();
+            var points = new List<XYZ>(segments + 1);
+            for (int i = 0; i <= segments; i++)
+            {
+                points.Add(EvaluateRaw(startParam + (endParam - startParam) * i / segments));
+            }
+            return points;
+        }
+
+        public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
+
+        public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray resultArray)
+        {
+            NotNull(curve, nameof(curve));
+            resultArray = null;
+            if (!(this is Line || this is Arc) || !(curve is Line || curve is Arc))
+            {
+                throw new InvalidOperationException("Failed to calculate the intersection.");
+            }
+            if (this is Line thisLine && curve is Line otherLine && IsParallel(thisLine.Direction, otherLine.Direction))
+            {
+                return IntersectParallelLines(thisLine, otherLine, out resultArray);
+            }
+            if (this is Arc thisArc && curve is Arc otherArc && thisArc.IsOnSameCircle(otherArc))
+            {
+                return IntersectSameCircle(thisArc, otherArc, out resultArray);
+            }
+
+            // Points on both underlying (unbounded) curves; those within both curves' bounds are kept.
+            var results = new List<IntersectionResult>();
+            foreach (XYZ candidate in CandidatePoints(this, curve))
+            {
+                AddIfOnBoth(results, this, curve, candidate);
+            }
+            if (results.Count == 0)
+            {
+                return SetComparisonResult.Disjoint;
+            }
+            results.Sort((a, b) => a.Parameter.CompareTo(b.Parameter));
+            resultArray = new IntersectionResultArray();
+            foreach (IntersectionResult result in results)
+            {
+                resultArray.Append(result);
+            }
+            return SetComparisonResult.Overlap;
+        }
+
+        private static bool IsParallel(XYZ a, XYZ b) => a.CrossProduct(b).GetLength() <= Tolerance;
+
+        private static void AddIfOnBoth(List<IntersectionResult> results, Curve first, Curve second, XYZ point)
+        {
+            IntersectionResult onFirst = first.Project(point);
+            IntersectionResult onSecond = second.Project(point);
+            if (onFirst.Distance > Tolerance || onSecond.Distance > Tolerance)
+            {
+                return;
+            }
+            foreach (IntersectionResult existing in results)
+            {
+                if (existing.XYZPoint.IsAlmostEqualTo(onFirst.XYZPoint))
+                {
+                    return;
+                }
+            }
+            results.Add(new IntersectionResult(onFirst.XYZPoint, onFirst.Parameter, 0) { OtherParameter = onSecond.Parameter });
+        }
+
+        private static IEnumerable<XYZ> CandidatePoints(Curve first, Curve second)
+        {
+            if (first is Line a && second is Line b)
+            {
+                // Point of line a closest to line b (the lines are not parallel here).
+                XYZ w = a.Origin - b.Origin;
+                double dot = a.Direction.DotProduct(b.Direction);
+                double s = (dot * b.Direction.DotProduct(w) - a.Direction.DotProduct(w)) / (1 - dot * dot);
+                return new[] { a.EvaluateRaw(s) };
+            }
+            if (first is Arc && second is Line)
+            {
+                return CandidatePoints(second, first);
+            }
+            if (first is Line line && second is Arc arc)
+            {
+                return LineCirclePoints(line.Origin, line.Direction, arc.Center, arc.Normal, arc.Radius);
+            }
+            var p = (Arc)first;
+            var q = (Arc)second;
+            XYZ axis = p.Normal.CrossProduct(q.Normal);
+            if (axis.GetLength() <= Tolerance)
+            {
+                return CoplanarCirclePoints(p, q);
+            }
+            // Line where the two arc planes meet: ((d1 n2 - d2 n1) × L) / |L|², with L = n1 × n2.
+            XYZ through = (q.Normal * p.Normal.DotProduct(p.Center) - p.Normal * q.Normal.DotProduct(q.Center)).CrossProduct(axis)
+                / axis.DotProduct(axis);
+            return LineCirclePoints(through, axis.Normalize(), p.Center, p.Normal, p.Radius);
+        }
+
+        // Where the infinite line origin + s * direction (unit) meets the circle (or its plane, if it crosses it).
+        private static IEnumerable<XYZ> LineCirclePoints(XYZ origin, XYZ direction, XYZ center, XYZ normal, double radius)
+        {
+            double across = direction.DotProduct(normal);
+            if (Math.Abs(across) > Tolerance)
+            {
+                yield return origin + direction * ((center - origin).DotProduct(normal) / across);
+                yield break;
+            }
+            if (Math.Abs((origin - center).DotProduct(normal)) > Tolerance)
+            {
+                yield break;
+            }
+            XYZ w = origin - center;
+            double half = direction.DotProduct(w);
+            double disc = half * half - (w.DotProduct(w) - radius * radius);
+            if (disc < -1e-6 * radius * radius)
+            {
+                yield break;
+            }
+            double root = Math.Sqrt(Math.Max(0, disc));
+            yield return origin + direction * (-half - root);
+            yield return origin + direction * (-half + root);
+        }
+
+        private static IEnumerable<XYZ> CoplanarCirclePoints(Arc p, Arc q)
+        {
+            if (Math.Abs((q.Center - p.Center).DotProduct(p.Normal)) > Tolerance)
+            {
+                yield break;
+            }
+            double d = p.Center.DistanceTo(q.Center);
+            if (d <= Tolerance)
+            {
+                yield break;
+            }
+            XYZ u = (q.Center - p.Center) / d;
+            double along = (p.Radius * p.Radius - q.Radius * q.Radius + d * d) / (2 * d);
+            double h2 = p.Radius * p.Radius - along * along;
+            if (h2 < -1e-6 * p.Radius * p.Radius)
+            {
+                yield break;
+            }
+            XYZ foot = p.Center + u * along;
+            XYZ side = p.Normal.CrossProduct(u) * Math.Sqrt(Math.Max(0, h2));
+            yield return foot + side;
+            yield return foot - side;
+        }
+
+        // Parallel lines: Disjoint, Equal (collinear with common length), Subset/Superset (bound inside unbound),
+        // or Subset with the single common point when two collinear bound lines only touch.
+        private static SetComparisonResult IntersectParallelLines(Line a, Line b, out IntersectionResultArray resultArray)
+        {
+            resultArray = null;
+            if ((b.Origin - a.Origin).CrossProduct(a.Direction).GetLength() > Tolerance)
+            {
+                return SetComparisonResult.Disjoint;
+            }
+            if (!a.IsBound)
+            {
+                return b.IsBound ? SetComparisonResult.Superset : SetComparisonResult.Equal;
+            }
+            if (!b.IsBound)
+            {
+                return SetComparisonResult.Subset;
+            }
+            double b0 = (b.GetEndPoint(0) - a.Origin).DotProduct(a.Direction);
+            double b1 = (b.GetEndPoint(1) - a.Origin).DotProduct(a.Direction);
+            double low = Math.Max(a.startParam, Math.Min(b0, b1));
+            double high = Math.Min(a.endParam, Math.Max(b0, b1));
+            if (high - low > Tolerance)
+            {
+                return SetComparisonResult.Equal;
+            }
+            if (high - low < -Tolerance)
+            {
+                return SetComparisonResult.Disjoint;
+            }
+            var results = new List<IntersectionResult>();
+            AddIfOnBoth(results, a, b, a.EvaluateRaw((low + high) / 2));
+            if (results.Count == 0)
+            {
+                return SetComparisonResult.Disjoint;
+            }
+            resultArray = new IntersectionResultArray();
+            resultArray.Append(results[0]);
+            return SetComparisonResult.Subset;
+        }
+
+        // Two arcs on the same circle: Equal when they share a stretch of the circle, otherwise their common end points.
+        private static SetComparisonResult IntersectSameCircle(Arc a, Arc b, out IntersectionResultArray resultArray)
+        {
+            resultArray = null;
+            if (!a.IsBound || !b.IsBound)
+            {
+                return a.IsBound ? SetComparisonResult.Subset : b.IsBound ? SetComparisonResult.Superset : SetComparisonResult.Equal;
+            }
+            double sweepA = a.endParam - a.startParam;
+            double sweepB = b.endParam - b.startParam;
+            XYZ bStart = b.Normal.DotProduct(a.Normal) > 0 ? b.GetEndPoint(0) : b.GetEndPoint(1);
+            double offset = Mod2Pi(a.AngleOf(bStart) - a.startParam);
+            double shared = Math.Max(0, Math.Min(sweepA, offset + sweepB) - offset)
+                + Math.Max(0, Math.Min(sweepA, offset + sweepB - TwoPi));
+            if (shared * a.Radius > Tolerance)
+            {
+                return SetComparisonResult.Equal;
+            }
+            var results = new List<IntersectionResult>();
+            foreach (XYZ end in new[] { a.GetEndPoint(0), a.GetEndPoint(1), b.GetEndPoint(0), b.GetEndPoint(1) })
+            {
+                AddIfOnBoth(results, a, b, end);
+            }
+            if (results.Count == 0)
+            {
+                return SetComparisonResult.Disjoint;
+            }
+            resultArray = new IntersectionResultArray();
+            foreach (IntersectionResult result in results)
+            {
+                resultArray.Append(result);
+            }
+            return SetComparisonResult.Overlap;
+        }
+
+        private static void CheckEndIndex(int index)
+        {
+            if (index != 0 && index != 1)
+            {
+                throw new ArgumentOutOfRangeException(nameof(index), "The index must be 0 or 1.");
+            }
+        }
+
+        private void CheckFiniteRange()
+        {
+            if (!isBound && !IsCyclic)
+            {
+                throw new InvalidOperationException("The curve is unbound.");
+            }
+        }
+
+        private void CheckWritable()
+        {
+            if (IsReadOnly)
+            {
+                throw new InvalidOperationException("This curve is marked as read-only.");
+            }
+        }
+    }
+
+    public partial class Line : Curve
+    {
+        private readonly XYZ origin;
+        private readonly XYZ direction;
+
+        // direction must be a unit vector; the raw parameter is the signed distance from origin.
+        internal Line(XYZ origin, XYZ direction, double startParameter, double endParameter, bool bound)
+        {
+            this.origin = origin;
+            this.direction = direction;
+            startParam = startParameter;
+            endParam = endParameter;
+            isBound = bound;
+        }
+
+        public XYZ Origin => origin;
+
+        public XYZ Direction => direction;
+
+        public static Line CreateBound(XYZ endpoint1, XYZ endpoint2)
+        {
+            NotNull(endpoint1, nameof(endpoint1));
+            NotNull(endpoint2, nameof(endpoint2));
+            double length = endpoint1.DistanceTo(endpoint2);
+            if (length < ShortCurveTolerance)
+            {
+                throw TooShort();
+            }
+            return new Line(endpoint1, (endpoint2 - endpoint1) / length, 0, length, true);
+        }
+
+        public static Line CreateUnbound(XYZ origin, XYZ direction)
+        {
+            NotNull(origin, nameof(origin));
+            NotNull(direction, nameof(direction));
+            if (direction.IsZeroLength())
+            {
+                throw new ArgumentOutOfRangeException(nameof(direction), "direction has zero length.");
+            }
+            return new Line(origin, direction.Normalize(), double.NegativeInfinity, double.PositiveInfinity, false);
+        }
+
+        internal override XYZ EvaluateRaw(double parameter) => origin + direction * parameter;
+
+        internal override double ClosestParameter(XYZ point)
+        {
+            double t = (point - origin).DotProduct(direction);
+            return isBound ? Math.Min(Math.Max(t, startParam), endParam) : t;
+        }
+
+        internal override double LengthPerParameter => 1;
+
+        internal override Curve TransformedCopy(Transform transform)
+        {
+            XYZ newDirection = transform.OfVector(direction);
+            double scale = newDirection.GetLength();
+            return new Line(transform.OfPoint(origin), newDirection / scale, startParam * scale, endParam * scale, isBound);
+        }
+
+        internal override Curve ReversedCopy()
+        {
+            return isBound
+                ? new Line(EvaluateRaw(endParam), -direction, 0, endParam - startParam, true)
+                : new Line(origin, -direction, double.NegativeInfinity, double.PositiveInfinity, false);
+        }
+
+        internal override int TessellationSegments() => 1;
+    }
+
+    // Evaluates to Center + Radius * (cos t * XDirection + sin t * YDirection); t is the angle in radians.
+    public partial class Arc : Curve
+    {
+        private readonly XYZ center;
+        private readonly double radius;
+        private readonly XYZ xDirection;
+        private readonly XYZ yDirection;
+
+        // A parameter range of a full turn or more gives an unbound arc (a whole circle).
+        internal Arc(XYZ center, double radius, XYZ xDirection, XYZ yDirection, double startAngle, double endAngle)
+        {
+            this.center = center;
+            this.radius = radius;
+            this.xDirection = xDirection;
+            this.yDirection = yDirection;
+            startParam = startAngle;
+            isBound = endAngle - startAngle < TwoPi - Tolerance;
+            endParam = isBound ? endAngle : startAngle + TwoPi;
+        }
+
+        public XYZ Center => center;
+
+        public double Radius => radius;
+
+        public XYZ XDirection => xDirection;
+
+        public XYZ YDirection => yDirection;
+
+        public XYZ Normal => xDirection.CrossProduct(yDirection);
+
+        // The arc runs from end0 through pointOnArc to end1.
+        public static Arc Create(XYZ end0, XYZ end1, XYZ pointOnArc)
+        {
+            NotNull(end0, nameof(end0));
+            NotNull(end1, nameof(end1));
+            NotNull(pointOnArc, nameof(pointOnArc));
+            XYZ u = pointOnArc - end0;
+            XYZ v = end1 - end0;
+            XYZ w = u.CrossProduct(v);
+            if (u.IsZeroLength() || v.IsZeroLength() || w.GetLength() <= Tolerance * u.GetLength() * v.GetLength())
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("The points are coincident or colinear.");
+            }
+            // Circumcenter: end0 + (|u|² (v × w) + |v|² (w × u)) / (2 |w|²).
+            XYZ c = end0 + (v.CrossProduct(w) * u.DotProduct(u) + w.CrossProduct(u) * v.DotProduct(v)) / (2 * w.DotProduct(w));
+            double r = end0.DistanceTo(c);
+            XYZ normal = w.Normalize();
+            XYZ x = (end0 - c) / r;
+            XYZ y = normal.CrossProduct(x);
+            XYZ e = end1 - c;
+            double sweep = Math.Atan2(e.DotProduct(y), e.DotProduct(x));
+            if (sweep <= 0)
+            {
+                sweep += TwoPi;
+            }
+            if (r * sweep < ShortCurveTolerance)
+            {
+                throw TooShort();
+            }
+            return new Arc(c, r, x, y, 0, sweep);
+        }
+
+        public static Arc Create(Plane plane, double radius, double startAngle, double endAngle)
+        {
+            NotNull(plane, nameof(plane));
+            return Create(plane.Origin, radius, startAngle, endAngle, plane.XVec, plane.YVec);
+        }
+
+        public static Arc Create(XYZ center, double radius, double startAngle, double endAngle, XYZ xAxis, XYZ yAxis)
+        {
+            NotNull(center, nameof(center));
+            NotNull(xAxis, nameof(xAxis));
+            NotNull(yAxis, nameof(yAxis));
+            if (!(radius > 0))
+            {
+                throw new ArgumentOutOfRangeException(nameof(radius), "The radius must be greater than 0.");
+            }
+            if (!xAxis.IsUnitLength() || !yAxis.IsUnitLength())
+            {
+                throw new ArgumentException("xAxis and yAxis must be normalized.");
+            }
+            if (Math.Abs(xAxis.DotProduct(yAxis)) > Tolerance)
+            {
+                throw new ArgumentException("xAxis and yAxis must be orthogonal.");
+            }
+            if (!(endAngle > startAngle))
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("The end angle must be greater than the start angle.");
+            }
+            if (radius * (endAngle - startAngle) < ShortCurveTolerance)
+            {
+                throw TooShort();
+            }
+            return new Arc(center, radius, xAxis, yAxis, startAngle, endAngle);
+        }
+
+        // Angle of the point's direction from the center, measured in the arc's plane, in (-π, π].
+        internal double AngleOf(XYZ point)
+        {
+            XYZ v = point - center;
+            return Math.Atan2(v.DotProduct(yDirection), v.DotProduct(xDirection));
+        }
+
+        internal bool IsOnSameCircle(Arc other)
+        {
+            return center.IsAlmostEqualTo(other.center)
+                && Math.Abs(radius - other.radius) <= Tolerance
+                && Normal.CrossProduct(other.Normal).GetLength() <= Tolerance;
+        }
+
+        internal override XYZ EvaluateRaw(double parameter) => center + xDirection * (radius * Math.Cos(parameter)) + yDirection * (radius * Math.Sin(parameter));
+
+        internal override double ClosestParameter(XYZ point)
+        {
+            double t = startParam + Mod2Pi(AngleOf(point) - startParam);
+            if (!isBound || t <= endParam)
+            {
+                return t;
+            }
+            return EvaluateRaw(startParam).DistanceTo(point) <= EvaluateRaw(endParam).DistanceTo(point) ? startParam : endParam;
+        }
+
+        internal override double LengthPerParameter => radius;
+
+        internal override bool IsCyclicCurve => true;
+
+        internal override Curve TransformedCopy(Transform transform)
+        {
+            XYZ x = transform.OfVector(xDirection);
+            XYZ y = transform.OfVector(yDirection);
+            double scale = x.GetLength();
+            return new Arc(transform.OfPoint(center), radius * scale, x / scale, y.Normalize(), startParam, endParam);
+        }
+
+        // Flipping YDirection and negating the range traces the same points backwards.
+        internal override Curve ReversedCopy() => new Arc(center, radius, xDirection, -yDirection, -endParam, -startParam);
+
+        // Segments short enough that each chord stays within about 1/500 ft of the arc (at most 22.5° each).
+        internal override int TessellationSegments()
+        {
+            double step = Math.Min(Math.PI / 8, 2 * Math.Acos(Math.Max(-1, 1 - 0.002 / radius)));
+            return Math.Max(2, (int)Math.Ceiling((endParam - startParam) / step));
+        }
+    }
+
+    public class CurveLoop : IEnumerable<Curve>
+    {
+        private readonly List<Curve> curves = new List<Curve>();
+
+        public CurveLoop()
+        {
+        }
+
+        public static CurveLoop Create(IList<Curve> curves)
+        {
+            NotNull(curves, nameof(curves));
+            var loop = new CurveLoop();
+            foreach (Curve curve in curves)
+            {
+                loop.Append(curve);
+            }
+            return loop;
+        }
+
+        public static CurveLoop CreateViaCopy(CurveLoop original)
+        {
+            NotNull(original, nameof(original));
+            return Create(original.curves);
+        }
+
+        public static CurveLoop CreateViaTransform(CurveLoop loop, Transform transform)
+        {
+            CurveLoop copy = CreateViaCopy(loop);
+            copy.Transform(transform);
+            return copy;
+        }
+
+        // Each curve must start where the previous one ends; a copy of the curve is stored.
+        public void Append(Curve curve)
+        {
+            NotNull(curve, nameof(curve));
+            if (!curve.IsBound)
+            {
+                throw new ArgumentException("The curve is unbound.", nameof(curve));
+            }
+            if (curves.Count > 0 && !curves[curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(curve.GetEndPoint(0), VertexTolerance))
+            {
+                throw new ArgumentException("The curve is not contiguous with the end of the curve loop.", nameof(curve));
+            }
+            curves.Add(curve.Clone());
+        }
+
+        public int NumberOfCurves() => curves.Count;
+
+        public bool IsOpen()
+        {
+            return curves.Count == 0
+                || !curves[curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(curves[0].GetEndPoint(0), VertexTolerance);
+        }
+
+        public double GetExactLength()
+        {
+            double length = 0;
+            foreach (Curve curve in curves)
+            {
+                length += curve.Length;
+            }
+            return length;
+        }
+
+        public void Flip()
+        {
+            curves.Reverse();
+            for (int i = 0; i < curves.Count; i++)
+            {
+                curves[i] = curves[i].CreateReversed();
+            }
+        }
+
+        public void Transform(Transform transform)
+        {
+            NotNull(transform, nameof(transform));
+            for (int i = 0; i < curves.Count; i++)
+            {
+                curves[i] = curves[i].CreateTransformed(transform);
+            }
+        }
+
+        public bool HasPlane() => FindNormal() != null;
+
+        public Plane GetPlane()
+        {
+            XYZ normal = FindNormal();
+            if (normal == null)
+            {
+                throw new InvalidOperationException("The curve loop is not planar.");
+            }
+            return Plane.CreateByNormalAndOrigin(normal, curves[0].GetEndPoint(0));
+        }
+
+        public bool IsCounterclockwise(XYZ normal)
+        {
+            NotNull(normal, nameof(normal));
+            return NewellNormal().DotProduct(normal) > 0;
+        }
+
+        public IEnumerator<Curve> GetEnumerator() => curves.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        private List<XYZ> Points()
+        {
+            var points = new List<XYZ>();
+            foreach (Curve curve in curves)
+            {
+                IList<XYZ> tessellated = curve.Tessellate();
+                for (int i = points.Count == 0 ? 0 : 1; i < tessellated.Count; i++)
+                {
+                    points.Add(tessellated[i]);
+                }
+            }
+            return points;
+        }
+
+        // Newell's method: the area-weighted normal of the polygon through the tessellated points (counterclockwise positive).
+        private XYZ NewellNormal()
+        {
+            List<XYZ> points = Points();
+            double x = 0, y = 0, z = 0;
+            for (int i = 0; i < points.Count; i++)
+            {
+                XYZ p = points[i];
+                XYZ q = points[(i + 1) % points.Count];
+                x += (p.Y - q.Y) * (p.Z + q.Z);
+                y += (p.Z - q.Z) * (p.X + q.X);
+                z += (p.X - q.X) * (p.Y + q.Y);
+            }
+            return new XYZ(x, y, z);
+        }
+
+        // Unit normal of the plane holding every curve, or null when there is none (or it is not determined).
+        private XYZ FindNormal()
+        {
+            if (curves.Count == 0)
+            {
+                return null;
+            }
+            XYZ normal = NewellNormal().Normalize();
+            if (normal.IsZeroLength())
+            {
+                Arc arc = curves.Find(c => c is Arc) as Arc;
+                if (arc == null)
+                {
+                    return null;
+                }
+                normal = arc.Normal;
+            }
+            XYZ origin = curves[0].GetEndPoint(0);
+            foreach (XYZ point in Points())
+            {
+                if (Math.Abs((point - origin).DotProduct(normal)) > VertexTolerance)
+                {
+                    return null;
+                }
+            }
+            foreach (Curve curve in curves)
+            {
+                if (curve is Arc a && a.Normal.CrossProduct(normal).GetLength() > VertexTolerance)
+                {
+                    return null;
+                }
+            }
+            return normal;
+        }
+    }
+}
