@@ -223,7 +223,7 @@ namespace Autodesk.Revit.DB
 
         public virtual GeometryElement get_Geometry(Options options) => new GeometryElement(ElementGeometry.Build(this, options));
 
-        public virtual BoundingBoxXYZ get_BoundingBox(View view) => ElementGeometry.BoundingBox(this);
+        public virtual BoundingBoxXYZ get_BoundingBox(View view) => ElementGeometry.BoundingBox(this, view);
 
         public bool IsHidden(View view) => view != null && view.HiddenElementIds.Contains(Id);
 
@@ -247,7 +247,7 @@ namespace Autodesk.Revit.DB
         public ElementType(Document document, BuiltInCategory category, string name) : base(document, category)
         {
             Name = name;
-            AddParameter(BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM, "族名称", StorageType.String, FamilyName);
+            AddComputedParameter(BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM, "族名称", StorageType.String, () => FamilyName);
         }
 
         public virtual string FamilyName => GetType().Name;

@@ -265,7 +265,8 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        internal static BoundingBoxXYZ BoundingBox(Element element)
+        // Levels show only in sections, elevations and detail views: elsewhere they have no box.
+        internal static BoundingBoxXYZ BoundingBox(Element element, View view)
         {
             var points = new List<XYZ>();
             foreach (var obj in Build(element, null))
@@ -277,8 +278,10 @@ namespace Autodesk.Revit.DB
                     if (o is Curve c2) points.AddRange(new[] { c2.GetEndPoint(0), c2.GetEndPoint(1) });
                 }
             }
-            if (element is Level level)
-                points.AddRange(new[] { new XYZ(-100, -100, level.Elevation), new XYZ(100, 100, level.Elevation) });
+            if (element is Level level && view != null && view.ViewType != ViewType.Section && view.ViewType != ViewType.Elevation && view.ViewType != ViewType.Detail)
+                return null;
+            if (element is Level)
+                points.AddRange(new[] { new XYZ(-100, -100, ((Level)element).Elevation), new XYZ(100, 100, ((Level)element).Elevation) });
             if (points.Count == 0)
                 return null;
             return new BoundingBoxXYZ

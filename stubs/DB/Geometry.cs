@@ -19,12 +19,11 @@ namespace Autodesk.Revit.DB
 
         internal const double TwoPi = 2 * Math.PI;
 
-        internal static void NotNull(object value, string name)
+        internal static T Need<T>(T value, string name) where T : class
         {
             if (value == null)
-            {
                 throw new ArgumentNullException(name);
-            }
+            return value;
         }
 
         // Maps an angle into [0, 2π).
@@ -34,11 +33,10 @@ namespace Autodesk.Revit.DB
             return a < 0 ? a + TwoPi : a;
         }
 
-        internal static Exception TooShort()
-        {
-            return new Autodesk.Revit.Exceptions.ArgumentsInconsistentException(
-                "Curve length is too small for Revit's tolerance (as identified by Application.ShortCurveTolerance).");
-        }
+        internal static Exception Inconsistent(string message) => new Autodesk.Revit.Exceptions.ArgumentsInconsistentException(message);
+
+        internal static Exception TooShort() =>
+            Inconsistent("Curve length is too small for Revit's tolerance (as identified by Application.ShortCurveTolerance).");
     }
 
     public enum SetComparisonResult
@@ -89,26 +87,16 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public XYZ Add(XYZ source)
-        {
-            NotNull(source, nameof(source));
-            return new XYZ(X + source.X, Y + source.Y, Z + source.Z);
-        }
+        public XYZ Add(XYZ source) => new XYZ(X + Need(source, nameof(source)).X, Y + source.Y, Z + source.Z);
 
-        public XYZ Subtract(XYZ source)
-        {
-            NotNull(source, nameof(source));
-            return new XYZ(X - source.X, Y - source.Y, Z - source.Z);
-        }
+        public XYZ Subtract(XYZ source) => new XYZ(X - Need(source, nameof(source)).X, Y - source.Y, Z - source.Z);
 
         public XYZ Multiply(double value) => new XYZ(X * value, Y * value, Z * value);
 
         public XYZ Divide(double value)
         {
             if (value == 0)
-            {
                 throw new DivideByZeroException("The divisor is zero.");
-            }
             return new XYZ(X / value, Y / value, Z / value);
         }
 
@@ -127,23 +115,15 @@ namespace Autodesk.Revit.DB
 
         public bool IsUnitLength() => Math.Abs(GetLength() - 1) < Tolerance;
 
-        public double DotProduct(XYZ source)
-        {
-            NotNull(source, nameof(source));
-            return X * source.X + Y * source.Y + Z * source.Z;
-        }
+        public double DotProduct(XYZ source) => X * Need(source, nameof(source)).X + Y * source.Y + Z * source.Z;
 
         public XYZ CrossProduct(XYZ source)
         {
-            NotNull(source, nameof(source));
+            Need(source, nameof(source));
             return new XYZ(Y * source.Z - Z * source.Y, Z * source.X - X * source.Z, X * source.Y - Y * source.X);
         }
 
-        public double TripleProduct(XYZ middle, XYZ right)
-        {
-            NotNull(middle, nameof(middle));
-            return DotProduct(middle.CrossProduct(right));
-        }
+        public double TripleProduct(XYZ middle, XYZ right) => DotProduct(Need(middle, nameof(middle)).CrossProduct(right));
 
         public double DistanceTo(XYZ source) => Subtract(source).GetLength();
 
@@ -153,11 +133,9 @@ namespace Autodesk.Revit.DB
         // Counterclockwise angle about normal from this vector to right, both projected onto the plane; in [0, 2π).
         public double AngleOnPlaneTo(XYZ right, XYZ normal)
         {
-            NotNull(right, nameof(right));
-            NotNull(normal, nameof(normal));
-            XYZ n = normal.Normalize();
-            XYZ a = Subtract(n.Multiply(DotProduct(n)));
-            XYZ b = right.Subtract(n.Multiply(right.DotProduct(n)));
+            XYZ n = Need(normal, nameof(normal)).Normalize();
+            XYZ a = this - n * DotProduct(n);
+            XYZ b = Need(right, nameof(right)) - n * right.DotProduct(n);
             double angle = Math.Atan2(a.CrossProduct(b).DotProduct(n), a.DotProduct(b));
             return angle < 0 ? angle + TwoPi : angle;
         }
@@ -166,61 +144,30 @@ namespace Autodesk.Revit.DB
 
         public bool IsAlmostEqualTo(XYZ source, double tolerance)
         {
-            NotNull(source, nameof(source));
             if (tolerance < 0)
-            {
                 throw new ArgumentException("The tolerance must not be negative.", nameof(tolerance));
-            }
             return DistanceTo(source) <= tolerance;
         }
 
-        public static XYZ operator +(XYZ left, XYZ right)
-        {
-            NotNull(left, nameof(left));
-            return left.Add(right);
-        }
-
-        public static XYZ operator -(XYZ left, XYZ right)
-        {
-            NotNull(left, nameof(left));
-            return left.Subtract(right);
-        }
-
-        public static XYZ operator -(XYZ source)
-        {
-            NotNull(source, nameof(source));
-            return source.Negate();
-        }
-
-        public static XYZ operator *(XYZ left, double value)
-        {
-            NotNull(left, nameof(left));
-            return left.Multiply(value);
-        }
-
-        public static XYZ operator *(double value, XYZ right)
-        {
-            NotNull(right, nameof(right));
-            return right.Multiply(value);
-        }
-
-        public static XYZ operator /(XYZ left, double value)
-        {
-            NotNull(left, nameof(left));
-            return left.Divide(value);
-        }
+        public static XYZ operator +(XYZ left, XYZ right) => Need(left, nameof(left)).Add(right);
+        public static XYZ operator -(XYZ left, XYZ right) => Need(left, nameof(left)).Subtract(right);
+        public static XYZ operator -(XYZ source) => Need(source, nameof(source)).Negate();
+        public static XYZ operator *(XYZ left, double value) => Need(left, nameof(left)).Multiply(value);
+        public static XYZ operator *(double value, XYZ right) => Need(right, nameof(right)).Multiply(value);
+        public static XYZ operator /(XYZ left, double value) => Need(left, nameof(left)).Divide(value);
 
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F9}, {1:F9}, {2:F9})", X, Y, Z);
     }
 
+    // Origin plus an orthonormal frame; Normal = XVec × YVec.
     public partial class Plane
     {
-        private Plane(XYZ origin, XYZ xVec, XYZ yVec, XYZ normal)
+        private Plane(XYZ origin, XYZ xVec, XYZ yVec)
         {
             Origin = origin;
             XVec = xVec;
             YVec = yVec;
-            Normal = normal;
+            Normal = xVec.CrossProduct(yVec);
         }
 
         public XYZ Origin { get; }
@@ -228,52 +175,38 @@ namespace Autodesk.Revit.DB
         public XYZ YVec { get; }
         public XYZ Normal { get; }
 
-        // The in-plane axes follow the "arbitrary axis" rule: X is (Y or Z) × normal, Y is normal × X.
+        // The in-plane axes follow the "arbitrary axis" rule: XVec is (Y or Z) × normal, YVec is normal × XVec.
         public static Plane CreateByNormalAndOrigin(XYZ normal, XYZ origin)
         {
-            NotNull(normal, nameof(normal));
-            NotNull(origin, nameof(origin));
-            if (normal.IsZeroLength())
-            {
+            Need(origin, nameof(origin));
+            if (Need(normal, nameof(normal)).IsZeroLength())
                 throw new ArgumentException("The normal has zero length.", nameof(normal));
-            }
             XYZ n = normal.Normalize();
             XYZ helper = Math.Abs(n.X) < 1.0 / 64 && Math.Abs(n.Y) < 1.0 / 64 ? XYZ.BasisY : XYZ.BasisZ;
             XYZ x = helper.CrossProduct(n).Normalize();
-            return new Plane(origin, x, n.CrossProduct(x), n);
+            return new Plane(origin, x, n.CrossProduct(x));
         }
 
         public static Plane CreateByOriginAndBasis(XYZ origin, XYZ basisX, XYZ basisY)
         {
-            NotNull(origin, nameof(origin));
-            NotNull(basisX, nameof(basisX));
-            NotNull(basisY, nameof(basisY));
-            if (!basisX.IsUnitLength() || !basisY.IsUnitLength())
-            {
+            Need(origin, nameof(origin));
+            if (!Need(basisX, nameof(basisX)).IsUnitLength() || !Need(basisY, nameof(basisY)).IsUnitLength())
                 throw new ArgumentException("The basis vectors must be normalized.");
-            }
             if (Math.Abs(basisX.DotProduct(basisY)) > Tolerance)
-            {
                 throw new ArgumentException("The basis vectors must be orthogonal.");
-            }
-            return new Plane(origin, basisX, basisY, basisX.CrossProduct(basisY));
+            return new Plane(origin, basisX, basisY);
         }
 
+        // Origin at point1, XVec towards point2, normal by the right-hand rule through point3.
         public static Plane CreateByThreePoints(XYZ point1, XYZ point2, XYZ point3)
         {
-            NotNull(point1, nameof(point1));
-            NotNull(point2, nameof(point2));
-            NotNull(point3, nameof(point3));
-            XYZ u = point2 - point1;
-            XYZ v = point3 - point1;
+            XYZ u = Need(point2, nameof(point2)) - Need(point1, nameof(point1));
+            XYZ v = Need(point3, nameof(point3)) - point1;
             XYZ n = u.CrossProduct(v);
             if (n.GetLength() <= Tolerance * Math.Max(1, u.GetLength() * v.GetLength()))
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("The three points are coincident or colinear.");
-            }
-            n = n.Normalize();
+                throw Inconsistent("The three points are coincident or colinear.");
             XYZ x = u.Normalize();
-            return new Plane(point1, x, n.CrossProduct(x), n);
+            return new Plane(point1, x, n.Normalize().CrossProduct(x));
         }
     }
 
@@ -290,12 +223,8 @@ namespace Autodesk.Revit.DB
         }
 
         public Transform(Transform source)
+            : this(Need(source, nameof(source)).origin, source.basisX, source.basisY, source.basisZ)
         {
-            NotNull(source, nameof(source));
-            origin = source.origin;
-            basisX = source.basisX;
-            basisY = source.basisY;
-            basisZ = source.basisZ;
         }
 
         private Transform(XYZ origin, XYZ basisX, XYZ basisY, XYZ basisZ)
@@ -308,29 +237,10 @@ namespace Autodesk.Revit.DB
 
         public static Transform Identity => new Transform();
 
-        public XYZ Origin
-        {
-            get { return origin; }
-            set { NotNull(value, nameof(value)); origin = value; }
-        }
-
-        public XYZ BasisX
-        {
-            get { return basisX; }
-            set { NotNull(value, nameof(value)); basisX = value; }
-        }
-
-        public XYZ BasisY
-        {
-            get { return basisY; }
-            set { NotNull(value, nameof(value)); basisY = value; }
-        }
-
-        public XYZ BasisZ
-        {
-            get { return basisZ; }
-            set { NotNull(value, nameof(value)); basisZ = value; }
-        }
+        public XYZ Origin { get => origin; set => origin = Need(value, nameof(value)); }
+        public XYZ BasisX { get => basisX; set => basisX = Need(value, nameof(value)); }
+        public XYZ BasisY { get => basisY; set => basisY = Need(value, nameof(value)); }
+        public XYZ BasisZ { get => basisZ; set => basisZ = Need(value, nameof(value)); }
 
         public bool IsTranslation =>
             basisX.IsAlmostEqualTo(XYZ.BasisX) && basisY.IsAlmostEqualTo(XYZ.BasisY) && basisZ.IsAlmostEqualTo(XYZ.BasisZ);
@@ -364,9 +274,7 @@ namespace Autodesk.Revit.DB
             {
                 double det = Determinant;
                 if (Math.Abs(det) < Tolerance)
-                {
                     throw new InvalidOperationException("The transform is not invertible.");
-                }
                 XYZ r0 = basisY.CrossProduct(basisZ) / det;
                 XYZ r1 = basisZ.CrossProduct(basisX) / det;
                 XYZ r2 = basisX.CrossProduct(basisY) / det;
@@ -376,23 +284,16 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public static Transform CreateTranslation(XYZ vector)
-        {
-            NotNull(vector, nameof(vector));
-            return new Transform { origin = vector };
-        }
+        public static Transform CreateTranslation(XYZ vector) => new Transform { origin = Need(vector, nameof(vector)) };
 
         public static Transform CreateRotation(XYZ axis, double angle) => CreateRotationAtPoint(axis, angle, XYZ.Zero);
 
         // Rotation by angle (right-hand rule) about the axis through origin, by Rodrigues' formula.
         public static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
         {
-            NotNull(axis, nameof(axis));
-            NotNull(origin, nameof(origin));
-            if (axis.IsZeroLength())
-            {
+            Need(origin, nameof(origin));
+            if (Need(axis, nameof(axis)).IsZeroLength())
                 throw new ArgumentException("The rotation axis has zero length.", nameof(axis));
-            }
             XYZ k = axis.Normalize();
             double cos = Math.Cos(angle);
             double sin = Math.Sin(angle);
@@ -405,47 +306,23 @@ namespace Autodesk.Revit.DB
         // Mirror across the plane: p maps to p - 2((p - o)·n)n.
         public static Transform CreateReflection(Plane plane)
         {
-            NotNull(plane, nameof(plane));
-            XYZ n = plane.Normal.Normalize();
+            XYZ n = Need(plane, nameof(plane)).Normal.Normalize();
             Func<XYZ, XYZ> reflect = v => v - n * (2 * n.DotProduct(v));
             return new Transform(n * (2 * n.DotProduct(plane.Origin)), reflect(XYZ.BasisX), reflect(XYZ.BasisY), reflect(XYZ.BasisZ));
         }
 
-        public XYZ OfPoint(XYZ point)
-        {
-            NotNull(point, nameof(point));
-            return origin + OfVector(point);
-        }
+        public XYZ OfPoint(XYZ point) => origin + OfVector(Need(point, nameof(point)));
 
-        public XYZ OfVector(XYZ vec)
-        {
-            NotNull(vec, nameof(vec));
-            return basisX * vec.X + basisY * vec.Y + basisZ * vec.Z;
-        }
+        public XYZ OfVector(XYZ vec) => basisX * Need(vec, nameof(vec)).X + basisY * vec.Y + basisZ * vec.Z;
 
         // this * right: right is applied first.
         public Transform Multiply(Transform right)
         {
-            NotNull(right, nameof(right));
+            Need(right, nameof(right));
             return new Transform(OfPoint(right.origin), OfVector(right.basisX), OfVector(right.basisY), OfVector(right.basisZ));
         }
 
-        public bool AlmostEqual(Transform right)
-        {
-            NotNull(right, nameof(right));
-            return origin.IsAlmostEqualTo(right.origin) && basisX.IsAlmostEqualTo(right.basisX)
-                && basisY.IsAlmostEqualTo(right.basisY) && basisZ.IsAlmostEqualTo(right.basisZ);
-        }
-
-        public Transform ScaleBasis(double scale) => new Transform(origin, basisX * scale, basisY * scale, basisZ * scale);
-
-        public Transform ScaleBasisAndOrigin(double scale) => new Transform(origin * scale, basisX * scale, basisY * scale, basisZ * scale);
-
-        public static Transform operator *(Transform left, Transform right)
-        {
-            NotNull(left, nameof(left));
-            return left.Multiply(right);
-        }
+        public static Transform operator *(Transform left, Transform right) => Need(left, nameof(left)).Multiply(right);
     }
 
     public class BoundingBoxXYZ
@@ -458,19 +335,10 @@ namespace Autodesk.Revit.DB
         {
         }
 
-        public XYZ Min
-        {
-            get { return min; }
-            set { NotNull(value, nameof(value)); min = value; }
-        }
+        public XYZ Min { get => min; set => min = Need(value, nameof(value)); }
+        public XYZ Max { get => max; set => max = Need(value, nameof(value)); }
 
-        public XYZ Max
-        {
-            get { return max; }
-            set { NotNull(value, nameof(value)); max = value; }
-        }
-
-        // Maps the box's own coordinates (Min, Max) to model coordinates. Copies in and out, as Revit does.
+        // Maps the box's own coordinates (Min, Max) to model coordinates; copied in and out, as in Revit.
         public Transform Transform
         {
             get
@@ -479,11 +347,8 @@ namespace Autodesk.Revit.DB
             }
             set
             {
-                NotNull(value, nameof(value));
-                if (!value.IsConformal)
-                {
+                if (!Need(value, nameof(value)).IsConformal)
                     throw new ArgumentException("The transform is not conformal.", nameof(value));
-                }
                 transform = new Transform(value);
             }
         }
@@ -529,13 +394,7 @@ namespace Autodesk.Revit.DB
 
         public IntersectionResult get_Item(int index) => items[index];
 
-        public void set_Item(int index, IntersectionResult item) => items[index] = item;
-
         public void Append(IntersectionResult item) => items.Add(item);
-
-        public void Insert(IntersectionResult item, int index) => items.Insert(index, item);
-
-        public void Clear() => items.Clear();
 
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
@@ -558,6 +417,8 @@ namespace Autodesk.Revit.DB
 
         internal abstract double LengthPerParameter { get; }
 
+        internal virtual bool IsCyclicCurve => false;
+
         internal abstract Curve TransformedCopy(Transform transform);
 
         internal abstract Curve ReversedCopy();
@@ -569,21 +430,9 @@ namespace Autodesk.Revit.DB
         // Curves handed out by elements are read-only; Clone gives a modifiable copy.
         public bool IsReadOnly { get; internal set; }
 
-        internal virtual bool IsCyclicCurve => false;
-
         public bool IsCyclic => IsCyclicCurve;
 
-        public double Period
-        {
-            get
-            {
-                if (!IsCyclic)
-                {
-                    throw new InvalidOperationException("The curve is not cyclic.");
-                }
-                return TwoPi;
-            }
-        }
+        public double Period => IsCyclic ? TwoPi : throw new InvalidOperationException("The curve is not cyclic.");
 
         public double Length => isBound || IsCyclic ? (endParam - startParam) * LengthPerParameter : double.PositiveInfinity;
 
@@ -593,12 +442,11 @@ namespace Autodesk.Revit.DB
         {
             CheckEndIndex(index);
             if (!isBound)
-            {
                 throw new InvalidOperationException("The curve is unbound.");
-            }
             return EvaluateRaw(index == 0 ? startParam : endParam);
         }
 
+        // For an unbound line these are -∞ and +∞.
         public double GetEndParameter(int index)
         {
             CheckEndIndex(index);
@@ -622,8 +470,7 @@ namespace Autodesk.Revit.DB
         // Nearest point of the curve (end points included for bound curves), its raw parameter and distance.
         public IntersectionResult Project(XYZ point)
         {
-            NotNull(point, nameof(point));
-            double t = ClosestParameter(point);
+            double t = ClosestParameter(Need(point, nameof(point)));
             XYZ nearest = EvaluateRaw(t);
             return new IntersectionResult(nearest, t, nearest.DistanceTo(point));
         }
@@ -637,11 +484,7 @@ namespace Autodesk.Revit.DB
             return copy;
         }
 
-        public Curve CreateTransformed(Transform transform)
-        {
-            NotNull(transform, nameof(transform));
-            return TransformedCopy(transform);
-        }
+        public Curve CreateTransformed(Transform transform) => TransformedCopy(Need(transform, nameof(transform)));
 
         public Curve CreateReversed() => ReversedCopy();
 
@@ -649,22 +492,17 @@ namespace Autodesk.Revit.DB
         {
             CheckWritable();
             if (!(endParameter > startParameter) || double.IsInfinity(startParameter) || double.IsInfinity(endParameter))
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("The end parameter must be greater than the start parameter.");
-            }
+                throw Inconsistent("The end parameter must be greater than the start parameter.");
             if (IsCyclic && endParameter - startParameter >= TwoPi)
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("The parameter range must be less than one period.");
-            }
+                throw Inconsistent("The parameter range must be less than one period.");
             if ((endParameter - startParameter) * LengthPerParameter < ShortCurveTolerance)
-            {
                 throw TooShort();
-            }
             startParam = startParameter;
             endParam = endParameter;
             isBound = true;
         }
 
+        // An unbound line is infinite; an unbound arc is its whole circle.
         public void MakeUnbound()
         {
             CheckWritable();
@@ -694,22 +532,19 @@ namespace Autodesk.Revit.DB
 
         public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
 
+        // Overlap with the crossing points (sorted along this curve), or Disjoint. Collinear lines and arcs on one
+        // circle give Equal when they share a stretch; a bound line inside an unbound one is Subset (Superset the other
+        // way round); collinear bound lines that only touch give Subset with the touching point.
         public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray resultArray)
         {
-            NotNull(curve, nameof(curve));
+            Need(curve, nameof(curve));
             resultArray = null;
             if (!(this is Line || this is Arc) || !(curve is Line || curve is Arc))
-            {
                 throw new InvalidOperationException("Failed to calculate the intersection.");
-            }
-            if (this is Line thisLine && curve is Line otherLine && IsParallel(thisLine.Direction, otherLine.Direction))
-            {
+            if (this is Line thisLine && curve is Line otherLine && thisLine.Direction.CrossProduct(otherLine.Direction).GetLength() <= Tolerance)
                 return IntersectParallelLines(thisLine, otherLine, out resultArray);
-            }
             if (this is Arc thisArc && curve is Arc otherArc && thisArc.IsOnSameCircle(otherArc))
-            {
                 return IntersectSameCircle(thisArc, otherArc, out resultArray);
-            }
 
             // Points on both underlying (unbounded) curves; those within both curves' bounds are kept.
             var results = new List<IntersectionResult>();
@@ -717,36 +552,31 @@ namespace Autodesk.Revit.DB
             {
                 AddIfOnBoth(results, this, curve, candidate);
             }
-            if (results.Count == 0)
-            {
-                return SetComparisonResult.Disjoint;
-            }
             results.Sort((a, b) => a.Parameter.CompareTo(b.Parameter));
+            return Report(results, SetComparisonResult.Overlap, out resultArray);
+        }
+
+        private static SetComparisonResult Report(List<IntersectionResult> results, SetComparisonResult found, out IntersectionResultArray resultArray)
+        {
+            resultArray = null;
+            if (results.Count == 0)
+                return SetComparisonResult.Disjoint;
             resultArray = new IntersectionResultArray();
             foreach (IntersectionResult result in results)
             {
                 resultArray.Append(result);
             }
-            return SetComparisonResult.Overlap;
+            return found;
         }
-
-        private static bool IsParallel(XYZ a, XYZ b) => a.CrossProduct(b).GetLength() <= Tolerance;
 
         private static void AddIfOnBoth(List<IntersectionResult> results, Curve first, Curve second, XYZ point)
         {
             IntersectionResult onFirst = first.Project(point);
             IntersectionResult onSecond = second.Project(point);
             if (onFirst.Distance > Tolerance || onSecond.Distance > Tolerance)
-            {
                 return;
-            }
-            foreach (IntersectionResult existing in results)
-            {
-                if (existing.XYZPoint.IsAlmostEqualTo(onFirst.XYZPoint))
-                {
-                    return;
-                }
-            }
+            if (results.Exists(r => r.XYZPoint.IsAlmostEqualTo(onFirst.XYZPoint)))
+                return;
             results.Add(new IntersectionResult(onFirst.XYZPoint, onFirst.Parameter, 0) { OtherParameter = onSecond.Parameter });
         }
 
@@ -761,181 +591,116 @@ namespace Autodesk.Revit.DB
                 return new[] { a.EvaluateRaw(s) };
             }
             if (first is Arc && second is Line)
-            {
                 return CandidatePoints(second, first);
-            }
             if (first is Line line && second is Arc arc)
-            {
-                return LineCirclePoints(line.Origin, line.Direction, arc.Center, arc.Normal, arc.Radius);
-            }
+                return LineCirclePoints(line.Origin, line.Direction, arc);
             var p = (Arc)first;
             var q = (Arc)second;
             XYZ axis = p.Normal.CrossProduct(q.Normal);
             if (axis.GetLength() <= Tolerance)
-            {
                 return CoplanarCirclePoints(p, q);
-            }
-            // Line where the two arc planes meet: ((d1 n2 - d2 n1) × L) / |L|², with L = n1 × n2.
+            // The line where the two arc planes meet: ((d1 n2 - d2 n1) × L) / |L|², with L = n1 × n2.
             XYZ through = (q.Normal * p.Normal.DotProduct(p.Center) - p.Normal * q.Normal.DotProduct(q.Center)).CrossProduct(axis)
                 / axis.DotProduct(axis);
-            return LineCirclePoints(through, axis.Normalize(), p.Center, p.Normal, p.Radius);
+            return LineCirclePoints(through, axis.Normalize(), p);
         }
 
-        // Where the infinite line origin + s * direction (unit) meets the circle (or its plane, if it crosses it).
-        private static IEnumerable<XYZ> LineCirclePoints(XYZ origin, XYZ direction, XYZ center, XYZ normal, double radius)
+        // Where the infinite line origin + s * direction (unit) meets the arc's circle, or its plane if it crosses it.
+        private static IEnumerable<XYZ> LineCirclePoints(XYZ origin, XYZ direction, Arc arc)
         {
-            double across = direction.DotProduct(normal);
+            XYZ w = origin - arc.Center;
+            double across = direction.DotProduct(arc.Normal);
             if (Math.Abs(across) > Tolerance)
-            {
-                yield return origin + direction * ((center - origin).DotProduct(normal) / across);
-                yield break;
-            }
-            if (Math.Abs((origin - center).DotProduct(normal)) > Tolerance)
-            {
-                yield break;
-            }
-            XYZ w = origin - center;
+                return new[] { origin - direction * (w.DotProduct(arc.Normal) / across) };
+            if (Math.Abs(w.DotProduct(arc.Normal)) > Tolerance)
+                return new XYZ[0];
             double half = direction.DotProduct(w);
-            double disc = half * half - (w.DotProduct(w) - radius * radius);
-            if (disc < -1e-6 * radius * radius)
-            {
-                yield break;
-            }
+            double disc = half * half - (w.DotProduct(w) - arc.Radius * arc.Radius);
+            if (disc < -1e-6 * arc.Radius * arc.Radius)
+                return new XYZ[0];
             double root = Math.Sqrt(Math.Max(0, disc));
-            yield return origin + direction * (-half - root);
-            yield return origin + direction * (-half + root);
+            return new[] { origin + direction * (-half - root), origin + direction * (-half + root) };
         }
 
         private static IEnumerable<XYZ> CoplanarCirclePoints(Arc p, Arc q)
         {
-            if (Math.Abs((q.Center - p.Center).DotProduct(p.Normal)) > Tolerance)
-            {
-                yield break;
-            }
             double d = p.Center.DistanceTo(q.Center);
-            if (d <= Tolerance)
-            {
-                yield break;
-            }
+            if (Math.Abs((q.Center - p.Center).DotProduct(p.Normal)) > Tolerance || d <= Tolerance)
+                return new XYZ[0];
             XYZ u = (q.Center - p.Center) / d;
             double along = (p.Radius * p.Radius - q.Radius * q.Radius + d * d) / (2 * d);
             double h2 = p.Radius * p.Radius - along * along;
             if (h2 < -1e-6 * p.Radius * p.Radius)
-            {
-                yield break;
-            }
+                return new XYZ[0];
             XYZ foot = p.Center + u * along;
             XYZ side = p.Normal.CrossProduct(u) * Math.Sqrt(Math.Max(0, h2));
-            yield return foot + side;
-            yield return foot - side;
+            return new[] { foot + side, foot - side };
         }
 
-        // Parallel lines: Disjoint, Equal (collinear with common length), Subset/Superset (bound inside unbound),
-        // or Subset with the single common point when two collinear bound lines only touch.
         private static SetComparisonResult IntersectParallelLines(Line a, Line b, out IntersectionResultArray resultArray)
         {
             resultArray = null;
             if ((b.Origin - a.Origin).CrossProduct(a.Direction).GetLength() > Tolerance)
-            {
                 return SetComparisonResult.Disjoint;
-            }
-            if (!a.IsBound)
-            {
-                return b.IsBound ? SetComparisonResult.Superset : SetComparisonResult.Equal;
-            }
-            if (!b.IsBound)
-            {
-                return SetComparisonResult.Subset;
-            }
+            if (!a.IsBound || !b.IsBound)
+                return a.IsBound ? SetComparisonResult.Subset : b.IsBound ? SetComparisonResult.Superset : SetComparisonResult.Equal;
             double b0 = (b.GetEndPoint(0) - a.Origin).DotProduct(a.Direction);
             double b1 = (b.GetEndPoint(1) - a.Origin).DotProduct(a.Direction);
             double low = Math.Max(a.startParam, Math.Min(b0, b1));
             double high = Math.Min(a.endParam, Math.Max(b0, b1));
             if (high - low > Tolerance)
-            {
                 return SetComparisonResult.Equal;
-            }
-            if (high - low < -Tolerance)
-            {
-                return SetComparisonResult.Disjoint;
-            }
             var results = new List<IntersectionResult>();
             AddIfOnBoth(results, a, b, a.EvaluateRaw((low + high) / 2));
-            if (results.Count == 0)
-            {
-                return SetComparisonResult.Disjoint;
-            }
-            resultArray = new IntersectionResultArray();
-            resultArray.Append(results[0]);
-            return SetComparisonResult.Subset;
+            return Report(results, SetComparisonResult.Subset, out resultArray);
         }
 
-        // Two arcs on the same circle: Equal when they share a stretch of the circle, otherwise their common end points.
         private static SetComparisonResult IntersectSameCircle(Arc a, Arc b, out IntersectionResultArray resultArray)
         {
             resultArray = null;
             if (!a.IsBound || !b.IsBound)
-            {
                 return a.IsBound ? SetComparisonResult.Subset : b.IsBound ? SetComparisonResult.Superset : SetComparisonResult.Equal;
-            }
+            // Angular length shared by the two ranges, measured in a's frame (b runs backwards if its normal is flipped).
             double sweepA = a.endParam - a.startParam;
             double sweepB = b.endParam - b.startParam;
             XYZ bStart = b.Normal.DotProduct(a.Normal) > 0 ? b.GetEndPoint(0) : b.GetEndPoint(1);
             double offset = Mod2Pi(a.AngleOf(bStart) - a.startParam);
-            double shared = Math.Max(0, Math.Min(sweepA, offset + sweepB) - offset)
-                + Math.Max(0, Math.Min(sweepA, offset + sweepB - TwoPi));
+            double shared = Math.Max(0, Math.Min(sweepA, offset + sweepB) - offset) + Math.Max(0, Math.Min(sweepA, offset + sweepB - TwoPi));
             if (shared * a.Radius > Tolerance)
-            {
                 return SetComparisonResult.Equal;
-            }
             var results = new List<IntersectionResult>();
             foreach (XYZ end in new[] { a.GetEndPoint(0), a.GetEndPoint(1), b.GetEndPoint(0), b.GetEndPoint(1) })
             {
                 AddIfOnBoth(results, a, b, end);
             }
-            if (results.Count == 0)
-            {
-                return SetComparisonResult.Disjoint;
-            }
-            resultArray = new IntersectionResultArray();
-            foreach (IntersectionResult result in results)
-            {
-                resultArray.Append(result);
-            }
-            return SetComparisonResult.Overlap;
+            return Report(results, SetComparisonResult.Overlap, out resultArray);
         }
 
         private static void CheckEndIndex(int index)
         {
             if (index != 0 && index != 1)
-            {
                 throw new ArgumentOutOfRangeException(nameof(index), "The index must be 0 or 1.");
-            }
         }
 
         private void CheckFiniteRange()
         {
             if (!isBound && !IsCyclic)
-            {
                 throw new InvalidOperationException("The curve is unbound.");
-            }
         }
 
         private void CheckWritable()
         {
             if (IsReadOnly)
-            {
                 throw new InvalidOperationException("This curve is marked as read-only.");
-            }
         }
     }
 
+    // The raw parameter is the signed distance from Origin along the unit Direction; CreateBound puts Origin at the first end.
     public partial class Line : Curve
     {
         private readonly XYZ origin;
         private readonly XYZ direction;
 
-        // direction must be a unit vector; the raw parameter is the signed distance from origin.
         internal Line(XYZ origin, XYZ direction, double startParameter, double endParameter, bool bound)
         {
             this.origin = origin;
@@ -951,24 +716,17 @@ namespace Autodesk.Revit.DB
 
         public static Line CreateBound(XYZ endpoint1, XYZ endpoint2)
         {
-            NotNull(endpoint1, nameof(endpoint1));
-            NotNull(endpoint2, nameof(endpoint2));
-            double length = endpoint1.DistanceTo(endpoint2);
+            double length = Need(endpoint1, nameof(endpoint1)).DistanceTo(Need(endpoint2, nameof(endpoint2)));
             if (length < ShortCurveTolerance)
-            {
                 throw TooShort();
-            }
             return new Line(endpoint1, (endpoint2 - endpoint1) / length, 0, length, true);
         }
 
         public static Line CreateUnbound(XYZ origin, XYZ direction)
         {
-            NotNull(origin, nameof(origin));
-            NotNull(direction, nameof(direction));
-            if (direction.IsZeroLength())
-            {
+            Need(origin, nameof(origin));
+            if (Need(direction, nameof(direction)).IsZeroLength())
                 throw new ArgumentOutOfRangeException(nameof(direction), "direction has zero length.");
-            }
             return new Line(origin, direction.Normalize(), double.NegativeInfinity, double.PositiveInfinity, false);
         }
 
@@ -989,12 +747,9 @@ namespace Autodesk.Revit.DB
             return new Line(transform.OfPoint(origin), newDirection / scale, startParam * scale, endParam * scale, isBound);
         }
 
-        internal override Curve ReversedCopy()
-        {
-            return isBound
-                ? new Line(EvaluateRaw(endParam), -direction, 0, endParam - startParam, true)
-                : new Line(origin, -direction, double.NegativeInfinity, double.PositiveInfinity, false);
-        }
+        internal override Curve ReversedCopy() => isBound
+            ? new Line(EvaluateRaw(endParam), -direction, 0, endParam - startParam, true)
+            : new Line(origin, -direction, double.NegativeInfinity, double.PositiveInfinity, false);
 
         internal override int TessellationSegments() => 1;
     }
@@ -1007,7 +762,7 @@ namespace Autodesk.Revit.DB
         private readonly XYZ xDirection;
         private readonly XYZ yDirection;
 
-        // A parameter range of a full turn or more gives an unbound arc (a whole circle).
+        // A parameter range of a full turn or more gives an unbound arc (the whole circle), as in Revit.
         internal Arc(XYZ center, double radius, XYZ xDirection, XYZ yDirection, double startAngle, double endAngle)
         {
             this.center = center;
@@ -1029,95 +784,69 @@ namespace Autodesk.Revit.DB
 
         public XYZ Normal => xDirection.CrossProduct(yDirection);
 
-        // The arc runs from end0 through pointOnArc to end1.
+        // The arc runs from end0 through pointOnArc to end1; XDirection points from the center to end0.
         public static Arc Create(XYZ end0, XYZ end1, XYZ pointOnArc)
         {
-            NotNull(end0, nameof(end0));
-            NotNull(end1, nameof(end1));
-            NotNull(pointOnArc, nameof(pointOnArc));
-            XYZ u = pointOnArc - end0;
-            XYZ v = end1 - end0;
+            XYZ u = Need(pointOnArc, nameof(pointOnArc)) - Need(end0, nameof(end0));
+            XYZ v = Need(end1, nameof(end1)) - end0;
             XYZ w = u.CrossProduct(v);
             if (u.IsZeroLength() || v.IsZeroLength() || w.GetLength() <= Tolerance * u.GetLength() * v.GetLength())
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("The points are coincident or colinear.");
-            }
+                throw Inconsistent("The points are coincident or colinear.");
             // Circumcenter: end0 + (|u|² (v × w) + |v|² (w × u)) / (2 |w|²).
             XYZ c = end0 + (v.CrossProduct(w) * u.DotProduct(u) + w.CrossProduct(u) * v.DotProduct(v)) / (2 * w.DotProduct(w));
             double r = end0.DistanceTo(c);
-            XYZ normal = w.Normalize();
             XYZ x = (end0 - c) / r;
-            XYZ y = normal.CrossProduct(x);
-            XYZ e = end1 - c;
-            double sweep = Math.Atan2(e.DotProduct(y), e.DotProduct(x));
+            XYZ y = w.Normalize().CrossProduct(x);
+            double sweep = Math.Atan2((end1 - c).DotProduct(y), (end1 - c).DotProduct(x));
             if (sweep <= 0)
-            {
                 sweep += TwoPi;
-            }
             if (r * sweep < ShortCurveTolerance)
-            {
                 throw TooShort();
-            }
             return new Arc(c, r, x, y, 0, sweep);
         }
 
         public static Arc Create(Plane plane, double radius, double startAngle, double endAngle)
         {
-            NotNull(plane, nameof(plane));
+            Need(plane, nameof(plane));
             return Create(plane.Origin, radius, startAngle, endAngle, plane.XVec, plane.YVec);
         }
 
         public static Arc Create(XYZ center, double radius, double startAngle, double endAngle, XYZ xAxis, XYZ yAxis)
         {
-            NotNull(center, nameof(center));
-            NotNull(xAxis, nameof(xAxis));
-            NotNull(yAxis, nameof(yAxis));
+            Need(center, nameof(center));
             if (!(radius > 0))
-            {
                 throw new ArgumentOutOfRangeException(nameof(radius), "The radius must be greater than 0.");
-            }
-            if (!xAxis.IsUnitLength() || !yAxis.IsUnitLength())
-            {
+            if (!Need(xAxis, nameof(xAxis)).IsUnitLength() || !Need(yAxis, nameof(yAxis)).IsUnitLength())
                 throw new ArgumentException("xAxis and yAxis must be normalized.");
-            }
             if (Math.Abs(xAxis.DotProduct(yAxis)) > Tolerance)
-            {
                 throw new ArgumentException("xAxis and yAxis must be orthogonal.");
-            }
             if (!(endAngle > startAngle))
-            {
-                throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("The end angle must be greater than the start angle.");
-            }
+                throw Inconsistent("The end angle must be greater than the start angle.");
             if (radius * (endAngle - startAngle) < ShortCurveTolerance)
-            {
                 throw TooShort();
-            }
             return new Arc(center, radius, xAxis, yAxis, startAngle, endAngle);
         }
 
-        // Angle of the point's direction from the center, measured in the arc's plane, in (-π, π].
+        // Angle of the point around the center in the arc's frame, in (-π, π].
         internal double AngleOf(XYZ point)
         {
             XYZ v = point - center;
             return Math.Atan2(v.DotProduct(yDirection), v.DotProduct(xDirection));
         }
 
-        internal bool IsOnSameCircle(Arc other)
-        {
-            return center.IsAlmostEqualTo(other.center)
-                && Math.Abs(radius - other.radius) <= Tolerance
-                && Normal.CrossProduct(other.Normal).GetLength() <= Tolerance;
-        }
+        internal bool IsOnSameCircle(Arc other) =>
+            center.IsAlmostEqualTo(other.center) && Math.Abs(radius - other.radius) <= Tolerance
+            && Normal.CrossProduct(other.Normal).GetLength() <= Tolerance;
 
-        internal override XYZ EvaluateRaw(double parameter) => center + xDirection * (radius * Math.Cos(parameter)) + yDirection * (radius * Math.Sin(parameter));
+        internal override XYZ EvaluateRaw(double parameter) =>
+            center + xDirection * (radius * Math.Cos(parameter)) + yDirection * (radius * Math.Sin(parameter));
 
+        // Outside a bound arc's range the nearer end point wins.
         internal override double ClosestParameter(XYZ point)
         {
             double t = startParam + Mod2Pi(AngleOf(point) - startParam);
             if (!isBound || t <= endParam)
-            {
                 return t;
-            }
             return EvaluateRaw(startParam).DistanceTo(point) <= EvaluateRaw(endParam).DistanceTo(point) ? startParam : endParam;
         }
 
@@ -1128,15 +857,14 @@ namespace Autodesk.Revit.DB
         internal override Curve TransformedCopy(Transform transform)
         {
             XYZ x = transform.OfVector(xDirection);
-            XYZ y = transform.OfVector(yDirection);
             double scale = x.GetLength();
-            return new Arc(transform.OfPoint(center), radius * scale, x / scale, y.Normalize(), startParam, endParam);
+            return new Arc(transform.OfPoint(center), radius * scale, x / scale, transform.OfVector(yDirection).Normalize(), startParam, endParam);
         }
 
         // Flipping YDirection and negating the range traces the same points backwards.
         internal override Curve ReversedCopy() => new Arc(center, radius, xDirection, -yDirection, -endParam, -startParam);
 
-        // Segments short enough that each chord stays within about 1/500 ft of the arc (at most 22.5° each).
+        // Chords within about 0.002 ft of the arc, at most 22.5° each.
         internal override int TessellationSegments()
         {
             double step = Math.Min(Math.PI / 8, 2 * Math.Acos(Math.Max(-1, 1 - 0.002 / radius)));
@@ -1144,6 +872,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    // A chain of bound curves, each starting where the previous one ends (within Revit's vertex tolerance).
     public class CurveLoop : IEnumerable<Curve>
     {
         private readonly List<Curve> curves = new List<Curve>();
@@ -1154,50 +883,33 @@ namespace Autodesk.Revit.DB
 
         public static CurveLoop Create(IList<Curve> curves)
         {
-            NotNull(curves, nameof(curves));
             var loop = new CurveLoop();
-            foreach (Curve curve in curves)
+            foreach (Curve curve in Need(curves, nameof(curves)))
             {
                 loop.Append(curve);
             }
             return loop;
         }
 
-        public static CurveLoop CreateViaCopy(CurveLoop original)
-        {
-            NotNull(original, nameof(original));
-            return Create(original.curves);
-        }
+        public static CurveLoop CreateViaCopy(CurveLoop original) => Create(Need(original, nameof(original)).curves);
 
-        public static CurveLoop CreateViaTransform(CurveLoop loop, Transform transform)
-        {
-            CurveLoop copy = CreateViaCopy(loop);
-            copy.Transform(transform);
-            return copy;
-        }
+        public static CurveLoop CreateViaTransform(CurveLoop loop, Transform transform) =>
+            Create(Need(loop, nameof(loop)).curves.ConvertAll(c => c.CreateTransformed(transform)));
 
-        // Each curve must start where the previous one ends; a copy of the curve is stored.
+        // Stores a copy of the curve.
         public void Append(Curve curve)
         {
-            NotNull(curve, nameof(curve));
-            if (!curve.IsBound)
-            {
+            if (!Need(curve, nameof(curve)).IsBound)
                 throw new ArgumentException("The curve is unbound.", nameof(curve));
-            }
             if (curves.Count > 0 && !curves[curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(curve.GetEndPoint(0), VertexTolerance))
-            {
                 throw new ArgumentException("The curve is not contiguous with the end of the curve loop.", nameof(curve));
-            }
             curves.Add(curve.Clone());
         }
 
         public int NumberOfCurves() => curves.Count;
 
-        public bool IsOpen()
-        {
-            return curves.Count == 0
-                || !curves[curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(curves[0].GetEndPoint(0), VertexTolerance);
-        }
+        public bool IsOpen() =>
+            curves.Count == 0 || !curves[curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(curves[0].GetEndPoint(0), VertexTolerance);
 
         public double GetExactLength()
         {
@@ -1220,101 +932,15 @@ namespace Autodesk.Revit.DB
 
         public void Transform(Transform transform)
         {
-            NotNull(transform, nameof(transform));
+            Need(transform, nameof(transform));
             for (int i = 0; i < curves.Count; i++)
             {
                 curves[i] = curves[i].CreateTransformed(transform);
             }
         }
 
-        public bool HasPlane() => FindNormal() != null;
-
-        public Plane GetPlane()
-        {
-            XYZ normal = FindNormal();
-            if (normal == null)
-            {
-                throw new InvalidOperationException("The curve loop is not planar.");
-            }
-            return Plane.CreateByNormalAndOrigin(normal, curves[0].GetEndPoint(0));
-        }
-
-        public bool IsCounterclockwise(XYZ normal)
-        {
-            NotNull(normal, nameof(normal));
-            return NewellNormal().DotProduct(normal) > 0;
-        }
-
         public IEnumerator<Curve> GetEnumerator() => curves.GetEnumerator();
 
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
-
-        private List<XYZ> Points()
-        {
-            var points = new List<XYZ>();
-            foreach (Curve curve in curves)
-            {
-                IList<XYZ> tessellated = curve.Tessellate();
-                for (int i = points.Count == 0 ? 0 : 1; i < tessellated.Count; i++)
-                {
-                    points.Add(tessellated[i]);
-                }
-            }
-            return points;
-        }
-
-        // Newell's method: the area-weighted normal of the polygon through the tessellated points (counterclockwise positive).
-        private XYZ NewellNormal()
-        {
-            List<XYZ> points = Points();
-            double x = 0, y = 0, z = 0;
-            for (int i = 0; i < points.Count; i++)
-            {
-                XYZ p = points[i];
-                XYZ q = points[(i + 1) % points.Count];
-                x += (p.Y - q.Y) * (p.Z + q.Z);
-                y += (p.Z - q.Z) * (p.X + q.X);
-                z += (p.X - q.X) * (p.Y + q.Y);
-            }
-            return new XYZ(x, y, z);
-        }
-
-        // Unit normal of the plane holding every curve, or null when there is none (or it is not determined).
-        private XYZ FindNormal()
-        {
-            if (curves.Count == 0)
-            {
-                return null;
-            }
-            XYZ normal = NewellNormal().Normalize();
-            if (normal.IsZeroLength())
-            {
-                Arc arc = curves.Find(c => c is Arc) as Arc;
-                if (arc == null)
-                {
-                    return null;
-                }
-                normal = arc.Normal;
-            }
-            XYZ origin = curves[0].GetEndPoint(0);
-            foreach (XYZ point in Points())
-            {
-                if (Math.Abs((point - origin).DotProduct(normal)) > VertexTolerance)
-                {
-                    return null;
-                }
-            }
-            foreach (Curve curve in curves)
-            {
-                if (curve is Arc a && a.Normal.CrossProduct(normal).GetLength() > VertexTolerance)
-                {
-                    return null;
-                }
-            }
-            return normal;
-        }
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

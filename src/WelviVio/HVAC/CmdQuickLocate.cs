@@ -16,6 +16,7 @@ using WelviVio.Revit.RevitExtension;
 using Transfer.Utils;
 using WelviVio.LIB;
 using Assist;
+using Jkpw39eAE4Nu9UVg3e;
 
 namespace WelviVio.HVAC
 {
@@ -26,7 +27,7 @@ namespace WelviVio.HVAC
     [Regeneration(RegenerationOption.Manual)]
     public partial class CmdQuickLocate : IExternalCommand
     {
-        public static HYWindowHandle hWndRevit = null;
+        public static HYCodeBase.WinForm.WindowHandle hWndRevit = null;
 
         /// <summary>
         /// 当前活动视图所属文档
@@ -1443,7 +1444,7 @@ namespace WelviVio.HVAC
             // are dropped here.
             DeleteRepeatElement(ref listSectionDimData);
 
-            List<SectionDimData> lstMaxGroup = SectionDimBuilder.GetMaxGroup(SectionDimBuilder.GroupParallelSectionDims(listSectionDimData));
+            List<SectionDimData> lstMaxGroup = SectionDimBuilder.LongestSectionDimList(SectionDimBuilder.GroupParallelSectionDims(listSectionDimData));
 
             List<ElementId> lstOtherElementId = new List<ElementId>();
 

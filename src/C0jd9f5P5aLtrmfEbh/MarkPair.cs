@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using WelviVio.HVAC;
+
+namespace C0jd9f5P5aLtrmfEbh
+{
+    /// <summary>
+    /// 成对的标记点
+    /// </summary>
+    public class MarkPair
+    {
+        private readonly List<BaseMark> m_marks = new List<BaseMark>();
+
+        public List<BaseMark> Ip2lAAkjit()
+        {
+            return m_marks;
+        }
+    }
+}

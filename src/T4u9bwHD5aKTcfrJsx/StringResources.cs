@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace T4u9bwHD5aKTcfrJsx
+{
+    /// <summary>
+    /// The code's hidden strings. Their text is not part of this project: this holds none of them.
+    /// </summary>
+    public static class StringResources
+    {
+        public static class Strings
+        {
+            public static string OMFmFHOLVA(int n)
+            {
+                throw new KeyNotFoundException("hidden string " + n + " is not available");
+            }
+        }
+    }
+}

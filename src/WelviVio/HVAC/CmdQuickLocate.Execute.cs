@@ -1,0 +1,141 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using WelviVio.Revit;
+using Assist;
+using Jkpw39eAE4Nu9UVg3e;
+using C0jd9f5P5aLtrmfEbh;
+
+namespace WelviVio.HVAC
+{
+    /// <summary>
+    /// 快速定位：命令入口
+    /// </summary>
+    public partial class CmdQuickLocate
+    {
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            UIDocument uidoc = commandData.Application.ActiveUIDocument;
+            document = uidoc.Document;
+            //检测当前视图
+            if (!HYRevitTools.ViewCheck(uidoc, AllowableViewType(), false))
+                return Result.Cancelled;
+            if (hWndRevit == null)
+                hWndRevit = new HYCodeBase.WinForm.WindowHandle(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);//获取Revit主窗体
+
+            GetInstalledFont(document);
+            FormQuickLocate formQuickLocate = new FormQuickLocate();
+            formQuickLocate.Show(hWndRevit);
+            //获取工作平面
+            SketchPlane sketchPlane = document.ActiveView.SketchPlane ?? CreateSketchPlaneByView(document);
+            Plane workPlane = sketchPlane.GetPlane();
+            while (true)
+            {
+                try
+                {
+                    RevitVersionFuncs.ClearSelection(uidoc.Selection);
+                    IList<SectionElement> sectionElements = new List<SectionElement>();
+                    XYZ ptStart, ptEnd;
+                    bool bIsVertical = false;
+                    if (formQuickLocate.rdoTwoPoint.Checked)
+                    {
+                        ptStart = GetProjectPointByPlane(uidoc.Selection.PickPoint("请选择第一点"), workPlane);
+                        ptEnd = GetProjectPointByPlane(uidoc.Selection.PickPoint("请选择第二点"), workPlane);
+                    }
+                    else
+                    {
+                        PickedBox box = uidoc.Selection.PickBox(PickBoxStyle.Crossing, "请框选需要标注的构件");
+                        ptStart = GetProjectPointByPlane(box.Min, workPlane);
+                        XYZ vecBox = GetProjectPointByPlane(box.Max, workPlane) - ptStart;
+                        // 标注沿框选的长边方向
+                        XYZ dirBox = document.ActiveView.RightDirection;
+                        bIsVertical = Math.Abs(vecBox.DotProduct(document.ActiveView.UpDirection)) > Math.Abs(vecBox.DotProduct(dirBox));
+                        if (bIsVertical)
+                            dirBox = document.ActiveView.UpDirection;
+                        ptEnd = ptStart + dirBox * vecBox.DotProduct(dirBox);
+                        sectionElements = GetBoxSectionElements(document, box, new HYLine(ptStart, ptEnd), workPlane, formQuickLocate);
+                    }
+                    if (ptStart.IsAlmostEqualTo(ptEnd))
+                        continue;
+                    PickElementsOfPline(uidoc, ptStart, ptEnd, workPlane, 0, formQuickLocate, sectionElements, false, bIsVertical, (ptEnd - ptStart).Normalize());
+                }
+                catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+                {
+                    formQuickLocate.Close();
+                    return Result.Succeeded;
+                }
+                catch (Exception)
+                {
+                    break;
+                }
+            }
+            formQuickLocate.Close();
+            return Result.Succeeded;
+        }
+
+        /// <summary>
+        /// 框选到的构件转为标记构件
+        /// </summary>
+        private IList<SectionElement> GetBoxSectionElements(Document doc, PickedBox box, HYLine line, Plane workPlane, FormQuickLocate formQuickLocate)
+        {
+            // 框选范围沿视图方向不限深度
+            XYZ depth = doc.ActiveView.ViewDirection * 10000;
+            List<XYZ> corners = new List<XYZ> { box.Min + depth, box.Min - depth, box.Max + depth, box.Max - depth };
+            Outline outline = new Outline(new XYZ(corners.Min(p => p.X), corners.Min(p => p.Y), corners.Min(p => p.Z)),
+                new XYZ(corners.Max(p => p.X), corners.Max(p => p.Y), corners.Max(p => p.Z)));
+            Dictionary<string, double> dicLevelElv = new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>()
+                .ToDictionary(level => level.Name, level => Math.Round(level.Elevation * 304.8));
+
+            IList<SectionElement> sectionElements = new List<SectionElement>();
+            foreach (Element elem in new FilteredElementCollector(doc, doc.ActiveView.Id).WherePasses(new BoundingBoxIntersectsFilter(outline)))
+            {
+                bool isLinked = false;
+                OperatorType type = OperatorType.Undefined;
+                HYLine locationLine = null;
+                if (!GetElemData(elem, workPlane, ref isLinked, ref type, ref locationLine))
+                    continue;
+                type = GetElemType(elem, workPlane, dicLevelElv);
+                if (type != OperatorType.Undefined)
+                    SectionDimBuilder.TryAddElementMark(ref sectionElements, new ElemAndDoc { elem = elem }, isLinked, line, type, doc, formQuickLocate, dicLevelElv, workPlane);
+            }
+            return sectionElements;
+        }
+
+        /// <summary>
+        /// 获取综合管线(管道、风管、桥架、线)或土建构件(墙、楼板、轴网、柱、梁，剖面类视图中加上标高)
+        /// </summary>
+        public List<Element> GetElemsOfComprhsivPipeline(Document doc, bool bIsPipeline)
+        {
+            List<BuiltInCategory> categories = bIsPipeline
+                ? new List<BuiltInCategory> { BuiltInCategory.OST_PipeCurves, BuiltInCategory.OST_DuctCurves, BuiltInCategory.OST_CableTray, BuiltInCategory.OST_Lines }
+                : new List<BuiltInCategory> { BuiltInCategory.OST_Walls, BuiltInCategory.OST_Floors, BuiltInCategory.OST_Grids,
+                    BuiltInCategory.OST_Columns, BuiltInCategory.OST_StructuralColumns, BuiltInCategory.OST_StructuralFraming };
+            // 标高只在剖面、立面、详图中可见
+            if (!bIsPipeline && IsSectionView(doc))
+            {
+                categories.Add(BuiltInCategory.OST_Levels);
+            }
+            List<Element> lstElems = new List<Element>();
+            foreach (BuiltInCategory category in categories)
+            {
+                lstElems.AddRange(GetElemsOfComprhsivPipeline(doc, category));
+            }
+            return lstElems;
+        }
+
+        /// <summary>
+        /// 链接模型中的构件按AddReference添加参照
+        /// </summary>
+        private void AddReferenceToDim(ref ReferenceArray lstReferences, FormQuickLocate frmSetting, bool bVerticalPipe, Element elem,
+            Document doc, ref Line line, ref Line lineSec, ref List<string> listRefIds, Element elemS, Element elemE, XYZ ptTagDir, int nMarkDir)
+        {
+            BaseMark baseMark = new BaseMark { element = elem, VercialPipe = bVerticalPipe, IsLinkedElement = true };
+            Plane plane = RevitVersionFuncs.CreatePlanByNormalAndOrigin(doc.ActiveView.ViewDirection, doc.ActiveView.Origin);
+            AddReference(ref lstReferences, baseMark, bVerticalPipe, doc, plane, new HYLine(lineSec), null, ref line, ref lineSec,
+                frmSetting, ref listRefIds, nMarkDir, elemS, elemE, ptTagDir);
+        }
+    }
+}
