@@ -79,6 +79,9 @@ namespace WelviVio.Tests
         public void Click<T>(Action<T> click) where T : Form =>
             Queue((Action)(() => click(System.Windows.Forms.Application.OpenForms.OfType<T>().Single())));
 
+        /// <summary>The user presses Esc at the next pick.</summary>
+        public void Esc() => Queue(new Autodesk.Revit.Exceptions.OperationCanceledException("Esc"));
+
         public Result Run(IExternalCommand command)
         {
             string message = "";

@@ -90,8 +90,8 @@ namespace Autodesk.Revit.UI.Selection
         internal Selection(Document document) { this.document = document; }
 
         // stand-in: the user's answers in order: an XYZ for PickPoint, elements (IEnumerable of
-        // Element) for PickObjects and PickObject, a PickedBox for PickBox, or an Action the user
-        // does before the next pick (a click on a form).
+        // Element) for PickObjects and PickObject, a PickedBox for PickBox, an Action the user
+        // does before the next pick (a click on a form), or an OperationCanceledException for Esc.
         public Queue<object> Picks { get; } = new Queue<object>();
 
         // stand-in: the prompts shown on the status bar, in order
@@ -108,6 +108,8 @@ namespace Autodesk.Revit.UI.Selection
             }
             if (Picks.Count == 0)
                 throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user aborted the pick operation.");
+            if (Picks.Peek() is Autodesk.Revit.Exceptions.OperationCanceledException)
+                throw (Autodesk.Revit.Exceptions.OperationCanceledException)Picks.Dequeue();
             if (!(Picks.Peek() is T))
                 throw new System.InvalidOperationException("The host queued " + Picks.Peek().GetType().Name + " for a " + typeof(T).Name + " pick: " + prompt);
             return (T)Picks.Dequeue();

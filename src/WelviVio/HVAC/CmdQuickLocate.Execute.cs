@@ -34,13 +34,14 @@ namespace WelviVio.HVAC
             Plane workPlane = sketchPlane.GetPlane();
             while (true)
             {
+                bool bTwoPoint = formQuickLocate.rdoTwoPoint.Checked;
                 try
                 {
                     RevitVersionFuncs.ClearSelection(uidoc.Selection);
                     IList<SectionElement> sectionElements = new List<SectionElement>();
                     XYZ ptStart, ptEnd;
                     bool bIsVertical = false;
-                    if (formQuickLocate.rdoTwoPoint.Checked)
+                    if (bTwoPoint)
                     {
                         ptStart = GetProjectPointByPlane(uidoc.Selection.PickPoint("请选择第一点"), workPlane);
                         ptEnd = GetProjectPointByPlane(uidoc.Selection.PickPoint("请选择第二点"), workPlane);
@@ -64,6 +65,9 @@ namespace WelviVio.HVAC
                 }
                 catch (Autodesk.Revit.Exceptions.OperationCanceledException)
                 {
+                    // 切换标注方式后按Esc重新拾取，否则结束命令
+                    if (bTwoPoint != formQuickLocate.rdoTwoPoint.Checked)
+                        continue;
                     formQuickLocate.Close();
                     return Result.Succeeded;
                 }
@@ -113,10 +117,10 @@ namespace WelviVio.HVAC
                 ? new List<BuiltInCategory> { BuiltInCategory.OST_PipeCurves, BuiltInCategory.OST_DuctCurves, BuiltInCategory.OST_CableTray, BuiltInCategory.OST_Lines }
                 : new List<BuiltInCategory> { BuiltInCategory.OST_Walls, BuiltInCategory.OST_Floors, BuiltInCategory.OST_Grids,
                     BuiltInCategory.OST_Columns, BuiltInCategory.OST_StructuralColumns, BuiltInCategory.OST_StructuralFraming };
-            // 标高只在剖面、立面、详图中可见
+            // 标高只在剖面、立面、详图中可见，作为基准排在最前
             if (!bIsPipeline && IsSectionView(doc))
             {
-                categories.Add(BuiltInCategory.OST_Levels);
+                categories.Insert(0, BuiltInCategory.OST_Levels);
             }
             List<Element> lstElems = new List<Element>();
             foreach (BuiltInCategory category in categories)
