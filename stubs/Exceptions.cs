@@ -45,7 +45,7 @@ namespace Autodesk.Revit.Exceptions
 
 namespace Autodesk.Revit.Attributes
 {
-    public enum TransactionMode { Manual, ReadOnly }
+    public enum TransactionMode { Manual }
     public enum RegenerationOption { Manual }
 
     [System.AttributeUsage(System.AttributeTargets.Class)]

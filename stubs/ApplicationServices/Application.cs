@@ -13,7 +13,6 @@ namespace Autodesk.Revit.ApplicationServices
         public Application() { }
 
         public string VersionNumber => "2020";
-        public string VersionName => "Autodesk Revit 2020";
         public string SharedParametersFilename { get; set; } = "";
         public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
         public DocumentSet Documents { get; } = new DocumentSet();
@@ -57,7 +56,6 @@ namespace Autodesk.Revit.ApplicationServices
     public class DocumentSet : System.Collections.IEnumerable
     {
         private readonly List<Document> items = new List<Document>();
-        public int Size => items.Count;
         public bool Insert(Document document) { items.Add(document); return true; }
         internal void Remove(Document document) => items.Remove(document);
         public System.Collections.IEnumerator GetEnumerator() => items.GetEnumerator();

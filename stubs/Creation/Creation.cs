@@ -15,26 +15,11 @@ namespace Autodesk.Revit.Creation
             return geometryCurve is Line line ? new DetailLine(document, view, line) : new DetailCurve(document, view, geometryCurve);
         }
 
-        public ModelCurve NewModelCurve(Curve geometryCurve, SketchPlane sketchPlane)
-        {
-            var curve = geometryCurve is Line line ? new ModelLine(document, line) : new ModelCurve(document, geometryCurve);
-            curve.SketchPlane = sketchPlane;
-            return curve;
-        }
-
-        public Dimension NewDimension(View view, Line line, ReferenceArray references) => NewDimension(view, line, references, null);
-
         public Dimension NewDimension(View view, Line line, ReferenceArray references, DimensionType dimensionType)
         {
             if (references == null || references.Size < 2)
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The references are not geometric references, or there are fewer than two.");
             return new Dimension(document, view, line, references, dimensionType);
-        }
-
-        public Floor NewFloor(CurveArray profile, bool structural)
-        {
-            var level = (Level)new FilteredElementCollector(document).OfClass(typeof(Level)).FirstElement();
-            return NewFloor(profile, (FloorType)new FilteredElementCollector(document).OfClass(typeof(FloorType)).FirstElement(), level, structural);
         }
 
         public Floor NewFloor(CurveArray profile, FloorType floorType, Level level, bool structural) => new Floor(document, profile, floorType, level);
@@ -44,6 +29,5 @@ namespace Autodesk.Revit.Creation
     {
         public CategorySet NewCategorySet() => new CategorySet();
         public InstanceBinding NewInstanceBinding(CategorySet categorySet) => new InstanceBinding(categorySet);
-        public TypeBinding NewTypeBinding(CategorySet categorySet) => new TypeBinding(categorySet);
     }
 }

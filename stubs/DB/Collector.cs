@@ -9,7 +9,6 @@ namespace Autodesk.Revit.DB
     public abstract class ElementFilter
     {
         public abstract bool PassesFilter(Element element);
-        public bool PassesFilter(Document document, ElementId id) => PassesFilter(document.GetElement(id));
     }
 
     public class ElementClassFilter : ElementFilter
@@ -26,28 +25,11 @@ namespace Autodesk.Revit.DB
         public override bool PassesFilter(Element element) => element.CategoryId == category;
     }
 
-    public class ElementIsElementTypeFilter : ElementFilter
-    {
-        private readonly bool inverted;
-        public ElementIsElementTypeFilter() : this(false) { }
-        public ElementIsElementTypeFilter(bool inverted) { this.inverted = inverted; }
-        public override bool PassesFilter(Element element) => (element is ElementType) != inverted;
-    }
-
     public class LogicalOrFilter : ElementFilter
     {
         private readonly IList<ElementFilter> filters;
         public LogicalOrFilter(IList<ElementFilter> filters) { this.filters = filters; }
-        public LogicalOrFilter(ElementFilter a, ElementFilter b) { filters = new[] { a, b }; }
         public override bool PassesFilter(Element element) => filters.Any(f => f.PassesFilter(element));
-    }
-
-    public class LogicalAndFilter : ElementFilter
-    {
-        private readonly IList<ElementFilter> filters;
-        public LogicalAndFilter(IList<ElementFilter> filters) { this.filters = filters; }
-        public LogicalAndFilter(ElementFilter a, ElementFilter b) { filters = new[] { a, b }; }
-        public override bool PassesFilter(Element element) => filters.All(f => f.PassesFilter(element));
     }
 
     public class Outline
@@ -104,15 +86,12 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector OfClass(Type type) => Where(type.IsInstanceOfType);
         public FilteredElementCollector OfCategory(BuiltInCategory category) => Where(e => e.CategoryId == category);
-        public FilteredElementCollector OfCategoryId(ElementId categoryId) => Where(e => (int)e.CategoryId == categoryId.IntegerValue);
         public FilteredElementCollector WherePasses(ElementFilter filter) => Where(filter.PassesFilter);
-        public FilteredElementCollector WhereElementIsElementType() => Where(e => e is ElementType);
         public FilteredElementCollector WhereElementIsNotElementType() => Where(e => !(e is ElementType));
         public IList<Element> ToElements() => elements.ToList();
         public ICollection<ElementId> ToElementIds() => elements.Select(e => e.Id).ToList();
         public Element FirstElement() => elements.FirstOrDefault();
         public ElementId FirstElementId() => elements.FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
-        public int GetElementCount() => elements.Count();
         public IEnumerator<Element> GetEnumerator() => elements.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

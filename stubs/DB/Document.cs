@@ -45,7 +45,6 @@ namespace Autodesk.Revit.DB
         public Settings Settings { get; }
         public BindingMap ParameterBindings { get; }
         public string PathName { get; internal set; }
-        public string Title => System.IO.Path.GetFileNameWithoutExtension(PathName);
         public bool IsLinked { get; internal set; }
         public bool IsModifiable => OpenTransaction != null;
         public View ActiveView { get; set; }
@@ -95,8 +94,6 @@ namespace Autodesk.Revit.DB
             return deleted;
         }
 
-        public ICollection<ElementId> Delete(ICollection<ElementId> ids) => ids.SelectMany(id => Delete(id)).ToList();
-
         public void Regenerate()
         {
             CheckModifiable();
@@ -112,11 +109,6 @@ namespace Autodesk.Revit.DB
             Record(() => units = old);
         }
 
-        public void SaveAs(string filepath)
-        {
-            PathName = filepath;
-        }
-
         public bool Close() => Close(false);
         public bool Close(bool saveModified)
         {
@@ -129,7 +121,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error, Proceed }
+    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed }
 
     public class Transaction : IDisposable
     {
@@ -137,7 +129,6 @@ namespace Autodesk.Revit.DB
         internal readonly Stack<Action> Undo = new Stack<Action>();
         private TransactionStatus status = TransactionStatus.Uninitialized;
 
-        public Transaction(Document document) : this(document, "") { }
         public Transaction(Document document, string name)
         {
             this.document = document;
@@ -146,7 +137,6 @@ namespace Autodesk.Revit.DB
 
         public string Name { get; }
         public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status == TransactionStatus.Started;
 
         public TransactionStatus Start()
         {
@@ -191,8 +181,6 @@ namespace Autodesk.Revit.DB
 
         public SubTransaction(Document document) { this.document = document; }
 
-        public TransactionStatus GetStatus() => status;
-
         public TransactionStatus Start()
         {
             if (document.OpenTransaction == null)
@@ -236,9 +224,9 @@ namespace Autodesk.Revit.DB
     }
 
     public enum UnitSystem { Imperial, Metric }
-    public enum UnitType { UT_Length, UT_PipeSize, UT_HVAC_DuctSize }
-    public enum DisplayUnitType { DUT_MILLIMETERS, DUT_METERS, DUT_DECIMAL_FEET }
-    public enum UnitSymbolType { UST_NONE, UST_MM, UST_M }
+    public enum UnitType { UT_Length, UT_PipeSize }
+    public enum DisplayUnitType { DUT_MILLIMETERS }
+    public enum UnitSymbolType { UST_NONE, UST_MM }
 
     public class FormatOptions
     {
@@ -250,7 +238,6 @@ namespace Autodesk.Revit.DB
 
         public DisplayUnitType DisplayUnits { get; set; }
         public UnitSymbolType UnitSymbol { get; set; }
-        public bool UseDefault { get; set; }
     }
 
     public class Units

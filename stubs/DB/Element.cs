@@ -13,7 +13,6 @@ namespace Autodesk.Revit.DB
         public static readonly ElementId InvalidElementId = new ElementId(-1);
         public ElementId(int id) { IntegerValue = id; }
         public ElementId(BuiltInCategory category) { IntegerValue = (int)category; }
-        public ElementId(BuiltInParameter parameter) { IntegerValue = (int)parameter; }
         public int IntegerValue { get; }
         public int CompareTo(ElementId other) => IntegerValue.CompareTo(other.IntegerValue);
         public override bool Equals(object obj) => obj is ElementId id && id.IntegerValue == IntegerValue;
@@ -51,9 +50,6 @@ namespace Autodesk.Revit.DB
         public Definition Definition { get; }
         public Element Element { get; }
         public StorageType StorageType { get; }
-        public bool IsShared => Definition is ExternalDefinition;
-        public Guid GUID => (Definition as ExternalDefinition)?.GUID ?? throw new InvalidOperationException("not a shared parameter");
-        public bool HasValue => value != null;
         public bool IsReadOnly { get; internal set; }
 
         // stand-in: a value the element computes, read when the parameter is read
@@ -96,12 +92,6 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class ParameterSet : List<Parameter>
-    {
-        public bool IsEmpty => Count == 0;
-        public int Size => Count;
-    }
-
     public class Category
     {
         internal Category(BuiltInCategory category, string name)
@@ -128,7 +118,6 @@ namespace Autodesk.Revit.DB
     {
         public LocationPoint(XYZ point) { Point = point; }
         public XYZ Point { get; set; }
-        public double Rotation { get; set; }
     }
 
     public class Element
@@ -157,18 +146,6 @@ namespace Autodesk.Revit.DB
         public ElementId OwnerViewId { get; internal set; } = ElementId.InvalidElementId;
         public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;
         public ElementId TypeId { get; internal set; } = ElementId.InvalidElementId;
-
-        public ElementId GetTypeId() => TypeId;
-
-        public ParameterSet Parameters
-        {
-            get
-            {
-                var set = new ParameterSet();
-                set.AddRange(AllParameters());
-                return set;
-            }
-        }
 
         public IList<Parameter> GetOrderedParameters() => AllParameters().ToList();
 

@@ -17,10 +17,9 @@ namespace Autodesk.Revit.DB
         public bool ComputeReferences { get; set; }
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
         public bool IncludeNonVisibleObjects { get; set; }
-        public View View { get; set; }
     }
 
-    public enum ElementReferenceType { REFERENCE_TYPE_NONE, REFERENCE_TYPE_LINEAR, REFERENCE_TYPE_SURFACE, REFERENCE_TYPE_FOREIGN, REFERENCE_TYPE_INSTANCE, REFERENCE_TYPE_CUT_EDGE, REFERENCE_TYPE_MESH, REFERENCE_TYPE_SUBELEMENT }
+    public enum ElementReferenceType { REFERENCE_TYPE_NONE, REFERENCE_TYPE_LINEAR, REFERENCE_TYPE_SURFACE }
 
     public class Reference
     {
@@ -39,7 +38,6 @@ namespace Autodesk.Revit.DB
         }
 
         public ElementId ElementId => link?.Id ?? element.Id;
-        public ElementId LinkedElementId => link != null ? element.Id : ElementId.InvalidElementId;
         public ElementReferenceType ElementReferenceType { get; }
 
         public string ConvertToStableRepresentation(Document document)
@@ -99,8 +97,6 @@ namespace Autodesk.Revit.DB
         public int Size => items.Count;
         public bool IsEmpty => items.Count == 0;
         public void Append(Reference reference) => items.Add(reference);
-        public Reference get_Item(int index) => items[index];
-        public void Clear() => items.Clear();
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -135,7 +131,6 @@ namespace Autodesk.Revit.DB
     public class FaceArray : List<Face>
     {
         public int Size => Count;
-        public bool IsEmpty => Count == 0;
     }
 
     public class Solid : GeometryObject

@@ -26,14 +26,12 @@ namespace Autodesk.Revit.DB
         OST_CableTrayTags = -2008131,
         OST_PipingSystem = -2008043,
         OST_DuctSystem = -2008015,
-        OST_DetailComponents = -2002000,
     }
 
     public enum BuiltInParameter
     {
         INVALID = -1,
         SYMBOL_FAMILY_NAME_PARAM = -1002002,
-        ALL_MODEL_TYPE_NAME = -1002001,
         LEVEL_ELEV = -1007000,
         VIEW_SCALE = -1005509,
         VIEWER_BOUND_OFFSET_FAR = -1004008,

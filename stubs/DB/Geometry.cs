@@ -41,9 +41,6 @@ namespace Autodesk.Revit.DB
 
     public enum SetComparisonResult
     {
-        LeftEmpty = 1,
-        RightEmpty = 2,
-        BothEmpty = 3,
         Disjoint = 4,
         Overlap = 8,
         Subset = 16,
@@ -72,20 +69,6 @@ namespace Autodesk.Revit.DB
         public static XYZ BasisX => new XYZ(1, 0, 0);
         public static XYZ BasisY => new XYZ(0, 1, 0);
         public static XYZ BasisZ => new XYZ(0, 0, 1);
-
-        public double this[int idx]
-        {
-            get
-            {
-                switch (idx)
-                {
-                    case 0: return X;
-                    case 1: return Y;
-                    case 2: return Z;
-                    default: throw new ArgumentOutOfRangeException(nameof(idx), "The index must be 0, 1 or 2.");
-                }
-            }
-        }
 
         public XYZ Add(XYZ source) => new XYZ(X + Need(source, nameof(source)).X, Y + source.Y, Z + source.Z);
 
@@ -123,22 +106,10 @@ namespace Autodesk.Revit.DB
             return new XYZ(Y * source.Z - Z * source.Y, Z * source.X - X * source.Z, X * source.Y - Y * source.X);
         }
 
-        public double TripleProduct(XYZ middle, XYZ right) => DotProduct(Need(middle, nameof(middle)).CrossProduct(right));
-
         public double DistanceTo(XYZ source) => Subtract(source).GetLength();
 
         // Angle between the two vectors, in [0, π].
         public double AngleTo(XYZ source) => Math.Atan2(CrossProduct(source).GetLength(), DotProduct(source));
-
-        // Counterclockwise angle about normal from this vector to right, both projected onto the plane; in [0, 2π).
-        public double AngleOnPlaneTo(XYZ right, XYZ normal)
-        {
-            XYZ n = Need(normal, nameof(normal)).Normalize();
-            XYZ a = this - n * DotProduct(n);
-            XYZ b = Need(right, nameof(right)) - n * right.DotProduct(n);
-            double angle = Math.Atan2(a.CrossProduct(b).DotProduct(n), a.DotProduct(b));
-            return angle < 0 ? angle + TwoPi : angle;
-        }
 
         public bool IsAlmostEqualTo(XYZ source) => IsAlmostEqualTo(source, Tolerance);
 
@@ -196,18 +167,6 @@ namespace Autodesk.Revit.DB
                 throw new ArgumentException("The basis vectors must be orthogonal.");
             return new Plane(origin, basisX, basisY);
         }
-
-        // Origin at point1, XVec towards point2, normal by the right-hand rule through point3.
-        public static Plane CreateByThreePoints(XYZ point1, XYZ point2, XYZ point3)
-        {
-            XYZ u = Need(point2, nameof(point2)) - Need(point1, nameof(point1));
-            XYZ v = Need(point3, nameof(point3)) - point1;
-            XYZ n = u.CrossProduct(v);
-            if (n.GetLength() <= Tolerance * Math.Max(1, u.GetLength() * v.GetLength()))
-                throw Inconsistent("The three points are coincident or colinear.");
-            XYZ x = u.Normalize();
-            return new Plane(point1, x, n.Normalize().CrossProduct(x));
-        }
     }
 
     // An affine transform: a point p maps to Origin + p.X * BasisX + p.Y * BasisY + p.Z * BasisZ.
@@ -242,17 +201,6 @@ namespace Autodesk.Revit.DB
         public XYZ BasisY { get => basisY; set => basisY = Need(value, nameof(value)); }
         public XYZ BasisZ { get => basisZ; set => basisZ = Need(value, nameof(value)); }
 
-        public bool IsTranslation =>
-            basisX.IsAlmostEqualTo(XYZ.BasisX) && basisY.IsAlmostEqualTo(XYZ.BasisY) && basisZ.IsAlmostEqualTo(XYZ.BasisZ);
-
-        public bool IsIdentity => IsTranslation && origin.IsAlmostEqualTo(XYZ.Zero);
-
-        public double Determinant => basisX.TripleProduct(basisY, basisZ);
-
-        public bool HasReflection => Determinant < 0;
-
-        public double Scale => basisX.GetLength();
-
         // Conformal: the basis vectors are mutually perpendicular and of equal length.
         public bool IsConformal
         {
@@ -264,23 +212,6 @@ namespace Autodesk.Revit.DB
                     && Math.Abs(basisY.GetLength() - s) <= tol && Math.Abs(basisZ.GetLength() - s) <= tol
                     && Math.Abs(basisX.DotProduct(basisY)) <= tol && Math.Abs(basisY.DotProduct(basisZ)) <= tol
                     && Math.Abs(basisZ.DotProduct(basisX)) <= tol;
-            }
-        }
-
-        // The inverse matrix has the rows (Y×Z, Z×X, X×Y) / determinant.
-        public Transform Inverse
-        {
-            get
-            {
-                double det = Determinant;
-                if (Math.Abs(det) < Tolerance)
-                    throw new InvalidOperationException("The transform is not invertible.");
-                XYZ r0 = basisY.CrossProduct(basisZ) / det;
-                XYZ r1 = basisZ.CrossProduct(basisX) / det;
-                XYZ r2 = basisX.CrossProduct(basisY) / det;
-                var inverse = new Transform(XYZ.Zero, new XYZ(r0.X, r1.X, r2.X), new XYZ(r0.Y, r1.Y, r2.Y), new XYZ(r0.Z, r1.Z, r2.Z));
-                inverse.origin = -inverse.OfVector(origin);
-                return inverse;
             }
         }
 
@@ -321,8 +252,6 @@ namespace Autodesk.Revit.DB
             Need(right, nameof(right));
             return new Transform(OfPoint(right.origin), OfVector(right.basisX), OfVector(right.basisY), OfVector(right.basisZ));
         }
-
-        public static Transform operator *(Transform left, Transform right) => Need(left, nameof(left)).Multiply(right);
     }
 
     public class BoundingBoxXYZ
@@ -352,16 +281,10 @@ namespace Autodesk.Revit.DB
                 transform = new Transform(value);
             }
         }
-
-        public bool Enabled { get; set; } = true;
     }
 
     public partial class IntersectionResult
     {
-        public IntersectionResult()
-        {
-        }
-
         internal IntersectionResult(XYZ point, double parameter, double distance)
         {
             XYZPoint = point;
@@ -387,10 +310,6 @@ namespace Autodesk.Revit.DB
         public IntersectionResultArray()
         {
         }
-
-        public int Size => items.Count;
-
-        public bool IsEmpty => items.Count == 0;
 
         public IntersectionResult get_Item(int index) => items[index];
 
@@ -421,10 +340,6 @@ namespace Autodesk.Revit.DB
 
         internal abstract Curve TransformedCopy(Transform transform);
 
-        internal abstract Curve ReversedCopy();
-
-        internal abstract int TessellationSegments();
-
         public bool IsBound => isBound;
 
         // Curves handed out by elements are read-only; Clone gives a modifiable copy.
@@ -432,11 +347,7 @@ namespace Autodesk.Revit.DB
 
         public bool IsCyclic => IsCyclicCurve;
 
-        public double Period => IsCyclic ? TwoPi : throw new InvalidOperationException("The curve is not cyclic.");
-
         public double Length => isBound || IsCyclic ? (endParam - startParam) * LengthPerParameter : double.PositiveInfinity;
-
-        public double ApproximateLength => Length;
 
         public XYZ GetEndPoint(int index)
         {
@@ -444,27 +355,6 @@ namespace Autodesk.Revit.DB
             if (!isBound)
                 throw new InvalidOperationException("The curve is unbound.");
             return EvaluateRaw(index == 0 ? startParam : endParam);
-        }
-
-        // For an unbound line these are -∞ and +∞.
-        public double GetEndParameter(int index)
-        {
-            CheckEndIndex(index);
-            return index == 0 ? startParam : endParam;
-        }
-
-        public XYZ Evaluate(double parameter, bool normalized) => EvaluateRaw(normalized ? ComputeRawParameter(parameter) : parameter);
-
-        public double ComputeRawParameter(double normalizedParameter)
-        {
-            CheckFiniteRange();
-            return startParam + normalizedParameter * (endParam - startParam);
-        }
-
-        public double ComputeNormalizedParameter(double rawParameter)
-        {
-            CheckFiniteRange();
-            return (rawParameter - startParam) / (endParam - startParam);
         }
 
         // Nearest point of the curve (end points included for bound curves), its raw parameter and distance.
@@ -475,8 +365,6 @@ namespace Autodesk.Revit.DB
             return new IntersectionResult(nearest, t, nearest.DistanceTo(point));
         }
 
-        public double Distance(XYZ point) => Project(point).Distance;
-
         public Curve Clone()
         {
             var copy = (Curve)MemberwiseClone();
@@ -485,22 +373,6 @@ namespace Autodesk.Revit.DB
         }
 
         public Curve CreateTransformed(Transform transform) => TransformedCopy(Need(transform, nameof(transform)));
-
-        public Curve CreateReversed() => ReversedCopy();
-
-        public void MakeBound(double startParameter, double endParameter)
-        {
-            CheckWritable();
-            if (!(endParameter > startParameter) || double.IsInfinity(startParameter) || double.IsInfinity(endParameter))
-                throw Inconsistent("The end parameter must be greater than the start parameter.");
-            if (IsCyclic && endParameter - startParameter >= TwoPi)
-                throw Inconsistent("The parameter range must be less than one period.");
-            if ((endParameter - startParameter) * LengthPerParameter < ShortCurveTolerance)
-                throw TooShort();
-            startParam = startParameter;
-            endParam = endParameter;
-            isBound = true;
-        }
 
         // An unbound line is infinite; an unbound arc is its whole circle.
         public void MakeUnbound()
@@ -517,20 +389,6 @@ namespace Autodesk.Revit.DB
                 endParam = double.PositiveInfinity;
             }
         }
-
-        public IList<XYZ> Tessellate()
-        {
-            CheckFiniteRange();
-            int segments = TessellationSegments();
-            var points = new List<XYZ>(segments + 1);
-            for (int i = 0; i <= segments; i++)
-            {
-                points.Add(EvaluateRaw(startParam + (endParam - startParam) * i / segments));
-            }
-            return points;
-        }
-
-        public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out _);
 
         // Overlap with the crossing points (sorted along this curve), or Disjoint. Collinear lines and arcs on one
         // circle give Equal when they share a stretch; a bound line inside an unbound one is Subset (Superset the other
@@ -682,12 +540,6 @@ namespace Autodesk.Revit.DB
                 throw new ArgumentOutOfRangeException(nameof(index), "The index must be 0 or 1.");
         }
 
-        private void CheckFiniteRange()
-        {
-            if (!isBound && !IsCyclic)
-                throw new InvalidOperationException("The curve is unbound.");
-        }
-
         private void CheckWritable()
         {
             if (IsReadOnly)
@@ -746,12 +598,6 @@ namespace Autodesk.Revit.DB
             double scale = newDirection.GetLength();
             return new Line(transform.OfPoint(origin), newDirection / scale, startParam * scale, endParam * scale, isBound);
         }
-
-        internal override Curve ReversedCopy() => isBound
-            ? new Line(EvaluateRaw(endParam), -direction, 0, endParam - startParam, true)
-            : new Line(origin, -direction, double.NegativeInfinity, double.PositiveInfinity, false);
-
-        internal override int TessellationSegments() => 1;
     }
 
     // Evaluates to Center + Radius * (cos t * XDirection + sin t * YDirection); t is the angle in radians.
@@ -778,38 +624,7 @@ namespace Autodesk.Revit.DB
 
         public double Radius => radius;
 
-        public XYZ XDirection => xDirection;
-
-        public XYZ YDirection => yDirection;
-
         public XYZ Normal => xDirection.CrossProduct(yDirection);
-
-        // The arc runs from end0 through pointOnArc to end1; XDirection points from the center to end0.
-        public static Arc Create(XYZ end0, XYZ end1, XYZ pointOnArc)
-        {
-            XYZ u = Need(pointOnArc, nameof(pointOnArc)) - Need(end0, nameof(end0));
-            XYZ v = Need(end1, nameof(end1)) - end0;
-            XYZ w = u.CrossProduct(v);
-            if (u.IsZeroLength() || v.IsZeroLength() || w.GetLength() <= Tolerance * u.GetLength() * v.GetLength())
-                throw Inconsistent("The points are coincident or colinear.");
-            // Circumcenter: end0 + (|u|² (v × w) + |v|² (w × u)) / (2 |w|²).
-            XYZ c = end0 + (v.CrossProduct(w) * u.DotProduct(u) + w.CrossProduct(u) * v.DotProduct(v)) / (2 * w.DotProduct(w));
-            double r = end0.DistanceTo(c);
-            XYZ x = (end0 - c) / r;
-            XYZ y = w.Normalize().CrossProduct(x);
-            double sweep = Math.Atan2((end1 - c).DotProduct(y), (end1 - c).DotProduct(x));
-            if (sweep <= 0)
-                sweep += TwoPi;
-            if (r * sweep < ShortCurveTolerance)
-                throw TooShort();
-            return new Arc(c, r, x, y, 0, sweep);
-        }
-
-        public static Arc Create(Plane plane, double radius, double startAngle, double endAngle)
-        {
-            Need(plane, nameof(plane));
-            return Create(plane.Origin, radius, startAngle, endAngle, plane.XVec, plane.YVec);
-        }
 
         public static Arc Create(XYZ center, double radius, double startAngle, double endAngle, XYZ xAxis, XYZ yAxis)
         {
@@ -860,16 +675,6 @@ namespace Autodesk.Revit.DB
             double scale = x.GetLength();
             return new Arc(transform.OfPoint(center), radius * scale, x / scale, transform.OfVector(yDirection).Normalize(), startParam, endParam);
         }
-
-        // Flipping YDirection and negating the range traces the same points backwards.
-        internal override Curve ReversedCopy() => new Arc(center, radius, xDirection, -yDirection, -endParam, -startParam);
-
-        // Chords within about 0.002 ft of the arc, at most 22.5° each.
-        internal override int TessellationSegments()
-        {
-            double step = Math.Min(Math.PI / 8, 2 * Math.Acos(Math.Max(-1, 1 - 0.002 / radius)));
-            return Math.Max(2, (int)Math.Ceiling((endParam - startParam) / step));
-        }
     }
 
     // A chain of bound curves, each starting where the previous one ends (within Revit's vertex tolerance).
@@ -904,39 +709,6 @@ namespace Autodesk.Revit.DB
             if (curves.Count > 0 && !curves[curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(curve.GetEndPoint(0), VertexTolerance))
                 throw new ArgumentException("The curve is not contiguous with the end of the curve loop.", nameof(curve));
             curves.Add(curve.Clone());
-        }
-
-        public int NumberOfCurves() => curves.Count;
-
-        public bool IsOpen() =>
-            curves.Count == 0 || !curves[curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(curves[0].GetEndPoint(0), VertexTolerance);
-
-        public double GetExactLength()
-        {
-            double length = 0;
-            foreach (Curve curve in curves)
-            {
-                length += curve.Length;
-            }
-            return length;
-        }
-
-        public void Flip()
-        {
-            curves.Reverse();
-            for (int i = 0; i < curves.Count; i++)
-            {
-                curves[i] = curves[i].CreateReversed();
-            }
-        }
-
-        public void Transform(Transform transform)
-        {
-            Need(transform, nameof(transform));
-            for (int i = 0; i < curves.Count; i++)
-            {
-                curves[i] = curves[i].CreateTransformed(transform);
-            }
         }
 
         public IEnumerator<Curve> GetEnumerator() => curves.GetEnumerator();

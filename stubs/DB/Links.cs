@@ -49,13 +49,6 @@ namespace Autodesk.Revit.DB
         }
 
         public Document GetLinkDocument() => ((RevitLinkType)Document.GetElement(TypeId)).LinkDocument;
-        public Transform GetTransform() => transform;
         public Transform GetTotalTransform() => transform;
-
-        // stand-in: Revit moves a link instance with ElementTransformUtils; here it is set directly
-        public void SetTransform(Transform value) { transform = value; }
-
-        public static RevitLinkInstance Create(Document document, ElementId revitLinkTypeId) =>
-            new RevitLinkInstance(document, (RevitLinkType)document.GetElement(revitLinkTypeId));
     }
 }

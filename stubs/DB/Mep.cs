@@ -1,14 +1,10 @@
 // Stand-in for Revit's API (pipes, ducts, cable trays and their connectors), not Revit itself.
 using System.Collections.Generic;
-using System.Linq;
 using Autodesk.Revit.DB.Electrical;
-using Autodesk.Revit.DB.Mechanical;
-using Autodesk.Revit.DB.Plumbing;
 
 namespace Autodesk.Revit.DB
 {
     public enum ConnectorProfileType { Invalid, Round, Rectangular, Oval }
-    public enum Domain { DomainUndefined, DomainHvac, DomainElectrical, DomainPiping, DomainCableTrayConduit }
 
     public abstract class MEPCurve : Element
     {
@@ -68,30 +64,10 @@ namespace Autodesk.Revit.DB
         public ConnectorProfileType Shape => ((MEPCurve)Owner).Shape;
         public double Radius => ((MEPCurve)Owner).Diameter / 2;
         public double Width => ((MEPCurve)Owner).Width;
-        public double Height => ((MEPCurve)Owner).Height;
-        public Domain Domain => Owner is Pipe ? Domain.DomainPiping : Owner is Duct ? Domain.DomainHvac : Domain.DomainCableTrayConduit;
-        public int Id => End;
-        public Transform CoordinateSystem
-        {
-            get
-            {
-                var curve = ((LocationCurve)Owner.Location).Curve;
-                var dir = (curve.GetEndPoint(1 - End) - curve.GetEndPoint(End)).Normalize().Negate();
-                var x = dir.IsAlmostEqualTo(XYZ.BasisZ) || dir.IsAlmostEqualTo(-XYZ.BasisZ) ? XYZ.BasisX : XYZ.BasisZ.CrossProduct(dir).Normalize();
-                var t = Transform.Identity;
-                t.Origin = Origin;
-                t.BasisZ = dir;
-                t.BasisX = x;
-                t.BasisY = dir.CrossProduct(x);
-                return t;
-            }
-        }
     }
 
     public class ConnectorSet : List<Connector>
     {
-        public int Size => Count;
-        public bool IsEmpty => Count == 0;
     }
 
     public class ConnectorManager
@@ -104,7 +80,6 @@ namespace Autodesk.Revit.DB
 
         public Element Owner { get; }
         public ConnectorSet Connectors { get; }
-        public Connector Lookup(int index) => Connectors.FirstOrDefault(c => c.Id == index);
     }
 }
 

@@ -20,8 +20,8 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public enum FailureSeverity { None, Warning, Error, DocumentCorruption }
-    public enum FailureProcessingResult { Continue, ProceedWithCommit, ProceedWithRollBack, WaitForUserInput }
+    public enum FailureSeverity { None, Warning }
+    public enum FailureProcessingResult { Continue }
 
     public class FailureMessageAccessor
     {
@@ -53,7 +53,6 @@ namespace Autodesk.Revit.DB
         public string GetTransactionName() => transactionName;
         public IList<FailureMessageAccessor> GetFailureMessages() => messages.ToList();
         public void DeleteWarning(FailureMessageAccessor failure) => messages.Remove(failure);
-        public void DeleteAllWarnings() => messages.RemoveAll(m => m.GetSeverity() == FailureSeverity.Warning);
     }
 }
 
@@ -64,7 +63,6 @@ namespace Autodesk.Revit.DB.Events
         private readonly FailuresAccessor accessor;
         internal FailuresProcessingEventArgs(FailuresAccessor accessor) { this.accessor = accessor; }
         public FailuresAccessor GetFailuresAccessor() => accessor;
-        public FailureProcessingResult GetProcessingResult() => Result;
         public void SetProcessingResult(FailureProcessingResult result) { Result = result; }
         internal FailureProcessingResult Result { get; private set; } = FailureProcessingResult.Continue;
     }
@@ -72,7 +70,7 @@ namespace Autodesk.Revit.DB.Events
 
 namespace Autodesk.Revit.DB.ExtensibleStorage
 {
-    public enum AccessLevel { Public, Vendor, Application }
+    public enum AccessLevel { Public }
 
     public class Field
     {
@@ -119,7 +117,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public void SetWriteAccessLevel(AccessLevel level) { }
         public void SetVendorId(string vendorId) { }
         public void SetSchemaName(string schemaName) { name = schemaName; }
-        public void AddSimpleField(string fieldName, Type fieldType) => fields.Add((fieldName, null, fieldType));
         public void AddMapField(string fieldName, Type keyType, Type valueType) => fields.Add((fieldName, keyType, valueType));
 
         public Schema Finish()
@@ -139,10 +136,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Entity(Schema schema) { Schema = schema; }
 
         public Schema Schema { get; }
-        public bool IsValid() => Schema != null;
         public T Get<T>(Field field) => values.TryGetValue(field.FieldName, out var v) ? (T)v : default(T);
-        public T Get<T>(string fieldName) => values.TryGetValue(fieldName, out var v) ? (T)v : default(T);
         public void Set<T>(Field field, T value) => values[field.FieldName] = value;
-        public void Set<T>(string fieldName, T value) => values[fieldName] = value;
     }
 }

@@ -17,12 +17,8 @@ namespace Autodesk.Revit.DB
         }
 
         public double Elevation { get; set; }
-        public double ProjectElevation => Elevation;
 
         public static Level Create(Document document, double elevation) => new Level(document, elevation);
-
-        // stand-in: the level's datum line as Revit draws it in elevations and sections
-        internal Line DatumLine => Line.CreateBound(new XYZ(-100, 0, Elevation), new XYZ(100, 0, Elevation));
     }
 
     public class Grid : Element
@@ -34,10 +30,8 @@ namespace Autodesk.Revit.DB
         }
 
         public Curve Curve { get; }
-        public bool IsCurved => !(Curve is Line);
 
         public static Grid Create(Document document, Line line) => new Grid(document, line);
-        public static Grid Create(Document document, Arc arc) => new Grid(document, arc);
     }
 
     public class WallType : ElementType
@@ -68,13 +62,6 @@ namespace Autodesk.Revit.DB
 
         public static Wall Create(Document document, Curve curve, ElementId levelId, bool structural) =>
             new Wall(document, curve, levelId, 3000 / 304.8);
-
-        public static Wall Create(Document document, Curve curve, ElementId wallTypeId, ElementId levelId, double height, double offset, bool flip, bool structural)
-        {
-            var wall = new Wall(document, curve, levelId, height) { TypeId = wallTypeId };
-            wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).Set(offset);
-            return wall;
-        }
     }
 
     public class FloorType : ElementType
@@ -108,8 +95,6 @@ namespace Autodesk.Revit.DB
     public class CurveArray : List<Curve>
     {
         public void Append(Curve curve) => Add(curve);
-        public int Size => Count;
-        public bool IsEmpty => Count == 0;
     }
 
     public class SketchPlane : Element
@@ -134,7 +119,6 @@ namespace Autodesk.Revit.DB
         }
 
         public Curve GeometryCurve => ((LocationCurve)Location).Curve;
-        public SketchPlane SketchPlane { get; set; }
     }
 
     public class ModelCurve : CurveElement
@@ -177,15 +161,11 @@ namespace Autodesk.Revit.DB
 
         public Family Family { get; }
         public override string FamilyName => Family.Name;
-        public bool IsActive { get; private set; } = true;
-        public void Activate() { IsActive = true; }
 
         // stand-in: the symbol geometry's box, width (x) by depth (y), along the instance's axis
         public double Width { get; set; } = 400 / 304.8;
         public double Depth { get; set; } = 400 / 304.8;
     }
-
-    public enum StructuralType { NonStructural, Beam, Brace, Column, Footing, UnknownFraming }
 
     public class FamilyInstance : Element
     {
@@ -203,15 +183,6 @@ namespace Autodesk.Revit.DB
         public FamilySymbol Symbol { get; }
         public Element Host { get; }
         internal override ElementId HostId => Host?.Id ?? ElementId.InvalidElementId;
-
-        public static FamilyInstance Create(Document document, XYZ location, FamilySymbol symbol, Level level, StructuralType structuralType) =>
-            new FamilyInstance(document, symbol, new LocationPoint(location), null, level);
-
-        public static FamilyInstance Create(Document document, Curve curve, FamilySymbol symbol, Level level, StructuralType structuralType) =>
-            new FamilyInstance(document, symbol, new LocationCurve(curve), null, level);
-
-        public static FamilyInstance Create(Document document, XYZ location, FamilySymbol symbol, Element host, StructuralType structuralType) =>
-            new FamilyInstance(document, symbol, new LocationPoint(location), host, null);
     }
 
     public class DimensionType : ElementType
@@ -229,7 +200,7 @@ namespace Autodesk.Revit.DB
         public DimensionStyleType StyleType => DimensionStyleType.Linear;
     }
 
-    public enum DimensionStyleType { Linear, Angular, Radial, ArcLength, SpotElevation, SpotCoordinate, Diameter }
+    public enum DimensionStyleType { Linear }
 
     public class Dimension : Element
     {
@@ -254,10 +225,8 @@ namespace Autodesk.Revit.DB
         public ReferenceArray References { get; }
         public DimensionType DimensionType { get => (DimensionType)Document.GetElement(TypeId); set => TypeId = value.Id; }
         public override string Name { get => DimensionType?.Name; set { } }
-        public View View => (View)Document.GetElement(OwnerViewId);
         public int NumberOfSegments => Segments.Count > 1 ? Segments.Count : 0;
         public DimensionSegmentArray Segments { get; }
-        public double? Value => Segments.Count == 1 ? Segments[0].Value : (double?)null;
         public bool TextPositionReset { get; private set; }
 
         public void ResetTextPosition()
@@ -278,13 +247,10 @@ namespace Autodesk.Revit.DB
 
     public class DimensionSegmentArray : List<DimensionSegment>
     {
-        public int Size => Count;
-        public DimensionSegment get_Item(int index) => this[index];
     }
 
-    public enum TagMode { TM_ADDBY_CATEGORY, TM_ADDBY_MULTICATEGORY, TM_ADDBY_MATERIAL }
-    public enum TagOrientation { Horizontal, Vertical, AnyModelDirection }
-    public enum LeaderEndCondition { Attached, Free }
+    public enum TagMode { TM_ADDBY_CATEGORY }
+    public enum TagOrientation { Horizontal }
 
     public class IndependentTag : Element
     {
@@ -312,12 +278,6 @@ namespace Autodesk.Revit.DB
         public bool HasLeader { get; set; }
         public TagOrientation TagOrientation { get; set; }
         public XYZ TagHeadPosition { get; set; }
-        public LeaderEndCondition LeaderEndCondition { get; set; } = LeaderEndCondition.Attached;
-        public XYZ LeaderEnd { get; set; }
-        public XYZ LeaderElbow { get; set; }
-        public Element GetTaggedLocalElement() => Document.GetElement(TaggedLocalElementId);
-
-        public void ChangeTypeId(ElementId typeId) { TypeId = typeId; }
 
         public static IndependentTag Create(Document document, ElementId ownerDBViewId, Reference referenceToTag, bool addLeader, TagMode tagMode, TagOrientation tagOrientation, XYZ pnt)
         {
@@ -329,15 +289,12 @@ namespace Autodesk.Revit.DB
     public class ElementSet : System.Collections.IEnumerable
     {
         private readonly List<Element> items = new List<Element>();
-        public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public bool Insert(Element element)
         {
             if (items.Contains(element)) return false;
             items.Add(element);
             return true;
         }
-        public bool Contains(Element element) => items.Contains(element);
         public void Clear() => items.Clear();
         public System.Collections.IEnumerator GetEnumerator() => items.GetEnumerator();
     }

@@ -8,8 +8,8 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum ParameterType { Invalid, Text, Integer, Number, Length, Area, Volume, Angle, YesNo, Material, PipeSize, HVACDuctSize }
-    public enum BuiltInParameterGroup { INVALID, PG_TEXT, PG_DATA, PG_IDENTITY_DATA, PG_GEOMETRY, PG_CONSTRAINTS }
+    public enum ParameterType { Invalid, Text, Integer, Number, Length, YesNo }
+    public enum BuiltInParameterGroup { INVALID, PG_DATA }
 
     public class ExternalDefinition : Definition
     {
@@ -22,8 +22,6 @@ namespace Autodesk.Revit.DB
     public class Definitions : IEnumerable<Definition>
     {
         internal readonly List<Definition> Items = new List<Definition>();
-        public int Size => Items.Count;
-        public Definition get_Item(string name) => Items.FirstOrDefault(d => d.Name == name);
         public IEnumerator<Definition> GetEnumerator() => Items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -38,8 +36,6 @@ namespace Autodesk.Revit.DB
     public class DefinitionGroups : IEnumerable<DefinitionGroup>
     {
         internal readonly List<DefinitionGroup> Items = new List<DefinitionGroup>();
-        public int Size => Items.Count;
-        public DefinitionGroup get_Item(string name) => Items.FirstOrDefault(g => g.Name == name);
         public IEnumerator<DefinitionGroup> GetEnumerator() => Items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -81,8 +77,6 @@ namespace Autodesk.Revit.DB
     public class CategorySet : IEnumerable
     {
         internal readonly List<Category> Items = new List<Category>();
-        public int Size => Items.Count;
-        public bool IsEmpty => Items.Count == 0;
         public bool Insert(Category category)
         {
             if (Contains(category)) return false;
@@ -120,9 +114,7 @@ namespace Autodesk.Revit.DB
 
         internal BindingMap(Document document) { this.document = document; }
 
-        public int Size => map.Count;
         public bool Contains(Definition key) => Find(key) != null;
-        public Binding get_Item(Definition key) => Find(key) is Definition d ? map[d] : null;
 
         public bool Insert(Definition key, Binding item) => Insert(key, item, BuiltInParameterGroup.PG_DATA);
 
@@ -130,14 +122,6 @@ namespace Autodesk.Revit.DB
         {
             if (Contains(key)) return false;
             Put(key, item);
-            return true;
-        }
-
-        public bool ReInsert(Definition key, Binding item) => ReInsert(key, item, BuiltInParameterGroup.PG_DATA);
-
-        public bool ReInsert(Definition key, Binding item, BuiltInParameterGroup parameterGroup)
-        {
-            Put(Find(key) ?? key, item);
             return true;
         }
 

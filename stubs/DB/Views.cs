@@ -1,12 +1,11 @@
 // Stand-in for Revit's API (views and view family types), not Revit itself.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum ViewType { Undefined, FloorPlan, EngineeringPlan, AreaPlan, CeilingPlan, Elevation, Section, Detail, ThreeD, Schedule, DraftingView, DrawingSheet, Legend, Report, ProjectBrowser, SystemBrowser, CostReport, LoadsReport, PresureLossReport, ColumnSchedule, PanelSchedule, Walkthrough, Rendering, Internal }
-    public enum ViewFamily { Invalid, ThreeDimensional, Walkthrough, ImageView, Schedule, CostReport, LoadsReport, PressureLossReport, Legend, PanelSchedule, GraphicalColumnSchedule, StructuralPlan, Elevation, Section, Detail, FloorPlan, CeilingPlan, AreaPlan, Drafting, Sheet }
-    public enum ViewDetailLevel { Undefined, Coarse, Medium, Fine }
+    public enum ViewType { Undefined, FloorPlan, EngineeringPlan, CeilingPlan, Elevation, Section, Detail, ThreeD }
+    public enum ViewFamily { Invalid, ThreeDimensional, StructuralPlan, Section, Detail, FloorPlan, CeilingPlan }
+    public enum ViewDetailLevel { Undefined, Medium, Fine }
 
     public class ViewFamilyType : ElementType
     {
@@ -36,8 +35,6 @@ namespace Autodesk.Revit.DB
         public XYZ UpDirection { get; }
         public XYZ ViewDirection { get; }
         public int Scale { get; set; } = 100;
-        public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Fine;
-        public bool IsTemplate => false;
         public bool CropBoxActive { get; set; }
         public BoundingBoxXYZ CropBox { get; set; }
         public Level GenLevel { get; internal set; }
@@ -54,15 +51,6 @@ namespace Autodesk.Revit.DB
                 Document.Record(() => sketchPlane = old);
             }
         }
-
-        public void HideElements(ICollection<ElementId> elementIds)
-        {
-            Document.CheckModifiable();
-            HiddenElementIds.UnionWith(elementIds);
-        }
-
-        internal static ElementId TypeOf(Document document, ViewFamily family) =>
-            new FilteredElementCollector(document).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().First(t => t.ViewFamily == family).Id;
     }
 
     public class ViewPlan : View
@@ -96,9 +84,6 @@ namespace Autodesk.Revit.DB
 
         public static ViewSection CreateSection(Document document, ElementId viewFamilyTypeId, BoundingBoxXYZ sectionBox) =>
             new ViewSection(document, ViewType.Section, sectionBox) { TypeId = viewFamilyTypeId };
-
-        public static ViewSection CreateDetail(Document document, ElementId viewFamilyTypeId, BoundingBoxXYZ sectionBox) =>
-            new ViewSection(document, ViewType.Detail, sectionBox) { TypeId = viewFamilyTypeId };
     }
 
     public class View3D : View

@@ -20,8 +20,6 @@ namespace Autodesk.Revit.UI
         public ExternalCommandData(UIApplication application) { Application = application; }
 
         public UIApplication Application { get; }
-        public IDictionary<string, string> JournalData { get; set; } = new Dictionary<string, string>();
-        public View View => Application.ActiveUIDocument?.Document.ActiveView;
     }
 
     public class UIApplication
@@ -50,18 +48,13 @@ namespace Autodesk.Revit.UI
             get => Document.ActiveView;
             set => Document.ActiveView = value;
         }
-
-        public void RefreshActiveView() { }
     }
 }
 
 namespace Autodesk.Revit.UI.Selection
 {
-    public enum ObjectType { Nothing, Element, PointOnElement, Edge, Face, LinkedElement, Subelement }
-    public enum PickBoxStyle { Crossing, Enclosing, Directional }
-
-    [Flags]
-    public enum ObjectSnapTypes { None = 0, Endpoints = 1, Midpoints = 2, Nearest = 4, WorkPlaneGrid = 8, Intersections = 16, Centers = 32, Perpendicular = 64, Tangents = 128, Quadrants = 256, Points = 512 }
+    public enum ObjectType { Nothing, Element }
+    public enum PickBoxStyle { Crossing }
 
     public interface ISelectionFilter
     {
@@ -115,31 +108,14 @@ namespace Autodesk.Revit.UI.Selection
             return (T)Picks.Dequeue();
         }
 
-        public XYZ PickPoint() => PickPoint("");
         public XYZ PickPoint(string statusPrompt) => Next<XYZ>(statusPrompt);
-        public XYZ PickPoint(ObjectSnapTypes snapSettings, string statusPrompt) => Next<XYZ>(statusPrompt);
 
-        public PickedBox PickBox(PickBoxStyle style) => PickBox(style, "");
         public PickedBox PickBox(PickBoxStyle style, string statusPrompt) => Next<PickedBox>(statusPrompt);
-
-        public IList<Reference> PickObjects(ObjectType objectType) => PickObjects(objectType, null, "");
-        public IList<Reference> PickObjects(ObjectType objectType, string statusPrompt) => PickObjects(objectType, null, statusPrompt);
 
         // Only what the filter allows can be picked, as in Revit.
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) =>
             Next<IEnumerable<Element>>(statusPrompt).Where(e => selectionFilter == null || selectionFilter.AllowElement(e)).Select(e => new Reference(e)).ToList();
 
-        public Reference PickObject(ObjectType objectType, string statusPrompt) => PickObject(objectType, null, statusPrompt);
-
-        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
-        {
-            var picked = PickObjects(objectType, selectionFilter, statusPrompt);
-            if (picked.Count == 0)
-                throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user aborted the pick operation.");
-            return picked[0];
-        }
-
-        public ICollection<ElementId> GetElementIds() => selected.ToList();
         public void SetElementIds(ICollection<ElementId> elementIds) { selected = elementIds.ToList(); }
     }
 }

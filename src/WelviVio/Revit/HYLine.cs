@@ -9,9 +9,14 @@ namespace WelviVio.Revit
     public class HYLine
     {
         /// <summary>
-        /// 判断点重合、点在线上、相交的距离容差（英尺）
+        /// 判断点在线上、相交的距离容差（英尺）
         /// </summary>
         private const double Tolerance = 1e-6;
+
+        /// <summary>
+        /// Revit能创建的最短曲线长度（Application.ShortCurveTolerance，英尺）
+        /// </summary>
+        private const double ShortCurveTolerance = 0.00256026455729167;
 
         private bool m_unBound;
 
@@ -19,7 +24,7 @@ namespace WelviVio.Revit
         {
             StartPoint = start;
             EndPoint = end;
-            if (!start.IsAlmostEqualTo(end))
+            if (start.DistanceTo(end) >= ShortCurveTolerance)
             {
                 Line = Line.CreateBound(start, end);
             }
@@ -35,7 +40,7 @@ namespace WelviVio.Revit
         public XYZ EndPoint { get; private set; }
 
         /// <summary>
-        /// 两端点重合时为null；MakeUnBound之后为无界直线
+        /// 两端点重合（短于Revit最短曲线）时为null；MakeUnBound之后为无界直线
         /// </summary>
         public Line Line { get; private set; }
 
@@ -99,36 +104,12 @@ namespace WelviVio.Revit
         /// </summary>
         public XYZ IntersectionPoint(Curve curve)
         {
-            Line other = curve as Line;
-            if (other == null)
+            IntersectionResultArray results;
+            if (Line != null && Line.Intersect(curve, out results) == SetComparisonResult.Overlap)
             {
-                IntersectionResultArray results;
-                if (Line != null && Line.Intersect(curve, out results) == SetComparisonResult.Overlap)
-                {
-                    return results.get_Item(0).XYZPoint;
-                }
-                return null;
+                return results.get_Item(0).XYZPoint;
             }
-            XYZ u = EndPoint - StartPoint;
-            XYZ origin = other.IsBound ? other.GetEndPoint(0) : other.Origin;
-            XYZ v = other.IsBound ? other.GetEndPoint(1) - origin : other.Direction;
-            XYZ w = StartPoint - origin;
-            double a = u.DotProduct(u), b = u.DotProduct(v), c = v.DotProduct(v);
-            double d = u.DotProduct(w), e = v.DotProduct(w);
-            double denom = a * c - b * b;
-            if (a < Tolerance * Tolerance || denom <= 1e-12 * a * c)
-            {
-                return null;
-            }
-            double s = (b * e - c * d) / denom;
-            double t = (a * e - b * d) / denom;
-            double tolS = Tolerance / Math.Sqrt(a), tolT = Tolerance / Math.Sqrt(c);
-            if ((!m_unBound && (s < -tolS || s > 1 + tolS)) || (other.IsBound && (t < -tolT || t > 1 + tolT)))
-            {
-                return null;
-            }
-            XYZ point = StartPoint + u * s;
-            return point.DistanceTo(origin + v * t) <= Tolerance ? point : null;
+            return null;
         }
 
         /// <summary>
