@@ -16,13 +16,7 @@ namespace WelviVio.HVAC
         public IndependentTagJig(UIDocument uiDoc, List<DimDataClass> lstDimData)
         {
             this.uiDoc = uiDoc;
-            DimData = lstDimData;
         }
-
-        /// <summary>
-        /// 预览的尺寸标注
-        /// </summary>
-        public List<DimDataClass> DimData { get; }
 
         /// <summary>
         /// 拾取标注位置，取消时返回null

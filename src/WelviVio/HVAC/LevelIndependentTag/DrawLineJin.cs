@@ -1,5 +1,5 @@
 // Revit draws this rubber-band line with its window's preview graphics while the next point is
-// picked. This build has no graphics: the line's start and plane are only kept.
+// picked. This build has no graphics: only the line's start is kept.
 using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -11,14 +11,8 @@ namespace WelviVio.HVAC.LevelIndependentTag
     /// </summary>
     public class DrawLineJin : IDisposable
     {
-        private readonly UIDocument m_uiDoc;
-
-        private readonly Plane m_plane;
-
         public DrawLineJin(UIDocument uiDoc, Plane plane)
         {
-            m_uiDoc = uiDoc;
-            m_plane = plane;
         }
 
         public XYZ StartPoint { get; set; }
