@@ -1,5 +1,7 @@
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using WelviVio.HVAC;
@@ -96,6 +98,64 @@ namespace WelviVio.Tests
                 var dim = host.All<Dimension>().Single();
                 Assert.Equal(Ids(host.Level, level2, floor), Referenced(host, dim));
                 Assert.True(((Line)dim.Curve).Direction.IsAlmostEqualTo(XYZ.BasisZ) || ((Line)dim.Curve).Direction.IsAlmostEqualTo(-XYZ.BasisZ));
+            }
+        }
+
+        // The host's steps to link a model: a pipe and a 400 mm duct saved as link.rvt, linked at
+        // the origin and moved 10 m into place.
+        private static (Pipe, Duct) LinkAModel(Host host)
+        {
+            Document model = host.App.NewProjectDocument(UnitSystem.Metric);
+            ElementId TypeIn<T>() => new FilteredElementCollector(model).OfClass(typeof(T)).FirstElementId();
+            Pipe pipe;
+            Duct duct;
+            using (var t = new Transaction(model, "model"))
+            {
+                t.Start();
+                ElementId level = Level.Create(model, 0).Id;
+                pipe = Pipe.Create(model, TypeIn<PipingSystemType>(), TypeIn<PipeType>(), level, P(-8000, -3000, 2500), P(-8000, 3000, 2500));
+                duct = Duct.Create(model, TypeIn<MechanicalSystemType>(), TypeIn<DuctType>(), level, P(-6500, -3000, 2800), P(-6500, 3000, 2800));
+                t.Commit();
+            }
+            model.SaveAs("link.rvt");
+            host.Build(() =>
+            {
+                var link = RevitLinkInstance.Create(host.Doc, RevitLinkType.Create(host.Doc, new FilePath("link.rvt"), new RevitLinkOptions(false)).ElementId);
+                ElementTransformUtils.MoveElement(host.Doc, link.Id, P(10000, 0));
+                return link;
+            });
+            return (pipe, duct);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ElementsOfALinkedModelJoinTheChainAtTheirPlaceInTheHost(bool boxMode)
+        {
+            using (var host = new Host())
+            {
+                var pipe = host.Pipe(P(0, -3000, 2500), P(0, 3000, 2500));
+                var (linkedPipe, linkedDuct) = LinkAModel(host);
+                if (boxMode)
+                {
+                    host.Click<FormQuickLocate>(f => f.rdoPickBox.Checked = true);
+                    host.Esc();
+                    host.Queue(new PickedBox(P(-1000, -500), P(4500, 500)), P(1500, 1500));
+                }
+                else
+                    host.Queue(P(-500, 0), P(4500, 0));
+
+                Assert.Equal(Result.Succeeded, host.Run(new CmdQuickLocate()));
+
+                var dim = host.All<Dimension>().Single();
+                var refs = dim.References.Cast<Reference>().Select(r => r.ConvertToStableRepresentation(host.Doc)).ToList();
+                Assert.Equal(4, refs.Count);
+                Assert.Single(refs, r => r.StartsWith(pipe.UniqueId));
+                Assert.Single(refs, r => r.EndsWith("/" + linkedPipe.UniqueId));
+                Assert.Equal(2, refs.Count(r => r.Contains("/" + linkedDuct.UniqueId + ":")));
+                // Along the chain: the duct's side faces a duct width apart, then the pipes' centres.
+                Assert.Equal(new[] { 400.0, 1300, 2000 }, dim.Segments.Select(s => System.Math.Round(s.Value.Value * 304.8, 3)));
+                Assert.Empty(host.Messages);
             }
         }
 

@@ -931,9 +931,10 @@ namespace Jkpw39eAE4Nu9UVg3e
             //对这些构件求距离
             foreach (var element in elements)
             {
-                // pointLines holds the ids of elements already handled and is shared with the
-                // caller. Each processed element's id is added, so calling again skips it.
-                if (!pointLines.Contains(element.Id.ToString()))
+                // pointLines holds the UniqueIds of elements already handled and is shared with the
+                // caller. Each processed element's UniqueId is added, so calling again skips it; a
+                // linked element may share a host element's id, never its UniqueId.
+                if (!pointLines.Contains(element.UniqueId))
                 {
                     //墙体
                     if (element is Wall)
@@ -969,7 +970,7 @@ namespace Jkpw39eAE4Nu9UVg3e
                             sectionData.PointPro = pPointProNew;
                             sectionData.PointProNew = pPointProNewDown;
                             returnIntersection.Add(sectionData);
-                            pointLines.Add(element.Id.ToString());
+                            pointLines.Add(element.UniqueId);
                         }
                     }
                     else if (element is Floor)
@@ -1005,7 +1006,7 @@ namespace Jkpw39eAE4Nu9UVg3e
                                 sectionData.PointPro = pPointPro;
                                 sectionData.PointProNew = pPointProTop;
                                 returnIntersection.Add(sectionData);
-                                pointLines.Add(element.Id.ToString());
+                                pointLines.Add(element.UniqueId);
                             }
                         }
 
@@ -1042,7 +1043,7 @@ namespace Jkpw39eAE4Nu9UVg3e
                             sectionData.PointPro = intersection;
                             sectionData.PointProNew = intersection;
                             returnIntersection.Add(sectionData);
-                            pointLines.Add(element.Id.ToString());
+                            pointLines.Add(element.UniqueId);
                         }
                     }
                     //模型线
@@ -1069,7 +1070,7 @@ namespace Jkpw39eAE4Nu9UVg3e
                         sectionData.PointPro = intersection;
                         sectionData.PointProNew = intersection;
                         returnIntersection.Add(sectionData);
-                        pointLines.Add(element.Id.ToString());
+                        pointLines.Add(element.UniqueId);
                     }
                     //详细线
                     else if (element is DetailLine)
@@ -1095,7 +1096,7 @@ namespace Jkpw39eAE4Nu9UVg3e
                         sectionData.PointPro = intersection;
                         sectionData.PointProNew = intersection;
                         returnIntersection.Add(sectionData);
-                        pointLines.Add(element.Id.ToString());
+                        pointLines.Add(element.UniqueId);
                     }
                     //标高
                     else if (element is Level)
@@ -1139,7 +1140,7 @@ namespace Jkpw39eAE4Nu9UVg3e
                             sectionData.PointPro = intersection;
                             sectionData.PointProNew = intersection;
                             returnIntersection.Add(sectionData);
-                            pointLines.Add(element.Id.ToString());
+                            pointLines.Add(element.UniqueId);
                         }
                     }
                     else
@@ -1298,7 +1299,7 @@ namespace Jkpw39eAE4Nu9UVg3e
                                     sectionData.PointPro = center;
                                     sectionData.PointProNew = center;
                                     returnIntersection.Add(sectionData);
-                                    pointLines.Add(element.Id.ToString());
+                                    pointLines.Add(element.UniqueId);
                                 }
                             }
                             else
@@ -1338,7 +1339,7 @@ namespace Jkpw39eAE4Nu9UVg3e
                                             sectionData.PointPro = originPoints[0];
                                             sectionData.PointProNew = originPoints[originPoints.Count - 1];
                                             returnIntersection.Add(sectionData);
-                                            pointLines.Add(element.Id.ToString());
+                                            pointLines.Add(element.UniqueId);
                                         }
                                     }
                                 }
@@ -1449,7 +1450,7 @@ namespace Jkpw39eAE4Nu9UVg3e
                                     sectionData.PointPro = pPointPro;
                                     sectionData.PointProNew = pPointProDown;
                                     returnIntersection.Add(sectionData);
-                                    pointLines.Add(element.Id.ToString());
+                                    pointLines.Add(element.UniqueId);
                                 }
                             }
                         }
@@ -1529,7 +1530,7 @@ namespace Jkpw39eAE4Nu9UVg3e
                                     sectionData.PointProNew = intersection;
                                     sectionData.Type = type;
                                     returnIntersection.Add(sectionData);
-                                    pointLines.Add(element.Id.ToString());
+                                    pointLines.Add(element.UniqueId);
                                 }
                                 else
                                 {
@@ -1542,7 +1543,7 @@ namespace Jkpw39eAE4Nu9UVg3e
                                     sectionData.PointProNew = pPointProDown;
                                     sectionData.Type = type;
                                     returnIntersection.Add(sectionData);
-                                    pointLines.Add(element.Id.ToString());
+                                    pointLines.Add(element.UniqueId);
                                 }
                             }
                         }
@@ -1977,13 +1978,13 @@ namespace Jkpw39eAE4Nu9UVg3e
                 Curve curve = (ele.Location as LocationCurve).Curve;
                 XYZ startPoint = new XYZ();
                 XYZ endPoint = new XYZ();
-                // For linked elements the end points are moved into the host's coordinates and are
-                // not projected onto the plane.
+                // For linked elements the end points are moved into the host's coordinates first,
+                // then projected onto the plane like a host element's.
                 if (ele.Document.IsLinked)
                 {
                     LinkedDocument linkDoc = RevitUtility.GetLinkedDocument(doc, ele.UniqueId);
-                    startPoint = linkDoc.GetPointInLinkDocument(curve.GetEndPoint(0));
-                    endPoint = linkDoc.GetPointInLinkDocument(curve.GetEndPoint(1));
+                    startPoint = ProjectPointToPlane(linkDoc.GetPointInLinkDocument(curve.GetEndPoint(0)), plane);
+                    endPoint = ProjectPointToPlane(linkDoc.GetPointInLinkDocument(curve.GetEndPoint(1)), plane);
                 }
                 else
                 {

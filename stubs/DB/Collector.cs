@@ -42,6 +42,11 @@ namespace Autodesk.Revit.DB
 
         public XYZ MinimumPoint { get; }
         public XYZ MaximumPoint { get; }
+
+        public bool Intersects(Outline outline, double tolerance) =>
+            MinimumPoint.X <= outline.MaximumPoint.X + tolerance && MaximumPoint.X >= outline.MinimumPoint.X - tolerance
+            && MinimumPoint.Y <= outline.MaximumPoint.Y + tolerance && MaximumPoint.Y >= outline.MinimumPoint.Y - tolerance
+            && MinimumPoint.Z <= outline.MaximumPoint.Z + tolerance && MaximumPoint.Z >= outline.MinimumPoint.Z - tolerance;
     }
 
     public class BoundingBoxIntersectsFilter : ElementFilter
@@ -52,10 +57,7 @@ namespace Autodesk.Revit.DB
         public override bool PassesFilter(Element element)
         {
             var box = element.get_BoundingBox(null);
-            return box != null
-                && box.Min.X <= outline.MaximumPoint.X && box.Max.X >= outline.MinimumPoint.X
-                && box.Min.Y <= outline.MaximumPoint.Y && box.Max.Y >= outline.MinimumPoint.Y
-                && box.Min.Z <= outline.MaximumPoint.Z && box.Max.Z >= outline.MinimumPoint.Z;
+            return box != null && outline.Intersects(new Outline(box.Min, box.Max), 0);
         }
     }
 

@@ -109,6 +109,12 @@ namespace Autodesk.Revit.DB
             Record(() => units = old);
         }
 
+        // stand-in: names the document, so that RevitLinkType.Create finds it by that path
+        public void SaveAs(string filepath)
+        {
+            PathName = filepath;
+        }
+
         public bool Close() => Close(false);
         public bool Close(bool saveModified)
         {

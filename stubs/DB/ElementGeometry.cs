@@ -38,6 +38,11 @@ namespace Autodesk.Revit.DB
         }
 
         public ElementId ElementId => link?.Id ?? element.Id;
+
+        // A reference of a linked document's element, as the host's dimensions take it.
+        public Reference CreateLinkReference(RevitLinkInstance revitLinkInstance) =>
+            new Reference(element, index, ElementReferenceType, revitLinkInstance ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException("revitLinkInstance"));
+
         public ElementReferenceType ElementReferenceType { get; }
 
         public string ConvertToStableRepresentation(Document document)

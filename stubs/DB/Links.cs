@@ -48,6 +48,18 @@ namespace Autodesk.Revit.DB
             Name = type.Name;
         }
 
+        public static RevitLinkInstance Create(Document document, ElementId revitLinkTypeId) =>
+            new RevitLinkInstance(document, (RevitLinkType)document.GetElement(revitLinkTypeId));
+
+        // stand-in: ElementTransformUtils.MoveElement moves the instance
+        internal void Move(XYZ translation)
+        {
+            Document.CheckModifiable();
+            var old = transform;
+            transform = Transform.CreateTranslation(translation).Multiply(transform);
+            Document.Record(() => transform = old);
+        }
+
         public Document GetLinkDocument() => ((RevitLinkType)Document.GetElement(TypeId)).LinkDocument;
         public Transform GetTotalTransform() => transform;
     }

@@ -18,6 +18,14 @@ namespace Autodesk.Revit.DB
                     ?? throw new Autodesk.Revit.Exceptions.ArgumentException("Only element types can be copied between documents here."))
                 .Select(t => t.CopyTo(destinationDocument, t.Name).Id).ToList();
         }
+
+        // Moves a link instance: its total transform follows.
+        public static void MoveElement(Document document, ElementId elementToMove, XYZ translation)
+        {
+            var link = document.GetElement(elementToMove) as RevitLinkInstance
+                ?? throw new Autodesk.Revit.Exceptions.ArgumentException("Only link instances can be moved here.");
+            link.Move(translation);
+        }
     }
 
     public enum FailureSeverity { None, Warning }

@@ -1,4 +1,6 @@
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Electrical;
+using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using System;
@@ -87,25 +89,44 @@ namespace WelviVio.HVAC
         {
             // 框选范围沿视图方向不限深度
             XYZ depth = doc.ActiveView.ViewDirection * 10000;
-            List<XYZ> corners = new List<XYZ> { box.Min + depth, box.Min - depth, box.Max + depth, box.Max - depth };
-            Outline outline = new Outline(new XYZ(corners.Min(p => p.X), corners.Min(p => p.Y), corners.Min(p => p.Z)),
-                new XYZ(corners.Max(p => p.X), corners.Max(p => p.Y), corners.Max(p => p.Z)));
+            Outline outline = OutlineOf(new List<XYZ> { box.Min + depth, box.Min - depth, box.Max + depth, box.Max - depth });
             Dictionary<string, double> dicLevelElv = new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>()
                 .ToDictionary(level => level.Name, level => Math.Round(level.Elevation * 304.8));
 
+            List<ElemAndDoc> elemAndDocs = new FilteredElementCollector(doc, doc.ActiveView.Id).WherePasses(new BoundingBoxIntersectsFilter(outline))
+                .Select(elem => new ElemAndDoc { elem = elem }).ToList();
+            // 视图中显示的链接模型：构件包围框按链接变换移到主文档后与框选范围相交
+            foreach (RevitLinkInstance link in new FilteredElementCollector(doc, doc.ActiveView.Id).OfClass(typeof(RevitLinkInstance)))
+            {
+                LinkedDocument linkDoc = new LinkedDocument(link);
+                foreach (Element elem in new FilteredElementCollector(link.GetLinkDocument()).WhereElementIsNotElementType())
+                {
+                    BoundingBoxXYZ elemBox = elem.get_BoundingBox(null);
+                    if (elemBox != null && outline.Intersects(OutlineOf(new List<XYZ> { linkDoc.GetPointInLinkDocument(elemBox.Min), linkDoc.GetPointInLinkDocument(elemBox.Max) }), 0))
+                        elemAndDocs.Add(new ElemAndDoc { elem = elem, LinkDoc = linkDoc });
+                }
+            }
+
             IList<SectionElement> sectionElements = new List<SectionElement>();
-            foreach (Element elem in new FilteredElementCollector(doc, doc.ActiveView.Id).WherePasses(new BoundingBoxIntersectsFilter(outline)))
+            foreach (ElemAndDoc elemAndDoc in elemAndDocs)
             {
                 bool isLinked = false;
                 OperatorType type = OperatorType.Undefined;
                 HYLine locationLine = null;
-                if (!GetElemData(elem, workPlane, ref isLinked, ref type, ref locationLine))
+                // 链接文档没有活动视图，其构件不做视图中的检查
+                if (elemAndDoc.LinkDoc == null && !GetElemData(elemAndDoc.elem, workPlane, ref isLinked, ref type, ref locationLine))
                     continue;
-                type = GetElemType(elem, workPlane, dicLevelElv);
+                type = GetElemType(elemAndDoc.elem, workPlane, dicLevelElv);
                 if (type != OperatorType.Undefined)
-                    SectionDimBuilder.TryAddElementMark(ref sectionElements, new ElemAndDoc { elem = elem }, isLinked, line, type, doc, formQuickLocate, dicLevelElv, workPlane);
+                    SectionDimBuilder.TryAddElementMark(ref sectionElements, elemAndDoc, elemAndDoc.LinkDoc != null, line, type, doc, formQuickLocate, dicLevelElv, workPlane);
             }
             return sectionElements;
+        }
+
+        private static Outline OutlineOf(List<XYZ> points)
+        {
+            return new Outline(new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
+                new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z)));
         }
 
         /// <summary>
@@ -131,15 +152,39 @@ namespace WelviVio.HVAC
         }
 
         /// <summary>
-        /// 链接模型中的构件按AddReference添加参照
+        /// 链接模型中的构件经链接实例添加参照：矩形风管、桥架、墙、楼板、柱、梁取与标注线垂直的平面，其余取构件本身
         /// </summary>
         private void AddReferenceToDim(ref ReferenceArray lstReferences, FormQuickLocate frmSetting, bool bVerticalPipe, Element elem,
             Document doc, ref Line line, ref Line lineSec, ref List<string> listRefIds, Element elemS, Element elemE, XYZ ptTagDir, int nMarkDir)
         {
-            BaseMark baseMark = new BaseMark { element = elem, VercialPipe = bVerticalPipe, IsLinkedElement = true };
-            Plane plane = RevitVersionFuncs.CreatePlanByNormalAndOrigin(doc.ActiveView.ViewDirection, doc.ActiveView.Origin);
-            AddReference(ref lstReferences, baseMark, bVerticalPipe, doc, plane, new HYLine(lineSec), null, ref line, ref lineSec,
-                frmSetting, ref listRefIds, nMarkDir, elemS, elemE, ptTagDir);
+            LinkedDocument linkDoc = RevitUtility.GetLinkedDocument(doc, elem.UniqueId);
+            XYZ dimDir = lineSec.Direction;
+            List<Reference> references = new List<Reference>();
+            if (elem is Wall || elem is Floor || elem is CableTray || elem is FamilyInstance
+                || elem is Duct && HYRevitTools.GetConnectorSharpName(new HYPiping<Duct>(elem as Duct).StartConnector.Connector) == "矩形")
+            {
+                foreach (GeometryObject obj in elem.get_Geometry(new Options { ComputeReferences = true }))
+                {
+                    IEnumerable<GeometryObject> objs = obj is GeometryInstance ? (obj as GeometryInstance).GetInstanceGeometry() : new List<GeometryObject> { obj };
+                    foreach (Solid solid in objs.OfType<Solid>())
+                        references.AddRange(solid.Faces.OfType<PlanarFace>()
+                            .Where(face => linkDoc.Transform.OfVector(face.FaceNormal).IsParallelTo(dimDir)).Select(face => face.Reference));
+                }
+            }
+            else
+            {
+                references.Add(new Reference(elem));
+            }
+            foreach (Reference reference in references)
+            {
+                Reference linkReference = reference.CreateLinkReference(linkDoc.RevitLinkInstance);
+                string refStr = linkReference.ConvertToStableRepresentation(doc);
+                if (!listRefIds.Contains(refStr))
+                {
+                    lstReferences.Append(linkReference);
+                    listRefIds.Add(refStr);
+                }
+            }
         }
     }
 }
