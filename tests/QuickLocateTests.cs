@@ -159,6 +159,52 @@ namespace WelviVio.Tests
             }
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AnUnloadedLinkIsSkipped(bool boxMode)
+        {
+            using (var host = new Host())
+            {
+                var pipe1 = host.Pipe(P(0, -3000, 2500), P(0, 3000, 2500));
+                var pipe2 = host.Pipe(P(1000, -3000, 2500), P(1000, 3000, 2500));
+                LinkAModel(host);
+                host.All<RevitLinkType>().Single().Unload(null);
+                if (boxMode)
+                {
+                    host.Click<FormQuickLocate>(f => f.rdoPickBox.Checked = true);
+                    host.Esc();
+                    host.Queue(new PickedBox(P(-1000, -500), P(4000, 500)), P(1500, 1500));
+                }
+                else
+                    host.Queue(P(-500, 0), P(4000, 0));
+
+                Assert.Equal(Result.Succeeded, host.Run(new CmdQuickLocate()));
+
+                Assert.Equal(Ids(pipe1, pipe2), Referenced(host, host.All<Dimension>().Single()));
+                Assert.Empty(host.Messages);
+            }
+        }
+
+        [Fact]
+        public void AnArcWallAtTheEndOfTheChainDoesNotStopIt()
+        {
+            using (var host = new Host())
+            {
+                // The line meets the arc wall at its start, where the add-in reads walls.
+                host.Build(() => Wall.Create(host.Doc, Arc.Create(P(0, 1500), Mm(1500), -System.Math.PI / 2, System.Math.PI / 2, XYZ.BasisX, XYZ.BasisY), host.Level.Id, false));
+                var pipe1 = host.Pipe(P(2000, -3000, 2500), P(2000, 3000, 2500));
+                var pipe2 = host.Pipe(P(3000, -3000, 2500), P(3000, 3000, 2500));
+                host.Queue(P(-500, 0), P(4000, 0));
+
+                Assert.Equal(Result.Succeeded, host.Run(new CmdQuickLocate()));
+
+                var dim = host.All<Dimension>().Single();
+                Assert.Equal(Ids(pipe1, pipe2), Referenced(host, dim));
+                Assert.Empty(host.Messages);
+            }
+        }
+
         [Fact]
         public void ALineThatCrossesNothingMakesNothingAndSaysSo()
         {

@@ -423,15 +423,15 @@ namespace Jkpw39eAE4Nu9UVg3e
                     {
                         if (!dictLevel.ContainsKey(item.Name))
                         {
-                            dictLevel.Add(item.Name, item.Elevation);
+                            dictLevel.Add(item.Name, item.Elevation * 304.8);
                         }
                     }
                 }
             }
             //设置平面
             Plane projectPlan = null;
-            // Only views that look exactly along a world axis get a plane. Any other view leaves
-            // projectPlan null.
+            // Views that look exactly along a world axis get a plane behind the model; any other
+            // view gets the plane through the origin across its view direction.
             XYZ viewDirection = doc.ActiveView.ViewDirection;
             if (viewDirection.IsParallelTo(XYZ.BasisX))
             {
@@ -446,6 +446,10 @@ namespace Jkpw39eAE4Nu9UVg3e
             else if (viewDirection.IsParallelTo(XYZ.BasisZ))
             {
                 projectPlan = Assist.RevitVersionFuncs.CreatePlanByNormalAndOrigin(new XYZ(0.0, 0.0, -100000.0), XYZ.BasisZ);
+            }
+            else
+            {
+                projectPlan = Assist.RevitVersionFuncs.CreatePlanByNormalAndOrigin(viewDirection, XYZ.Zero);
             }
 
             //垂直构件
@@ -501,9 +505,9 @@ namespace Jkpw39eAE4Nu9UVg3e
                         {
                             continue;
                         }
-                        // The level elevation and the offset value string are added, rounded to a
-                        // whole number, then divided by 304.8, the millimetres in a foot. Example:
-                        // a sum of 3500 gives 3500 / 304.8 ≈ 11.48.
+                        // The level elevation (kept in millimetres) and the offset value string are
+                        // added, rounded to a whole number, then divided by 304.8, the millimetres
+                        // in a foot. Example: a sum of 3500 gives 3500 / 304.8 ≈ 11.48.
                         double downHeight = Math.Round(dictLevel[baseLevelName] + Convert.ToDouble(ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1024)).AsValueString())) / 304.8;
                         double upHeight = Math.Round(dictLevel[topLevelName] + Convert.ToDouble(ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1036)).AsValueString())) / 304.8;
 
@@ -605,8 +609,8 @@ namespace Jkpw39eAE4Nu9UVg3e
                     }
                     break;
                 case OperatorType.Column:
-                    // Columns split only on lowercase 'x' and take the second part.
-                    eleHeight =Convert.ToDouble(ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1398)).AsValueString().Split('x')[1].Trim('m'));
+                    // Columns split on the same separators as beams and take the second part.
+                    eleHeight =Convert.ToDouble(ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1398)).AsValueString().Split('x', 'X', '*')[1].Trim('m'));
                     baseMark = new BaseMark();
                     baseMark.PPoint = centerPoint.Add((eleHeight / 2) * (-middlerVer));
                     baseMark.PPointNew = centerPoint.Add((eleHeight / 2) * middlerVer);
@@ -687,9 +691,10 @@ namespace Jkpw39eAE4Nu9UVg3e
             XYZ middlerVer = (centerPoint.Subtract(projectingPoint)).Normalize();
             switch (ele.WOLZrDwC6p())
             {
-                // Grids and pipes have no width, so both points sit on the axis.
+                // Grids, pipes and lines have no width, so both points sit on the axis.
                 case OperatorType.Grid:
                 case OperatorType.Pipe:
+                case OperatorType.Line:
                     baseMark.PPoint = centerPoint;
                     baseMark.PPointNew = centerPoint;
                     baseMark.Line = line;
@@ -772,7 +777,7 @@ namespace Jkpw39eAE4Nu9UVg3e
                     }
                     break;
                 case OperatorType.Column:
-                    eleHeight = Convert.ToDouble(ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1398)).AsValueString().Split('x')[1].Trim('m'));
+                    eleHeight = Convert.ToDouble(ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1398)).AsValueString().Split('x', 'X', '*')[1].Trim('m'));
                     if (needL)
                     {
                         baseMark.PPoint = centerPoint.Add((eleHeight / 2) * middlerVer);
@@ -984,6 +989,7 @@ namespace Jkpw39eAE4Nu9UVg3e
                         // Edge start points are sorted with PointSort, and the first and last give
                         // the floor's span along the section.
                         points.Sort(new PointSort());
+                        if (points.Count == 0) continue;
                         HYLine endPoint = new HYLine(points[0], points[points.Count - 1]);
                         if (!form.rdoTwoPoint.Checked || strLine.IntersectionPoint(endPoint.Line) != null)
                         {
@@ -1115,10 +1121,11 @@ namespace Jkpw39eAE4Nu9UVg3e
                                     XYZ boxMin = box.Min;
                                     // The level line runs between the bounding-box corners at the
                                     // level's elevation. x stays null if the box or the active
-                                    // view is missing.
+                                    // view is missing, and the level is skipped.
                                     x = Line.CreateBound(new XYZ(boxMax.X, boxMax.Y, level.Elevation), new XYZ(boxMin.X, boxMin.Y, level.Elevation));
                                 }
                             }
+                            if (x == null) continue;
                             XYZ piPoint = ProjectPointToPlane(x.GetEndPoint(0), plane);
                             XYZ downPoiT = ProjectPointToPlane(x.GetEndPoint(1), plane);
                             //数据
@@ -1173,7 +1180,7 @@ namespace Jkpw39eAE4Nu9UVg3e
                                         {
                                             if (!dictLevel.ContainsKey(item.Name))
                                             {
-                                                dictLevel.Add(item.Name, item.Elevation);
+                                                dictLevel.Add(item.Name, item.Elevation * 304.8);
                                             }
                                         }
                                     }
@@ -1214,8 +1221,8 @@ namespace Jkpw39eAE4Nu9UVg3e
                                     continue;
                                 }
                                 // Same conversion as the column path in GetElementMarks: the
-                                // rounded sum of elevation and offset, divided by 304.8. For
-                                // example, 3000 + 500 = 3500 gives ≈ 11.48.
+                                // rounded sum of elevation and offset, both in millimetres,
+                                // divided by 304.8. For example, 3000 + 500 = 3500 gives ≈ 11.48.
                                 double downHeight = Math.Round(dictLevel[baseLevelName] + Convert.ToDouble(element.GetParameter(StringResources.Strings.OMFmFHOLVA(1024)).AsValueString())) / 304.8;
                                 double upHeight = Math.Round(dictLevel[topLevelName] + Convert.ToDouble(element.GetParameter(StringResources.Strings.OMFmFHOLVA(1036)).AsValueString())) / 304.8;
 
@@ -1717,8 +1724,8 @@ namespace Jkpw39eAE4Nu9UVg3e
         /// <returns></returns>
         public static XYZ ProjectPointToPlane(XYZ point, Plane plane)
         {
-            // A null plane gives null. The callers build their plane only for views that look
-            // along X, Y or Z, so other views reach this with a null plane and get null back.
+            // A null plane gives null. Callers that build their plane only for views that look
+            // along X, Y or Z reach this with a null plane in other views and get null back.
             if (plane == null)
             {
                 return null;
@@ -2025,6 +2032,10 @@ namespace Jkpw39eAE4Nu9UVg3e
             else if (viewDirection.IsParallelTo(XYZ.BasisZ))
             {
                 plane = Assist.RevitVersionFuncs.CreatePlanByNormalAndOrigin(new XYZ(0.0, 0.0, -100000.0), XYZ.BasisZ);
+            }
+            else
+            {
+                plane = Assist.RevitVersionFuncs.CreatePlanByNormalAndOrigin(viewDirection, XYZ.Zero);
             }
             for (int k = 0; k < eles.Count; k++)
             {

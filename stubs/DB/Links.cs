@@ -22,6 +22,8 @@ namespace Autodesk.Revit.DB
         public ElementId ElementId { get; }
     }
 
+    public interface ISaveSharedCoordinatesCallback { }
+
     public class RevitLinkType : ElementType
     {
         public RevitLinkType(Document document, string name) : base(document, BuiltInCategory.OST_RvtLinks, name) { }
@@ -36,6 +38,8 @@ namespace Autodesk.Revit.DB
             var type = new RevitLinkType(document, System.IO.Path.GetFileName(path.Path)) { LinkDocument = linked };
             return new LinkLoadResult(type.Id);
         }
+
+        public void Unload(ISaveSharedCoordinatesCallback callback) => LinkDocument = null;
     }
 
     public class RevitLinkInstance : Element

@@ -95,9 +95,10 @@ namespace WelviVio.HVAC
 
             List<ElemAndDoc> elemAndDocs = new FilteredElementCollector(doc, doc.ActiveView.Id).WherePasses(new BoundingBoxIntersectsFilter(outline))
                 .Select(elem => new ElemAndDoc { elem = elem }).ToList();
-            // 视图中显示的链接模型：构件包围框按链接变换移到主文档后与框选范围相交
+            // 视图中显示的链接模型（已卸载的跳过）：构件包围框按链接变换移到主文档后与框选范围相交
             foreach (RevitLinkInstance link in new FilteredElementCollector(doc, doc.ActiveView.Id).OfClass(typeof(RevitLinkInstance)))
             {
+                if (link.GetLinkDocument() == null) continue;
                 LinkedDocument linkDoc = new LinkedDocument(link);
                 foreach (Element elem in new FilteredElementCollector(link.GetLinkDocument()).WhereElementIsNotElementType())
                 {

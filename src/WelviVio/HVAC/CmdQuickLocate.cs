@@ -121,13 +121,12 @@ namespace WelviVio.HVAC
                 datumPoint = new XYZ(datumPoint.X, datumPoint.Y, 0);
             }
 
-            if (curveStart != null)
+            // Only a line has one direction; an arc-based location curve leaves nVecDir as it is.
+            if (curveStart is Line)
             {
-                // This casts to Line with `as`. An arc-based location curve would give null and
-                // throw on Direction.
                 nVecDir = GetMostApproximateDirType((curveStart as Line).Direction);
             }
-            if (curveEnd != null)
+            if (curveEnd is Line)
             {
                 nVecDir = GetMostApproximateDirType((curveEnd as Line).Direction);
             }
@@ -267,16 +266,16 @@ namespace WelviVio.HVAC
             if (elem.Location is LocationCurve)
             {
                 curve = (elem.Location as LocationCurve).Curve;
-                bIsCurve = true;
+                bIsCurve = curve is Line;
 
                 if (IsSectionView(doc))
                 {
-                    XYZ curveDir = (curve as Line).Direction;
+                    XYZ curveDir = (curve as Line)?.Direction;
                     XYZ viewDir = doc.ActiveView.ViewDirection;
-                    // In section-type views, a curve running along the view direction is seen
+                    // In section-type views, a line running along the view direction is seen
                     // end-on. It is reduced to its start point, and curve is set to null so that
-                    // callers treat the element as point-like.
-                    if (curveDir.IsParallelTo(viewDir))
+                    // callers treat the element as point-like. An arc is never seen end-on.
+                    if (curveDir != null && curveDir.IsParallelTo(viewDir))
                     {
                         point = curve.GetEndPoint(0);
                         curve = null;
@@ -287,8 +286,8 @@ namespace WelviVio.HVAC
                     return;
                 }
 
-                // In plan views, a vertical curve is reduced to a point in the same way.
-                if ((curve as Line).Direction.IsParallelTo(XYZ.BasisZ))
+                // In plan views, a vertical line is reduced to a point in the same way.
+                if (curve is Line && (curve as Line).Direction.IsParallelTo(XYZ.BasisZ))
                 {
                     point = curve.GetEndPoint(0);
                     curve = null;
@@ -411,12 +410,12 @@ namespace WelviVio.HVAC
                 }
                 else if (elem.Location is LocationCurve)
                 {
-                    XYZ ptVec = ((elem.Location as LocationCurve).Curve as Line).Direction;
+                    XYZ ptVec = ((elem.Location as LocationCurve).Curve as Line)?.Direction;
 
-                    // Walls running along the view's right direction are skipped in section views.
-                    // They would show as a long band with no useful dimension face across the
-                    // chain.
-                    if (elem is Wall && IsSectionView(doc) && (ptVec.IsParallelTo(ptRightDir) || ptVec.IsParallelTo(ptRightDir * -1)))
+                    // Straight walls running along the view's right direction are skipped in
+                    // section views. They would show as a long band with no useful dimension face
+                    // across the chain.
+                    if (elem is Wall && IsSectionView(doc) && ptVec != null && (ptVec.IsParallelTo(ptRightDir) || ptVec.IsParallelTo(ptRightDir * -1)))
                     {
                         continue;
                     }
@@ -656,11 +655,13 @@ namespace WelviVio.HVAC
             // The list is rebuilt from scratch on every call, so fonts removed from the system
             // drop out.
             LocateDimDate.FontFamily = new List<string>();
-            InstalledFontCollection fontcol = new InstalledFontCollection();
-            foreach (System.Drawing.FontFamily font
-                in fontcol.Families)
+            using (InstalledFontCollection fontcol = new InstalledFontCollection())
             {
-                LocateDimDate.FontFamily.Add(font.Name);
+                foreach (System.Drawing.FontFamily font
+                    in fontcol.Families)
+                {
+                    LocateDimDate.FontFamily.Add(font.Name);
+                }
             }
         }
 
@@ -894,12 +895,12 @@ namespace WelviVio.HVAC
             }
             catch (Exception)
             {
-                // On failure the subtransaction is disposed without an explicit rollback.
+                // On failure the subtransaction is disposed without an explicit rollback, and the
+                // error goes on to the caller.
                 sub.Dispose();
+                throw;
             }
 
-            // If creation throws, link stays null and this line throws a NullReferenceException to
-            // the caller.
             return link.ElementId;
         }
 
@@ -1790,8 +1791,8 @@ namespace WelviVio.HVAC
                     XYZ lowestPoint = null;
                     Plane planeProject = null;
 
-                    // The projection plane is chosen only when the view looks along a world axis.
-                    // For other views it stays null.
+                    // Views that look along a world axis get a projection plane behind the model;
+                    // any other view gets the plane through the origin across its view direction.
                     if (ptViewDir.IsParallelTo(XYZ.BasisX))
                     {
                         planeProject = RevitVersionFuncs.CreatePlanByNormalAndOrigin(new XYZ(-100000, 0, 0), XYZ.BasisX);
@@ -1803,6 +1804,10 @@ namespace WelviVio.HVAC
                     else if (ptViewDir.IsParallelTo(XYZ.BasisZ))
                     {
                         planeProject = RevitVersionFuncs.CreatePlanByNormalAndOrigin(new XYZ(0, 0, -100000), XYZ.BasisZ);
+                    }
+                    else
+                    {
+                        planeProject = RevitVersionFuncs.CreatePlanByNormalAndOrigin(ptViewDir, XYZ.Zero);
                     }
 
                     if (!dirSection.IsParallelTo(XYZ.BasisX) && !dirSection.IsParallelTo(XYZ.BasisY) && !dirSection.IsParallelTo(XYZ.BasisZ))
@@ -2214,7 +2219,7 @@ namespace WelviVio.HVAC
             if (nInxOther != -1)
             {
                 Element elemIng = lstMaxGroup[nInxOther].Element;
-                if (elemIng.Location is LocationCurve)
+                if (elemIng.Location is LocationCurve && (elemIng.Location as LocationCurve).Curve is Line)
                 {
                     pointSec = ((elemIng.Location as LocationCurve).Curve as Line).Origin;
                 }
@@ -2235,8 +2240,9 @@ namespace WelviVio.HVAC
 
             // For a wall seen end-on, ptDirInt records which side of the wall the other element
             // lies on along the dominant axis. -1 means it lies at or before the wall, 1 means
-            // after it, and -2 means undecided.
-            if (sectionDimData.Element is Wall
+            // after it, and -2 means undecided, as it stays when there is no other element or it
+            // has no position.
+            if (pointSec != null && sectionDimData.Element is Wall && (sectionDimData.Element.Location as LocationCurve).Curve is Line
                 && ((((sectionDimData.Element as Wall).Location as LocationCurve).Curve as Line).Direction).IsParallelTo(doc.ActiveView.ViewDirection))
             {
                 XYZ viewOriginInt = (((sectionDimData.Element as Wall).Location as LocationCurve).Curve as Line).Origin;
@@ -2244,7 +2250,6 @@ namespace WelviVio.HVAC
                 switch (nVecIndex)
                 {
                     case 1:
-                        // pointSec is null when the list has only this entry, which throws here.
                         if (pointSec.X <= viewOriginInt.X)
                         {
                             ptDirInt = -1;
@@ -2333,8 +2338,8 @@ namespace WelviVio.HVAC
                     foreach (Face face in solid.Faces)
                     {
                         PlanarFace plannerface = face as PlanarFace;
-                        // This assumes that every face is planar. A curved face yields null and
-                        // throws on FaceNormal.
+                        // Curved faces, such as a round column's, are skipped.
+                        if (plannerface == null) continue;
                         XYZ planFace = plannerface.FaceNormal;
 
                         // The start element keeps only faces on one side. When ptDirInt is -1 that
@@ -2456,8 +2461,8 @@ namespace WelviVio.HVAC
             }
 
             // When the view looks along X or Y, the dominant axis is remapped to an in-plane axis.
-            // The second identical block then sends it back, so a view along X keeps X and a view
-            // along Y keeps Y.
+            // The second block is its inverse and sends it back, so the faces chosen are those
+            // across the dominant axis itself.
             if (doc.ActiveView.ViewDirection.IsParallelTo(XYZ.BasisX))
             {
                 if (vec.IsParallelTo(XYZ.BasisZ))
@@ -2493,15 +2498,15 @@ namespace WelviVio.HVAC
             {
                 if (vec.IsParallelTo(XYZ.BasisZ))
                 {
-                    vec = new XYZ(1, 0, 0);
+                    vec = new XYZ(0, 1, 0);
                 }
                 else if (vec.IsParallelTo(XYZ.BasisX))
                 {
-                    vec = new XYZ(0, 1, 0);
+                    vec = new XYZ(0, 0, 1);
                 }
                 else if (vec.IsParallelTo(XYZ.BasisY))
                 {
-                    vec = new XYZ(0, 0, 1);
+                    vec = new XYZ(1, 0, 0);
                 }
             }
             else if (doc.ActiveView.ViewDirection.IsParallelTo(XYZ.BasisY))
@@ -2573,9 +2578,9 @@ namespace WelviVio.HVAC
                     {
                         PlanarFace plannerface = face as PlanarFace;
 
-                        // This assumes planar faces. Every face parallel to the axis is appended,
-                        // with no duplicate check.
-                        if (vec.IsParallelTo(plannerface.FaceNormal))
+                        // Curved faces are skipped. Every planar face parallel to the axis is
+                        // appended, with no duplicate check.
+                        if (plannerface != null && vec.IsParallelTo(plannerface.FaceNormal))
                         {
                             refArray.Append(plannerface.Reference);
                         }
@@ -2850,7 +2855,8 @@ namespace WelviVio.HVAC
                 foreach (Element elemHost in lstHost)
                 {
                     lstElemLink.Clear();
-                    // An unloaded link returns a null document and makes the collector throw.
+                    // An unloaded link returns a null document and is skipped.
+                    if ((elemHost as RevitLinkInstance).GetLinkDocument() == null) continue;
                     FilteredElementCollector fec = new FilteredElementCollector((elemHost as RevitLinkInstance).GetLinkDocument());
                     lstElemLink = fec.OfCategory(buildInCategory).WhereElementIsNotElementType().ToElements().ToList<Element>();
                     lstElemsRes.AddRange(lstElemLink);
@@ -3157,8 +3163,10 @@ namespace WelviVio.HVAC
                 }
             }
 
-            if (elmTarget == null && elmTargetMark == null)
+            // Without the labelled type there is nothing to hand back; the template is closed.
+            if (elmTarget == null)
             {
+                docTemplate.Close();
                 return null;
             }
 
