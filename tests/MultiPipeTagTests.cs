@@ -219,6 +219,29 @@ namespace WelviVio.Tests
             }
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void EscAtTheSecondPointTagsNothing(bool pickMode)
+        {
+            var (host, low, insulated, _, duct, _) = Model();
+            using (host)
+            {
+                var behind = new Behind(host);
+                behind.Form.rdoSelect.Checked = pickMode;
+                if (pickMode)
+                    host.Queue((object)new Element[] { insulated, duct });
+                else
+                    host.Queue(P(3500, 0));
+
+                behind.Pass();
+
+                Assert.Empty(host.All<IndependentTag>());
+                Assert.Null(Text(low, "标高前缀"));
+                Assert.Null(Text(insulated, "标高前缀"));
+            }
+        }
+
         [Fact]
         public void A3DViewIsNotAllowed()
         {

@@ -67,8 +67,7 @@ namespace WelviVio.HVAC
 
             // 注册失败处理器
             HideWarningKit warningKit = new HideWarningKit(new List<string> { "多管标注" });
-            // The handler is added on every run and never removed in this method, so repeated runs
-            // stack handlers on the application.
+            // The handler is added on every run and removed when the command ends.
             commandData.Application.Application.FailuresProcessing += new EventHandler<FailuresProcessingEventArgs>(warningKit.OnFailuresProcessing);
             //获取工作平面
             SketchPlane sketchPlane = document.ActiveView.SketchPlane;
@@ -175,12 +174,14 @@ namespace WelviVio.HVAC
                     if (multipeForm.EscFlag)
                     {
                         multipeForm.Close();
+                        commandData.Application.Application.FailuresProcessing -= new EventHandler<FailuresProcessingEventArgs>(warningKit.OnFailuresProcessing);
                         return Result.Succeeded;
                     }
                     continue;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    message = ex.Message;
                     break;
                 }
                 finally
@@ -196,7 +197,11 @@ namespace WelviVio.HVAC
                 }
             }
 
-            return Result.Succeeded;
+            // Only an unexpected error leaves the loop: the form is closed and the command fails
+            // with the error's message.
+            multipeForm.Close();
+            commandData.Application.Application.FailuresProcessing -= new EventHandler<FailuresProcessingEventArgs>(warningKit.OnFailuresProcessing);
+            return Result.Failed;
         }
         /// <summary>
         /// 设置标注样式
@@ -382,8 +387,10 @@ namespace WelviVio.HVAC
             }
             catch
             {
+                // The style values are rolled back and the error goes on to the caller, so no tag
+                // is drawn with stale text.
                 trans.RollBack();
-                return;
+                throw;
             }
         }
 
@@ -514,9 +521,8 @@ namespace WelviVio.HVAC
                 DeleteDetailCurve(multilayer);
                 if (trans != null && trans.GetStatus() == TransactionStatus.Started)
                 {
-                    // An exception commits rather than rolls back, keeping whatever was created
-                    // before the failure except the temporary curves.
-                    trans.Commit();
+                    // An exception rolls back whatever the tag had created before the failure.
+                    trans.RollBack();
                 }
                 return false;
             }
@@ -691,13 +697,12 @@ namespace WelviVio.HVAC
                             try
                             {
                                 drawLine.StartPoint = ptSelStart;
-                                // If the pick is cancelled, the empty catch keeps the earlier
-                                // pEndPoint, which is XYZ.Zero on the first pass, and filtering
-                                // goes on with that point.
+                                // If the pick is cancelled, no point is chosen and nothing is
+                                // tagged on this pass.
                                 pEndPoint = Selection.PickPoint("指定标高值位置");
                                 drawLine.Dispose();
                             }
-                            catch { }
+                            catch { return false; }
                         }
                     }
                     else
@@ -723,7 +728,7 @@ namespace WelviVio.HVAC
                                     pEndPoint = Selection.PickPoint("指定标高值位置");
                                     drawline.Dispose();
                                 }
-                                catch { }
+                                catch { return false; }
                             }
                         }
                     }
@@ -741,7 +746,7 @@ namespace WelviVio.HVAC
                             pEndPoint = Selection.PickPoint("第二点   基准点(管道一半偏移，移动方案保持内侧管道不会上下侧移动)");
                             drawline.Dispose();
                         }
-                        catch { }
+                        catch { return false; }
                     }
                 }
                 //线端点投影
