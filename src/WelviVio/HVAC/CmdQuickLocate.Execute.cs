@@ -8,8 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WelviVio.Revit;
 using Assist;
-using Jkpw39eAE4Nu9UVg3e;
-using C0jd9f5P5aLtrmfEbh;
 
 namespace WelviVio.HVAC
 {

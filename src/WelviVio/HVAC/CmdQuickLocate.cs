@@ -16,7 +16,6 @@ using WelviVio.Revit.RevitExtension;
 using Transfer.Utils;
 using WelviVio.LIB;
 using Assist;
-using Jkpw39eAE4Nu9UVg3e;
 
 namespace WelviVio.HVAC
 {

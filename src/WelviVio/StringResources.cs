@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace T4u9bwHD5aKTcfrJsx
+namespace WelviVio
 {
     /// <summary>
     /// The code's hidden strings. Their text is not part of this project: this holds none of them.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using WelviVio.HVAC;
 using WelviVio.Revit;
 
 using Autodesk.Revit.DB;
@@ -11,10 +10,7 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
-using C0jd9f5P5aLtrmfEbh;
-using T4u9bwHD5aKTcfrJsx;
-
-namespace Jkpw39eAE4Nu9UVg3e
+namespace WelviVio.HVAC
 {
 	class SectionDimBuilder
 	{

@@ -1,7 +1,7 @@
 using Autodesk.Revit.DB;
 using WelviVio.Revit;
 
-namespace C0jd9f5P5aLtrmfEbh
+namespace WelviVio.HVAC
 {
     /// <summary>
     /// 构件及其所在的链接文档

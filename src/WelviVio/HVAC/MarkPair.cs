@@ -1,7 +1,6 @@
 using System.Collections.Generic;
-using WelviVio.HVAC;
 
-namespace C0jd9f5P5aLtrmfEbh
+namespace WelviVio.HVAC
 {
     /// <summary>
     /// 成对的标记点
