@@ -9,7 +9,7 @@ namespace WelviVio
     {
         public static class Strings
         {
-            public static string OMFmFHOLVA(int n)
+            public static string GetString(int n)
             {
                 throw new KeyNotFoundException("hidden string " + n + " is not available");
             }

@@ -9,7 +9,7 @@ namespace WelviVio.HVAC
     {
         private readonly List<BaseMark> m_marks = new List<BaseMark>();
 
-        public List<BaseMark> Ip2lAAkjit()
+        public List<BaseMark> GetMarks()
         {
             return m_marks;
         }

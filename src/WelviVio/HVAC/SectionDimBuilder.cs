@@ -34,11 +34,11 @@ namespace WelviVio.HVAC
             {
                 // Floors are not in this list, so a group made only of floors reports nothing to
                 // mark.
-                if (ele.WOLZrDwC6p() == OperatorType.Grid || ele.WOLZrDwC6p() == OperatorType.Wall
-                    || ele.WOLZrDwC6p() == OperatorType.Level || ele.WOLZrDwC6p() == OperatorType.Pipe
-                    || ele.WOLZrDwC6p() == OperatorType.Duct || ele.WOLZrDwC6p() == OperatorType.CableTray
-                    || ele.WOLZrDwC6p() == OperatorType.StructuralFraming || ele.WOLZrDwC6p() == OperatorType.Column
-                    || ele.WOLZrDwC6p() == OperatorType.Hole || ele.WOLZrDwC6p() == OperatorType.Line)
+                if (ele.GetOperatorType() == OperatorType.Grid || ele.GetOperatorType() == OperatorType.Wall
+                    || ele.GetOperatorType() == OperatorType.Level || ele.GetOperatorType() == OperatorType.Pipe
+                    || ele.GetOperatorType() == OperatorType.Duct || ele.GetOperatorType() == OperatorType.CableTray
+                    || ele.GetOperatorType() == OperatorType.StructuralFraming || ele.GetOperatorType() == OperatorType.Column
+                    || ele.GetOperatorType() == OperatorType.Hole || ele.GetOperatorType() == OperatorType.Line)
                 {
                     isHasPlanEle = true;
                     break;
@@ -170,7 +170,7 @@ namespace WelviVio.HVAC
                 }
 
                 // A following wall or grid contributes only the near-side end mark.
-                if (nextEle.WOLZrDwC6p() == OperatorType.Wall)
+                if (nextEle.GetOperatorType() == OperatorType.Wall)
                 {
                     BaseMark pointData = CreateEndMark(nextEle, projectingPoint);
                     if (!eleIds.Contains(pointData.element.Id))
@@ -179,7 +179,7 @@ namespace WelviVio.HVAC
                         eleIds.Add(pointData.element.Id);
                     }
                 }
-                else if (nextEle.WOLZrDwC6p() == OperatorType.Grid)
+                else if (nextEle.GetOperatorType() == OperatorType.Grid)
                 {
                     BaseMark pointData = CreateEndMark(nextEle, projectingPoint);
                     if (!eleIds.Contains(pointData.element.Id))
@@ -189,7 +189,7 @@ namespace WelviVio.HVAC
                     }
                 }
                 //最后一段作为下一段
-                if (i == group.Count - 2 && (nextEle.WOLZrDwC6p() != OperatorType.Wall && nextEle.WOLZrDwC6p() != OperatorType.Grid))
+                if (i == group.Count - 2 && (nextEle.GetOperatorType() != OperatorType.Wall && nextEle.GetOperatorType() != OperatorType.Grid))
                 {
                     pointDatas = GetElementMarks(nextEle, projectingPoint, doc);
                     foreach (BaseMark baseMark in pointDatas)
@@ -243,7 +243,7 @@ namespace WelviVio.HVAC
             IList<SectionElement> newGroup = ExcludeType(group, OperatorType.Wall);
 
             // The document is taken from the first element before walls are removed.
-            return BuildMarkSegments(newGroup, projectingPoint, group[0].Y66ZBbBLii().Document);
+            return BuildMarkSegments(newGroup, projectingPoint, group[0].GetElement().Document);
         }
 
         /// <summary>
@@ -260,7 +260,7 @@ namespace WelviVio.HVAC
             IList<SectionElement> newGroup = ExcludeType(group, OperatorType.Grid);
 
             // This reads newGroup[0]. If every element was a grid, newGroup is empty.
-            return BuildMarkSegments(newGroup, projectingPoint, newGroup[0].Y66ZBbBLii().Document);
+            return BuildMarkSegments(newGroup, projectingPoint, newGroup[0].GetElement().Document);
         }
 
         private static IList<SectionElement> ExcludeType(IList<SectionElement> group, OperatorType type)
@@ -271,7 +271,7 @@ namespace WelviVio.HVAC
             IList<SectionElement> newGroup = new List<SectionElement>();
             foreach (var ele in group)
             {
-                if (ele.WOLZrDwC6p() != type)
+                if (ele.GetOperatorType() != type)
                 {
                     newGroup.Add(ele);
                 }
@@ -300,17 +300,17 @@ namespace WelviVio.HVAC
                 //支持当前段是轴网的情况
                 tempBaseMark.AddRange(GetElementMarks(ele, projectingPoint, doc));
 
-                if (nextEle.WOLZrDwC6p() == OperatorType.Wall)
+                if (nextEle.GetOperatorType() == OperatorType.Wall)
                 {
                     // A following wall adds only its near-side edge.
                     tempBaseMark.Add(CreateEndMark(nextEle, projectingPoint));
                 }
-                else if (nextEle.WOLZrDwC6p() == OperatorType.Grid)
+                else if (nextEle.GetOperatorType() == OperatorType.Grid)
                 {
                     tempBaseMark.AddRange(GetElementMarks(nextEle, projectingPoint, doc));
                 }
                 //最后一段作为下一段
-                if (i == group.Count - 2 && (nextEle.WOLZrDwC6p() != OperatorType.Wall && nextEle.WOLZrDwC6p() != OperatorType.Grid))
+                if (i == group.Count - 2 && (nextEle.GetOperatorType() != OperatorType.Wall && nextEle.GetOperatorType() != OperatorType.Grid))
                 {
                     tempBaseMark.AddRange(GetElementMarks(nextEle, projectingPoint, doc));
                 }
@@ -341,43 +341,43 @@ namespace WelviVio.HVAC
                 SectionElement nextEle = group[i + 1];
 
                 //当前是墙 下一个不能为墙，因为墙不能连接
-                if (ele.WOLZrDwC6p() == OperatorType.Wall && nextEle.WOLZrDwC6p() != OperatorType.Wall)
+                if (ele.GetOperatorType() == OperatorType.Wall && nextEle.GetOperatorType() != OperatorType.Wall)
                 {
                     MarkPair pointData = new MarkPair();
-                    pointData.Ip2lAAkjit().Add(CreateEndMark(ele, projectingPoint, true));
-                    pointData.Ip2lAAkjit().Add(CreateEndMark(nextEle, projectingPoint));
+                    pointData.GetMarks().Add(CreateEndMark(ele, projectingPoint, true));
+                    pointData.GetMarks().Add(CreateEndMark(nextEle, projectingPoint));
                     baseMarks.Add(pointData);
                 }
-                else if (ele.WOLZrDwC6p() == OperatorType.Duct || ele.WOLZrDwC6p() == OperatorType.CableTray)
+                else if (ele.GetOperatorType() == OperatorType.Duct || ele.GetOperatorType() == OperatorType.CableTray)
                 {
                     MarkPair pointData = new MarkPair();
-                    pointData.Ip2lAAkjit().Add(CreateEndMark(ele, projectingPoint));
+                    pointData.GetMarks().Add(CreateEndMark(ele, projectingPoint));
                     // The far-edge mark object is reused as the start of the next pair, so both
                     // dimensions share that point.
                     BaseMark tbaseMark = CreateEndMark(ele, projectingPoint, true);
-                    pointData.Ip2lAAkjit().Add(tbaseMark);
+                    pointData.GetMarks().Add(tbaseMark);
                     baseMarks.Add(pointData);
 
                     pointData = new MarkPair();
-                    pointData.Ip2lAAkjit().Add(tbaseMark);
-                    pointData.Ip2lAAkjit().Add(CreateEndMark(nextEle, projectingPoint));
+                    pointData.GetMarks().Add(tbaseMark);
+                    pointData.GetMarks().Add(CreateEndMark(nextEle, projectingPoint));
                     baseMarks.Add(pointData);
                 }
-                else if (ele.WOLZrDwC6p() == OperatorType.Pipe || ele.WOLZrDwC6p() == OperatorType.Grid)
+                else if (ele.GetOperatorType() == OperatorType.Pipe || ele.GetOperatorType() == OperatorType.Grid)
                 {
                     MarkPair pointData = new MarkPair();
-                    pointData.Ip2lAAkjit().Add(CreateEndMark(ele, projectingPoint));
-                    pointData.Ip2lAAkjit().Add(CreateEndMark(nextEle, projectingPoint));
+                    pointData.GetMarks().Add(CreateEndMark(ele, projectingPoint));
+                    pointData.GetMarks().Add(CreateEndMark(nextEle, projectingPoint));
                     baseMarks.Add(pointData);
                 }
                 //最后一段
                 if (i == group.Count - 2)
                 {
-                    if (nextEle.WOLZrDwC6p() == OperatorType.Duct || nextEle.WOLZrDwC6p() == OperatorType.CableTray)
+                    if (nextEle.GetOperatorType() == OperatorType.Duct || nextEle.GetOperatorType() == OperatorType.CableTray)
                     {
                         MarkPair pointData = new MarkPair();
-                        pointData.Ip2lAAkjit().Add(CreateEndMark(nextEle, projectingPoint));
-                        pointData.Ip2lAAkjit().Add(CreateEndMark(nextEle, projectingPoint, true));
+                        pointData.GetMarks().Add(CreateEndMark(nextEle, projectingPoint));
+                        pointData.GetMarks().Add(CreateEndMark(nextEle, projectingPoint, true));
                         baseMarks.Add(pointData);
                     }
                 }
@@ -449,42 +449,42 @@ namespace WelviVio.HVAC
             }
 
             //垂直构件
-            if (ele.saOlEFbZVY())
+            if (ele.IsVertical())
             {
                 // For vertical items only the first point that yields a usable line makes a mark.
                 // The break ends the loop after one mark is added.
-                foreach (XYZ p in ele.wqyZzSEaPV())
+                foreach (XYZ p in ele.GetPoints())
                 {
                     baseMark = new BaseMark();
                     baseMark.PPoint = ProjectPointToPlane(p, projectPlan);
                     baseMark.PPointNew = ProjectPointToPlane(p, projectPlan);
                     //管道的长度
-                    if (ele.Y66ZBbBLii().Location is LocationCurve)
+                    if (ele.GetElement().Location is LocationCurve)
                     {
-                        baseMark.Line = new HYLine((ele.Y66ZBbBLii().Location as LocationCurve).Curve as Line);
+                        baseMark.Line = new HYLine((ele.GetElement().Location as LocationCurve).Curve as Line);
                     }
                     else
                     {
-                        IList<Parameter> parameters = ele.Y66ZBbBLii().GetOrderedParameters();
+                        IList<Parameter> parameters = ele.GetElement().GetOrderedParameters();
                         bool hasBaseLevNameParam = false;
                         bool hasBaseOffsetParam = false;
                         bool hasTopLevNameParam = false;
                         bool hasTopOffsetParam = false;
                         foreach (var item in parameters)
                         {
-                            if (item.Definition.Name == StringResources.Strings.OMFmFHOLVA(1000))
+                            if (item.Definition.Name == StringResources.Strings.GetString(1000))
                             {
                                 hasBaseLevNameParam = true;
                             }
-                            if (item.Definition.Name == StringResources.Strings.OMFmFHOLVA(1012))
+                            if (item.Definition.Name == StringResources.Strings.GetString(1012))
                             {
                                 hasTopLevNameParam = true;
                             }
-                            if (item.Definition.Name == StringResources.Strings.OMFmFHOLVA(1024))
+                            if (item.Definition.Name == StringResources.Strings.GetString(1024))
                             {
                                 hasBaseOffsetParam = true;
                             }
-                            if (item.Definition.Name == StringResources.Strings.OMFmFHOLVA(1036))
+                            if (item.Definition.Name == StringResources.Strings.GetString(1036))
                             {
                                 hasTopOffsetParam = true;
                             }
@@ -495,8 +495,8 @@ namespace WelviVio.HVAC
                         {
                             continue;
                         }
-                        string baseLevelName = (ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1000)).AsValueString());
-                        string topLevelName = (ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1012)).AsValueString());
+                        string baseLevelName = (ele.GetElement().GetParameter(StringResources.Strings.GetString(1000)).AsValueString());
+                        string topLevelName = (ele.GetElement().GetParameter(StringResources.Strings.GetString(1012)).AsValueString());
                         if (!dictLevel.ContainsKey(baseLevelName) || !dictLevel.ContainsKey(topLevelName))
                         {
                             continue;
@@ -504,77 +504,77 @@ namespace WelviVio.HVAC
                         // The level elevation (kept in millimetres) and the offset value string are
                         // added, rounded to a whole number, then divided by 304.8, the millimetres
                         // in a foot. Example: a sum of 3500 gives 3500 / 304.8 ≈ 11.48.
-                        double downHeight = Math.Round(dictLevel[baseLevelName] + Convert.ToDouble(ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1024)).AsValueString())) / 304.8;
-                        double upHeight = Math.Round(dictLevel[topLevelName] + Convert.ToDouble(ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1036)).AsValueString())) / 304.8;
+                        double downHeight = Math.Round(dictLevel[baseLevelName] + Convert.ToDouble(ele.GetElement().GetParameter(StringResources.Strings.GetString(1024)).AsValueString())) / 304.8;
+                        double upHeight = Math.Round(dictLevel[topLevelName] + Convert.ToDouble(ele.GetElement().GetParameter(StringResources.Strings.GetString(1036)).AsValueString())) / 304.8;
 
-                        XYZ originPoint = (ele.Y66ZBbBLii().Location as LocationPoint).Point;
+                        XYZ originPoint = (ele.GetElement().Location as LocationPoint).Point;
                         baseMark.Line = new HYLine(Line.CreateBound(new XYZ(originPoint.X, originPoint.Y, downHeight), new XYZ(originPoint.X, originPoint.Y, upHeight)));
                     }
 
-                    baseMark.element = ele.Y66ZBbBLii();
-                    baseMark.IsLinkedElement = ele.dDklyuvon2();
-                    baseMark.VercialPipe = ele.saOlEFbZVY();
+                    baseMark.element = ele.GetElement();
+                    baseMark.IsLinkedElement = ele.IsLinked();
+                    baseMark.VercialPipe = ele.IsVertical();
                     baseMarks.Add(baseMark);
                     break;
                 }
                 return baseMarks;
             }
             //把构件统一成线段 再投影判断宽度 这样方便获取标记点
-            HYLine line = ele.tukZ9OXKht();
+            HYLine line = ele.GetLocationLine();
             //都不能带方向去计算
             line.MakeUnBound();
             XYZ centerPoint = line.GetProject(projectingPoint);
             //垂直方向
             XYZ middlerVer = (centerPoint.Subtract(projectingPoint)).Normalize();
-            switch (ele.WOLZrDwC6p())
+            switch (ele.GetOperatorType())
             {
                 case OperatorType.Grid:
                 case OperatorType.Pipe:
                     baseMark = new BaseMark();
                     baseMark.PPoint = centerPoint;
                     baseMark.Line = line;
-                    baseMark.element = ele.Y66ZBbBLii();
-                    baseMark.VercialPipe = ele.saOlEFbZVY();
-                    baseMark.IsLinkedElement = ele.dDklyuvon2();
+                    baseMark.element = ele.GetElement();
+                    baseMark.VercialPipe = ele.IsVertical();
+                    baseMark.IsLinkedElement = ele.IsLinked();
                     baseMarks.Add(baseMark);
                     break;
                 case OperatorType.Duct:
-                    eleHeight = HYRevitTools.getDuctWidth(ele.Y66ZBbBLii() as Duct);
+                    eleHeight = HYRevitTools.getDuctWidth(ele.GetElement() as Duct);
                     baseMark = new BaseMark();
                     // PPoint is the near face and PPointNew the far face. For example, a width of
                     // 0.5 puts them 0.25 on either side of the axis.
                     baseMark.PPoint = centerPoint.Add((eleHeight / 2) * (-middlerVer));
                     baseMark.PPointNew = centerPoint.Add((eleHeight / 2) * middlerVer);
                     baseMark.Line = new HYLine(line.StartPoint.Add((eleHeight / 2) * (-middlerVer)), line.EndPoint.Add((eleHeight / 2) * (-middlerVer)));
-                    baseMark.element = ele.Y66ZBbBLii();
-                    baseMark.VercialPipe = ele.saOlEFbZVY();
-                    baseMark.IsLinkedElement = ele.dDklyuvon2();
+                    baseMark.element = ele.GetElement();
+                    baseMark.VercialPipe = ele.IsVertical();
+                    baseMark.IsLinkedElement = ele.IsLinked();
                     baseMarks.Add(baseMark);
                     break;
                 case OperatorType.CableTray:
-                    eleHeight = (ele.Y66ZBbBLii() as CableTray).Width;
+                    eleHeight = (ele.GetElement() as CableTray).Width;
                     baseMark = new BaseMark();
                     baseMark.PPoint = centerPoint.Add((eleHeight / 2) * (-middlerVer));
                     baseMark.PPointNew = centerPoint.Add((eleHeight / 2) * middlerVer);
                     baseMark.Line = new HYLine(line.StartPoint.Add((eleHeight / 2) * (-middlerVer)), line.EndPoint.Add((eleHeight / 2) * (-middlerVer)));
-                    baseMark.element = ele.Y66ZBbBLii();
-                    baseMark.VercialPipe = ele.saOlEFbZVY();
-                    baseMark.IsLinkedElement = ele.dDklyuvon2();
+                    baseMark.element = ele.GetElement();
+                    baseMark.VercialPipe = ele.IsVertical();
+                    baseMark.IsLinkedElement = ele.IsLinked();
                     baseMarks.Add(baseMark);
                     break;
                 case OperatorType.Wall:
-                    eleHeight = (ele.Y66ZBbBLii() as Wall).Width;
+                    eleHeight = (ele.GetElement() as Wall).Width;
                     baseMark = new BaseMark();
                     baseMark.PPoint = centerPoint.Add((eleHeight / 2) * (-middlerVer));
                     baseMark.PPointNew = centerPoint.Add((eleHeight / 2) * middlerVer);
                     baseMark.Line = new HYLine(line.StartPoint.Add((eleHeight / 2) * (-middlerVer)), line.EndPoint.Add((eleHeight / 2) * (-middlerVer)));
-                    baseMark.element = ele.Y66ZBbBLii();
-                    baseMark.VercialPipe = ele.saOlEFbZVY();
-                    baseMark.IsLinkedElement = ele.dDklyuvon2();
+                    baseMark.element = ele.GetElement();
+                    baseMark.VercialPipe = ele.IsVertical();
+                    baseMark.IsLinkedElement = ele.IsLinked();
                     baseMarks.Add(baseMark);
                     break;
                 case OperatorType.StructuralFraming:
-                    string code = (ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1398)).AsValueString());
+                    string code = (ele.GetElement().GetParameter(StringResources.Strings.GetString(1398)).AsValueString());
                     string[] arrStr = null;
                     // The separators are tried in the order x, X, *. The second part is used when
                     // there is one, so "300x600" gives 600. Trim('m') removes trailing unit
@@ -598,61 +598,61 @@ namespace WelviVio.HVAC
                         baseMark.PPoint = centerPoint.Add((eleHeight / 2) * (-middlerVer));
                         baseMark.PPointNew = centerPoint.Add((eleHeight / 2) * middlerVer);
                         baseMark.Line = new HYLine(line.StartPoint.Add((eleHeight / 2) * (-middlerVer)), line.EndPoint.Add((eleHeight / 2) * (-middlerVer)));
-                        baseMark.element = ele.Y66ZBbBLii();
-                        baseMark.VercialPipe = ele.saOlEFbZVY();
-                        baseMark.IsLinkedElement = ele.dDklyuvon2();
+                        baseMark.element = ele.GetElement();
+                        baseMark.VercialPipe = ele.IsVertical();
+                        baseMark.IsLinkedElement = ele.IsLinked();
                         baseMarks.Add(baseMark);
                     }
                     break;
                 case OperatorType.Column:
                     // Columns split on the same separators as beams and take the second part.
-                    eleHeight =Convert.ToDouble(ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1398)).AsValueString().Split('x', 'X', '*')[1].Trim('m'));
+                    eleHeight =Convert.ToDouble(ele.GetElement().GetParameter(StringResources.Strings.GetString(1398)).AsValueString().Split('x', 'X', '*')[1].Trim('m'));
                     baseMark = new BaseMark();
                     baseMark.PPoint = centerPoint.Add((eleHeight / 2) * (-middlerVer));
                     baseMark.PPointNew = centerPoint.Add((eleHeight / 2) * middlerVer);
-                    XYZ locationPot = ele.wqyZzSEaPV()[0];
+                    XYZ locationPot = ele.GetPoints()[0];
                     // The column's line is vertical, from its first point up to Z = 1.
                     baseMark.Line = new HYLine(Line.CreateBound(locationPot, new XYZ(locationPot.X, locationPot.Y, 1)));
-                    baseMark.element = ele.Y66ZBbBLii();
-                    baseMark.VercialPipe = ele.saOlEFbZVY();
-                    baseMark.IsLinkedElement = ele.dDklyuvon2();
+                    baseMark.element = ele.GetElement();
+                    baseMark.VercialPipe = ele.IsVertical();
+                    baseMark.IsLinkedElement = ele.IsLinked();
                     baseMarks.Add(baseMark);
                     break;
                 case OperatorType.Hole:
-                    Element beOpeElement = ele.Y66ZBbBLii();
-                    string openningType = (beOpeElement.GetParameter(StringResources.Strings.OMFmFHOLVA(1398)).AsValueString());
+                    Element beOpeElement = ele.GetElement();
+                    string openningType = (beOpeElement.GetParameter(StringResources.Strings.GetString(1398)).AsValueString());
                     //是否是圆洞做区分
                     double holeWidth = 0;
                     // If the type string contains that marker text, the hole is treated as round
                     // and the value read is doubled to give the full width.
-                    if (openningType.Contains(StringResources.Strings.OMFmFHOLVA(1410)))
+                    if (openningType.Contains(StringResources.Strings.GetString(1410)))
                     {
-                        holeWidth = Convert.ToDouble(beOpeElement.GetParameter(StringResources.Strings.OMFmFHOLVA(11594)).AsValueString()) * 2;
+                        holeWidth = Convert.ToDouble(beOpeElement.GetParameter(StringResources.Strings.GetString(11594)).AsValueString()) * 2;
                     }
                     else
                     {
-                        holeWidth = Convert.ToDouble(beOpeElement.GetParameter(StringResources.Strings.OMFmFHOLVA(1452)).AsValueString());
+                        holeWidth = Convert.ToDouble(beOpeElement.GetParameter(StringResources.Strings.GetString(1452)).AsValueString());
                     }
 
                     eleHeight = holeWidth;
                     baseMark = new BaseMark();
                     baseMark.PPoint = centerPoint.Add((eleHeight / 2) * (-middlerVer));
                     baseMark.PPointNew = centerPoint.Add((eleHeight / 2) * middlerVer);
-                    XYZ holeLocationPot = (ele.Y66ZBbBLii().Location as LocationPoint).Point;
+                    XYZ holeLocationPot = (ele.GetElement().Location as LocationPoint).Point;
                     baseMark.Line = new HYLine(Line.CreateBound(holeLocationPot, new XYZ(holeLocationPot.X, holeLocationPot.Y, 1)));
-                    baseMark.element = ele.Y66ZBbBLii();
-                    baseMark.VercialPipe = ele.saOlEFbZVY();
-                    baseMark.IsLinkedElement = ele.dDklyuvon2();
+                    baseMark.element = ele.GetElement();
+                    baseMark.VercialPipe = ele.IsVertical();
+                    baseMark.IsLinkedElement = ele.IsLinked();
                     baseMarks.Add(baseMark);
                     break;
                 // Lines are marked on their crossing point with no width.
                 case OperatorType.Line:
                     baseMark = new BaseMark();
                     baseMark.PPoint = centerPoint;
-                    baseMark.Line = new HYLine((ele.Y66ZBbBLii().Location as LocationCurve).Curve as Line);
-                    baseMark.element = ele.Y66ZBbBLii();
-                    baseMark.VercialPipe = ele.saOlEFbZVY();
-                    baseMark.IsLinkedElement = ele.dDklyuvon2();
+                    baseMark.Line = new HYLine((ele.GetElement().Location as LocationCurve).Curve as Line);
+                    baseMark.element = ele.GetElement();
+                    baseMark.VercialPipe = ele.IsVertical();
+                    baseMark.IsLinkedElement = ele.IsLinked();
                     baseMarks.Add(baseMark);
                     break;
             }
@@ -673,11 +673,11 @@ namespace WelviVio.HVAC
                 return null;
             double eleHeight = 0;
             BaseMark baseMark = new BaseMark();
-            baseMark.element = ele.Y66ZBbBLii();
-            baseMark.VercialPipe = ele.saOlEFbZVY();
-            baseMark.IsLinkedElement = ele.dDklyuvon2();
+            baseMark.element = ele.GetElement();
+            baseMark.VercialPipe = ele.IsVertical();
+            baseMark.IsLinkedElement = ele.IsLinked();
             //把构件统一成线段 再投影判断宽度 这样方便获取标记点
-            HYLine line = ele.tukZ9OXKht();
+            HYLine line = ele.GetLocationLine();
             //都不能带方向去计算
             line.MakeUnBound();
             // The projection is taken on the unbounded axis, so the center may lie beyond the
@@ -685,7 +685,7 @@ namespace WelviVio.HVAC
             XYZ centerPoint = line.GetProject(projectingPoint);
             //注意方向是从中心点向外的 根据里外 反方向上就会是负数
             XYZ middlerVer = (centerPoint.Subtract(projectingPoint)).Normalize();
-            switch (ele.WOLZrDwC6p())
+            switch (ele.GetOperatorType())
             {
                 // Grids, pipes and lines have no width, so both points sit on the axis.
                 case OperatorType.Grid:
@@ -696,7 +696,7 @@ namespace WelviVio.HVAC
                     baseMark.Line = line;
                     break;
                 case OperatorType.Duct:
-                    eleHeight = HYRevitTools.getDuctWidth(ele.Y66ZBbBLii() as Duct);
+                    eleHeight = HYRevitTools.getDuctWidth(ele.GetElement() as Duct);
                     if (needL)
                     {
                         baseMark.PPoint = centerPoint.Add((eleHeight / 2) * middlerVer);
@@ -711,7 +711,7 @@ namespace WelviVio.HVAC
                     }
                     break;
                 case OperatorType.CableTray:
-                    eleHeight = (ele.Y66ZBbBLii() as CableTray).Width;
+                    eleHeight = (ele.GetElement() as CableTray).Width;
                     if (needL)
                     {
                         baseMark.PPoint = centerPoint.Add((eleHeight / 2) * middlerVer);
@@ -726,7 +726,7 @@ namespace WelviVio.HVAC
                     }
                     break;
                 case OperatorType.Wall:
-                    eleHeight = (ele.Y66ZBbBLii() as Wall).Width;
+                    eleHeight = (ele.GetElement() as Wall).Width;
                     if (needL)
                     {
                         baseMark.PPoint = centerPoint.Add((eleHeight / 2) * middlerVer);
@@ -741,7 +741,7 @@ namespace WelviVio.HVAC
                     }
                     break;
                 case OperatorType.StructuralFraming:
-                    string code = (ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1398)).AsValueString());
+                    string code = (ele.GetElement().GetParameter(StringResources.Strings.GetString(1398)).AsValueString());
                     string[] arrStr = null;
                     if (code.Contains('x')) arrStr = code.Split('x');
                     else if (code.Contains('X')) arrStr = code.Split('X');
@@ -773,7 +773,7 @@ namespace WelviVio.HVAC
                     }
                     break;
                 case OperatorType.Column:
-                    eleHeight = Convert.ToDouble(ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1398)).AsValueString().Split('x', 'X', '*')[1].Trim('m'));
+                    eleHeight = Convert.ToDouble(ele.GetElement().GetParameter(StringResources.Strings.GetString(1398)).AsValueString().Split('x', 'X', '*')[1].Trim('m'));
                     if (needL)
                     {
                         baseMark.PPoint = centerPoint.Add((eleHeight / 2) * middlerVer);
@@ -805,11 +805,11 @@ namespace WelviVio.HVAC
             bool hasOther = false; // 是否有墙
             foreach (var ele in group)
             {
-                if (ele.WOLZrDwC6p() == OperatorType.Grid)
+                if (ele.GetOperatorType() == OperatorType.Grid)
                 {
                     hasGrid = true;
                 }
-                else if (ele.WOLZrDwC6p() == OperatorType.Wall)
+                else if (ele.GetOperatorType() == OperatorType.Wall)
                 {
                     hasOther = true;
                 }
@@ -1189,19 +1189,19 @@ namespace WelviVio.HVAC
                                 bool hasTopOffsetParam = false;
                                 foreach (var item in parameters)
                                 {
-                                    if (item.Definition.Name == StringResources.Strings.OMFmFHOLVA(1000))
+                                    if (item.Definition.Name == StringResources.Strings.GetString(1000))
                                     {
                                         hasBaseLevNameParam = true;
                                     }
-                                    if (item.Definition.Name == StringResources.Strings.OMFmFHOLVA(1012))
+                                    if (item.Definition.Name == StringResources.Strings.GetString(1012))
                                     {
                                         hasTopLevNameParam = true;
                                     }
-                                    if (item.Definition.Name == StringResources.Strings.OMFmFHOLVA(1024))
+                                    if (item.Definition.Name == StringResources.Strings.GetString(1024))
                                     {
                                         hasBaseOffsetParam = true;
                                     }
-                                    if (item.Definition.Name == StringResources.Strings.OMFmFHOLVA(1036))
+                                    if (item.Definition.Name == StringResources.Strings.GetString(1036))
                                     {
                                         hasTopOffsetParam = true;
                                     }
@@ -1210,8 +1210,8 @@ namespace WelviVio.HVAC
                                 {
                                     continue;
                                 }
-                                string baseLevelName = (element.GetParameter(StringResources.Strings.OMFmFHOLVA(1000)).AsValueString());
-                                string topLevelName = (element.GetParameter(StringResources.Strings.OMFmFHOLVA(1012)).AsValueString());
+                                string baseLevelName = (element.GetParameter(StringResources.Strings.GetString(1000)).AsValueString());
+                                string topLevelName = (element.GetParameter(StringResources.Strings.GetString(1012)).AsValueString());
                                 if (!dictLevel.ContainsKey(baseLevelName) || !dictLevel.ContainsKey(topLevelName))
                                 {
                                     continue;
@@ -1219,8 +1219,8 @@ namespace WelviVio.HVAC
                                 // Same conversion as the column path in GetElementMarks: the
                                 // rounded sum of elevation and offset, both in millimetres,
                                 // divided by 304.8. For example, 3000 + 500 = 3500 gives ≈ 11.48.
-                                double downHeight = Math.Round(dictLevel[baseLevelName] + Convert.ToDouble(element.GetParameter(StringResources.Strings.OMFmFHOLVA(1024)).AsValueString())) / 304.8;
-                                double upHeight = Math.Round(dictLevel[topLevelName] + Convert.ToDouble(element.GetParameter(StringResources.Strings.OMFmFHOLVA(1036)).AsValueString())) / 304.8;
+                                double downHeight = Math.Round(dictLevel[baseLevelName] + Convert.ToDouble(element.GetParameter(StringResources.Strings.GetString(1024)).AsValueString())) / 304.8;
+                                double upHeight = Math.Round(dictLevel[topLevelName] + Convert.ToDouble(element.GetParameter(StringResources.Strings.GetString(1036)).AsValueString())) / 304.8;
 
                                 XYZ originPoint = (element.Location as LocationPoint).Point;
                                 x = Line.CreateBound(new XYZ(originPoint.X, originPoint.Y, downHeight), new XYZ(originPoint.X, originPoint.Y, upHeight));
@@ -1792,15 +1792,15 @@ namespace WelviVio.HVAC
                 {
                     // Every vertical item joins the group of the first vertical item. A horizontal
                     // item never joins a vertical group, and the reverse is also true.
-                    if (eles[i].saOlEFbZVY())
+                    if (eles[i].IsVertical())
                     {
-                        if (eles[j].saOlEFbZVY())
+                        if (eles[j].IsVertical())
                         {
                             group.Add(eles[j]);
                             usedEles.Add(eles[j]);
                         }
                     }
-                    else if (!eles[j].saOlEFbZVY() && eles[i].tukZ9OXKht().IsParallel(eles[j].tukZ9OXKht().Line, 0.003490658503988659))
+                    else if (!eles[j].IsVertical() && eles[i].GetLocationLine().IsParallel(eles[j].GetLocationLine().Line, 0.003490658503988659))
                     {
                         group.Add(eles[j]);
                         usedEles.Add(eles[j]);
@@ -1825,8 +1825,8 @@ namespace WelviVio.HVAC
                 {
                     // Distances are recomputed on every comparison. This is a simple exchange sort
                     // in ascending order of distance from the point, done in place.
-                    double firstDistance = GetDistanceMm(eles[i].tukZ9OXKht(), point);
-                    double secondDistance = GetDistanceMm(eles[j].tukZ9OXKht(), point);
+                    double firstDistance = GetDistanceMm(eles[i].GetLocationLine(), point);
+                    double secondDistance = GetDistanceMm(eles[j].GetLocationLine(), point);
                     if (firstDistance > secondDistance)
                     {
                         temp = eles[i];
@@ -1860,23 +1860,23 @@ namespace WelviVio.HVAC
             XYZ markPoint = null;
             double eleWidth = 0;
             XYZ centerPoint = XYZ.Zero;
-            if (!ele.saOlEFbZVY())
+            if (!ele.IsVertical())
             {
-                HYLine line = ele.tukZ9OXKht();
+                HYLine line = ele.GetLocationLine();
                 line.MakeUnBound();
                 centerPoint = line.GetProject(point);
             }
-            else if (ele.wqyZzSEaPV().Count > 1)
+            else if (ele.GetPoints().Count > 1)
             {
                 // A vertical item's center is the midpoint of its first two points. With fewer
                 // points the center stays at the origin.
-                centerPoint = (ele.wqyZzSEaPV()[0] + ele.wqyZzSEaPV()[1]) / 2;
+                centerPoint = (ele.GetPoints()[0] + ele.GetPoints()[1]) / 2;
             }
             XYZ middlerVer = centerPoint.Subtract(point).Normalize();
-            switch (ele.WOLZrDwC6p())
+            switch (ele.GetOperatorType())
             {
                 case OperatorType.Wall:
-                    eleWidth = (ele.Y66ZBbBLii() as Wall).Width;
+                    eleWidth = (ele.GetElement() as Wall).Width;
                     // -middlerVer points back toward the reference point, so half the width moves
                     // the mark to the element's near face.
                     markPoint = centerPoint.Add(eleWidth / 2 * (-middlerVer));
@@ -1887,19 +1887,19 @@ namespace WelviVio.HVAC
                 case OperatorType.Pipe:
                     // For a pipe the width is whatever GetWeightOrDiameter returns, and half of it
                     // shifts the point to the near side.
-                    eleWidth = new HYPiping<Pipe>(ele.Y66ZBbBLii() as Pipe).GetWeightOrDiameter();
+                    eleWidth = new HYPiping<Pipe>(ele.GetElement() as Pipe).GetWeightOrDiameter();
                     markPoint = centerPoint.Add(eleWidth / 2 * (-middlerVer));
                     break;
                 case OperatorType.Duct:
-                    eleWidth = HYRevitTools.getDuctWidth(ele.Y66ZBbBLii() as Duct);
+                    eleWidth = HYRevitTools.getDuctWidth(ele.GetElement() as Duct);
                     markPoint = centerPoint.Add(eleWidth / 2 * (-middlerVer));
                     break;
                 case OperatorType.CableTray:
-                    eleWidth = (ele.Y66ZBbBLii() as CableTray).Width;
+                    eleWidth = (ele.GetElement() as CableTray).Width;
                     markPoint = centerPoint.Add(eleWidth / 2 * (-middlerVer));
                     break;
                 case OperatorType.StructuralFraming:
-                    string code = ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1398)).AsValueString();
+                    string code = ele.GetElement().GetParameter(StringResources.Strings.GetString(1398)).AsValueString();
                     string[] arrStr = null;
                     if (code.Contains('x')) arrStr = code.Split('x');
                     else if (code.Contains('X')) arrStr = code.Split('X');
@@ -1918,7 +1918,7 @@ namespace WelviVio.HVAC
                     }
                     break;
                 case OperatorType.Column:
-                    string columnCode = ele.Y66ZBbBLii().GetParameter(StringResources.Strings.OMFmFHOLVA(1398)).AsValueString();
+                    string columnCode = ele.GetElement().GetParameter(StringResources.Strings.GetString(1398)).AsValueString();
                     string[] columnArr = null;
                     if (columnCode.Contains('x')) columnArr = columnCode.Split('x');
                     else if (columnCode.Contains('X')) columnArr = columnCode.Split('X');
@@ -1932,16 +1932,16 @@ namespace WelviVio.HVAC
                     }
                     break;
                 case OperatorType.Hole:
-                    Element holeElement = ele.Y66ZBbBLii();
-                    string openningType = holeElement.GetParameter(StringResources.Strings.OMFmFHOLVA(1398)).AsValueString();
+                    Element holeElement = ele.GetElement();
+                    string openningType = holeElement.GetParameter(StringResources.Strings.GetString(1398)).AsValueString();
                     double holeWidth = 0;
-                    if (openningType.Contains(StringResources.Strings.OMFmFHOLVA(1410)))
+                    if (openningType.Contains(StringResources.Strings.GetString(1410)))
                     {
-                        holeWidth = Convert.ToDouble(holeElement.GetParameter(StringResources.Strings.OMFmFHOLVA(11594)).AsValueString()) * 2;
+                        holeWidth = Convert.ToDouble(holeElement.GetParameter(StringResources.Strings.GetString(11594)).AsValueString()) * 2;
                     }
                     else
                     {
-                        holeWidth = Convert.ToDouble(holeElement.GetParameter(StringResources.Strings.OMFmFHOLVA(1452)).AsValueString());
+                        holeWidth = Convert.ToDouble(holeElement.GetParameter(StringResources.Strings.GetString(1452)).AsValueString());
                     }
                     // Negative hole widths leave the mark unset.
                     if (!(holeWidth < 0))
@@ -2035,10 +2035,10 @@ namespace WelviVio.HVAC
             }
             for (int k = 0; k < eles.Count; k++)
             {
-                if ((eles[k].Y66ZBbBLii().Location as LocationPoint) != null)
+                if ((eles[k].GetElement().Location as LocationPoint) != null)
                 {
                     //转投影坐标系
-                    XYZ pointInView = ProjectPointToPlane((eles[k].Y66ZBbBLii().Location as LocationPoint).Point, plane);
+                    XYZ pointInView = ProjectPointToPlane((eles[k].GetElement().Location as LocationPoint).Point, plane);
                     if (rptPData.Count > 0)
                     {
                         flag = false;
@@ -2061,20 +2061,20 @@ namespace WelviVio.HVAC
                 {
                     XYZ xyz3 = new XYZ();
                     XYZ xyz4 = new XYZ();
-                    if (eles[k].Y66ZBbBLii() is Grid)
+                    if (eles[k].GetElement() is Grid)
                     {
-                        xyz3 = (eles[k].Y66ZBbBLii() as Grid).Curve.GetEndPoint(0);
-                        xyz4 = (eles[k].Y66ZBbBLii() as Grid).Curve.GetEndPoint(1);
+                        xyz3 = (eles[k].GetElement() as Grid).Curve.GetEndPoint(0);
+                        xyz4 = (eles[k].GetElement() as Grid).Curve.GetEndPoint(1);
                     }
                     else
                     {
-                        if (eles[k].Y66ZBbBLii() is Floor)
+                        if (eles[k].GetElement() is Floor)
                         {
                             // Floors are neither recorded nor removed by this pass.
                             continue;
                         }
-                        xyz3 = ((eles[k].Y66ZBbBLii().Location as LocationCurve).Curve.GetEndPoint(0));
-                        xyz4 = ((eles[k].Y66ZBbBLii().Location as LocationCurve).Curve.GetEndPoint(1));
+                        xyz3 = ((eles[k].GetElement().Location as LocationCurve).Curve.GetEndPoint(0));
+                        xyz4 = ((eles[k].GetElement().Location as LocationCurve).Curve.GetEndPoint(1));
                     }
                     XYZ xyz5 = ProjectPointToPlane(xyz3, plane);
                     XYZ xyz6 = ProjectPointToPlane(xyz4, plane);
@@ -2142,7 +2142,7 @@ namespace WelviVio.HVAC
         /// 计算构件与标记线的标记点并加入集合
         /// </summary>
         /// <returns></returns>
-        public static bool TryAddElementMark(ref IList<SectionElement> eles, ElemAndDoc pipePointData, bool canEnterBim, HYLine line, OperatorType operatorType,
+        public static bool TryAddElementMark(ref IList<SectionElement> eles, ElemAndDoc pipePointData, bool isLinked, HYLine line, OperatorType operatorType,
     Document doc, FormQuickLocate form, Dictionary<string, double> dictLevelHeigt, Plane pPlane)
         {
             //垂直直线 对水平没有影响
@@ -2201,19 +2201,19 @@ namespace WelviVio.HVAC
                 bool hasTopOffsetParam = false;
                 foreach (var item in parameters)
                 {
-                    if (item.Definition.Name == StringResources.Strings.OMFmFHOLVA(1000))
+                    if (item.Definition.Name == StringResources.Strings.GetString(1000))
                     {
                         hasBaseLevNameParam = true;
                     }
-                    if (item.Definition.Name == StringResources.Strings.OMFmFHOLVA(1012))
+                    if (item.Definition.Name == StringResources.Strings.GetString(1012))
                     {
                         hasTopLevNameParam = true;
                     }
-                    if (item.Definition.Name == StringResources.Strings.OMFmFHOLVA(1024))
+                    if (item.Definition.Name == StringResources.Strings.GetString(1024))
                     {
                         hasBaseOffsetParam = true;
                     }
-                    if (item.Definition.Name == StringResources.Strings.OMFmFHOLVA(1036))
+                    if (item.Definition.Name == StringResources.Strings.GetString(1036))
                     {
                         hasTopOffsetParam = true;
                     }
@@ -2222,16 +2222,16 @@ namespace WelviVio.HVAC
                 {
                     return false;
                 }
-                string baseLevelName = (ele.GetParameter(StringResources.Strings.OMFmFHOLVA(1000)).AsValueString());
-                string topLevelName = (ele.GetParameter(StringResources.Strings.OMFmFHOLVA(1012)).AsValueString());
+                string baseLevelName = (ele.GetParameter(StringResources.Strings.GetString(1000)).AsValueString());
+                string topLevelName = (ele.GetParameter(StringResources.Strings.GetString(1012)).AsValueString());
                 if (!dictLevelHeigt.ContainsKey(baseLevelName) || !dictLevelHeigt.ContainsKey(topLevelName))
                 {
                     return false;
                 }
                 // Rounded level elevation plus offset, divided by 304.8 mm per foot. For example,
                 // a sum of 4200 gives ≈ 13.78.
-                double downHeight = Math.Round(dictLevelHeigt[baseLevelName] + Convert.ToDouble(ele.GetParameter(StringResources.Strings.OMFmFHOLVA(1024)).AsValueString())) / 304.8;
-                double upHeight = Math.Round(dictLevelHeigt[topLevelName] + Convert.ToDouble(ele.GetParameter(StringResources.Strings.OMFmFHOLVA(1036)).AsValueString())) / 304.8;
+                double downHeight = Math.Round(dictLevelHeigt[baseLevelName] + Convert.ToDouble(ele.GetParameter(StringResources.Strings.GetString(1024)).AsValueString())) / 304.8;
+                double upHeight = Math.Round(dictLevelHeigt[topLevelName] + Convert.ToDouble(ele.GetParameter(StringResources.Strings.GetString(1036)).AsValueString())) / 304.8;
 
                 XYZ originPoint = (ele.Location as LocationPoint).Point;
                 x = Line.CreateBound(new XYZ(originPoint.X, originPoint.Y, downHeight), new XYZ(originPoint.X, originPoint.Y, upHeight));
@@ -2255,7 +2255,7 @@ namespace WelviVio.HVAC
             List<Curve> newEdges = new List<Curve>();
 
             //如果是链接模型
-            if (canEnterBim)
+            if (isLinked)
             {
                 foreach (Curve c in edges)
                 {
@@ -2330,11 +2330,11 @@ namespace WelviVio.HVAC
                 // to for testing.
                 returnPot.Add(new XYZ(centerProject.X, centerProject.Y, lineOriginZ));
                 SectionElement pipeModel = new SectionElement();
-                pipeModel.mrLldmPgNS(isVerLine);
-                pipeModel.n2TZRenMN5(ele);
-                pipeModel.DIpZwrgA1v(operatorType);
-                pipeModel.aDllVXIVx5(returnPot);
-                pipeModel.OgTlfwNC3i(canEnterBim);
+                pipeModel.SetVertical(isVerLine);
+                pipeModel.SetElement(ele);
+                pipeModel.SetOperatorType(operatorType);
+                pipeModel.SetPoints(returnPot);
+                pipeModel.SetLinked(isLinked);
                 eles.Add(pipeModel);
             }
             else
@@ -2386,11 +2386,11 @@ namespace WelviVio.HVAC
                 }
 
                 SectionElement pipeModel = new SectionElement();
-                pipeModel.mrLldmPgNS(isVerLine);
-                pipeModel.n2TZRenMN5(ele);
-                pipeModel.DIpZwrgA1v(operatorType);
-                pipeModel.aDllVXIVx5(temOriginPoints);
-                pipeModel.OgTlfwNC3i(canEnterBim);
+                pipeModel.SetVertical(isVerLine);
+                pipeModel.SetElement(ele);
+                pipeModel.SetOperatorType(operatorType);
+                pipeModel.SetPoints(temOriginPoints);
+                pipeModel.SetLinked(isLinked);
                 eles.Add(pipeModel);
             }
             return true;
@@ -2407,16 +2407,16 @@ namespace WelviVio.HVAC
         {
             // The schema is looked up by GUID and built only the first time. Later calls reuse it,
             // so its fields must stay unchanged while that GUID is in use.
-            Schema schema = Schema.Lookup(new Guid(StringResources.Strings.OMFmFHOLVA(11606)));
+            Schema schema = Schema.Lookup(new Guid(StringResources.Strings.GetString(11606)));
             if (schema == null)
             {
 
-                SchemaBuilder schemaBuilder = new SchemaBuilder(new Guid(StringResources.Strings.OMFmFHOLVA(11606)));
+                SchemaBuilder schemaBuilder = new SchemaBuilder(new Guid(StringResources.Strings.GetString(11606)));
                 schemaBuilder.SetReadAccessLevel(AccessLevel.Public);
                 schemaBuilder.SetWriteAccessLevel(AccessLevel.Public);
-                schemaBuilder.SetVendorId(StringResources.Strings.OMFmFHOLVA(11682));
-                schemaBuilder.AddMapField(StringResources.Strings.OMFmFHOLVA(11694), typeof(string), typeof(string));
-                schemaBuilder.SetSchemaName(StringResources.Strings.OMFmFHOLVA(11718));
+                schemaBuilder.SetVendorId(StringResources.Strings.GetString(11682));
+                schemaBuilder.AddMapField(StringResources.Strings.GetString(11694), typeof(string), typeof(string));
+                schemaBuilder.SetSchemaName(StringResources.Strings.GetString(11718));
                 schema = schemaBuilder.Finish();
             }
             Entity entity = e.GetEntity(schema);
@@ -2425,7 +2425,7 @@ namespace WelviVio.HVAC
             {
                 entity = new Entity(schema);
             }
-            Field keyField = schema.GetField(StringResources.Strings.OMFmFHOLVA(11694));
+            Field keyField = schema.GetField(StringResources.Strings.GetString(11694));
             if (keyField != null && entity != null)
             {
                 // With needErase, the value stored under the first existing key is joined in front
@@ -2439,7 +2439,7 @@ namespace WelviVio.HVAC
                         string orginValue = orginFieldValue[orginKey];
                         string valueKey = value.Keys.FirstOrDefault();
                         string valueValue = value[valueKey];
-                        string orginAndNewString = string.Join(StringResources.Strings.OMFmFHOLVA(1470), new[] { orginValue, valueValue });
+                        string orginAndNewString = string.Join(StringResources.Strings.GetString(1470), new[] { orginValue, valueValue });
                         value[valueKey] = orginAndNewString;
                     }
                 }
@@ -2456,7 +2456,7 @@ namespace WelviVio.HVAC
             string result = string.Empty;
             // A null point gives an empty string, never null.
             if (orginPoint == null) return result;
-            return string.Format(StringResources.Strings.OMFmFHOLVA(11742), orginPoint.X, orginPoint.Y, orginPoint.Z);
+            return string.Format(StringResources.Strings.GetString(11742), orginPoint.X, orginPoint.Y, orginPoint.Z);
         }
 
         /// <summary>
@@ -2472,14 +2472,14 @@ namespace WelviVio.HVAC
                 return;
             // Each type list is a snapshot taken before any removal. Items taken out of group
             // earlier still appear in these lists.
-            IList<SectionElement> grid = group.Where(o => o.WOLZrDwC6p() == OperatorType.Grid).ToList();
-            IList<SectionElement> pip = group.Where(o => o.WOLZrDwC6p() == OperatorType.Pipe).ToList();
-            IList<SectionElement> wall = group.Where(o => o.WOLZrDwC6p() == OperatorType.Wall).ToList();
-            IList<SectionElement> dut = group.Where(o => o.WOLZrDwC6p() == OperatorType.Duct).ToList();
-            IList<SectionElement> cableTray = group.Where(o => o.WOLZrDwC6p() == OperatorType.CableTray).ToList();
-            IList<SectionElement> struFram = group.Where(o => o.WOLZrDwC6p() == OperatorType.StructuralFraming).ToList();
-            IList<SectionElement> columns = group.Where(o => o.WOLZrDwC6p() == OperatorType.Column).ToList();
-            IList<SectionElement> holes = group.Where(o => o.WOLZrDwC6p() == OperatorType.Hole).ToList();
+            IList<SectionElement> grid = group.Where(o => o.GetOperatorType() == OperatorType.Grid).ToList();
+            IList<SectionElement> pip = group.Where(o => o.GetOperatorType() == OperatorType.Pipe).ToList();
+            IList<SectionElement> wall = group.Where(o => o.GetOperatorType() == OperatorType.Wall).ToList();
+            IList<SectionElement> dut = group.Where(o => o.GetOperatorType() == OperatorType.Duct).ToList();
+            IList<SectionElement> cableTray = group.Where(o => o.GetOperatorType() == OperatorType.CableTray).ToList();
+            IList<SectionElement> struFram = group.Where(o => o.GetOperatorType() == OperatorType.StructuralFraming).ToList();
+            IList<SectionElement> columns = group.Where(o => o.GetOperatorType() == OperatorType.Column).ToList();
+            IList<SectionElement> holes = group.Where(o => o.GetOperatorType() == OperatorType.Hole).ToList();
 
             IList<SectionElement> eleHaveSamePulyLine = new List<SectionElement>();
             double bgetw = 0;
@@ -2488,12 +2488,12 @@ namespace WelviVio.HVAC
             {
                 for (int i = 0; i < pip.Count; i++)
                 {
-                    if (pip[i].saOlEFbZVY()) continue;
+                    if (pip[i].IsVertical()) continue;
                     for (int j = i + 1; j < pip.Count; j++)
                     {
                         // Of two collinear runs, the later one is dropped and the earlier one is
                         // kept. Vertical pipes are never compared as the first item.
-                        if (pip[i].tukZ9OXKht().IsLineOnLine(pip[j].tukZ9OXKht().Line))
+                        if (pip[i].GetLocationLine().IsLineOnLine(pip[j].GetLocationLine().Line))
                         {
                             if (!eleHaveSamePulyLine.Contains(pip[j]))
                                 eleHaveSamePulyLine.Add(pip[j]);
@@ -2516,7 +2516,7 @@ namespace WelviVio.HVAC
                 {
                     for (int j = i + 1; j < grid.Count; j++)
                     {
-                        if (grid[i].tukZ9OXKht().IsLineOnLine(grid[j].tukZ9OXKht().Line))
+                        if (grid[i].GetLocationLine().IsLineOnLine(grid[j].GetLocationLine().Line))
                         {
                             if (!eleHaveSamePulyLine.Contains(grid[j]))
                                 eleHaveSamePulyLine.Add(grid[j]);
@@ -2534,11 +2534,11 @@ namespace WelviVio.HVAC
                 eleHaveSamePulyLine.Clear();
                 for (int i = 0; i < dut.Count; i++)
                 {
-                    if (dut[i].saOlEFbZVY()) continue;
+                    if (dut[i].IsVertical()) continue;
                     for (int j = i + 1; j < dut.Count; j++)
                     {
-                        if (dut[j].saOlEFbZVY()) continue;
-                        if (dut[i].tukZ9OXKht().IsLineOnLine(dut[j].tukZ9OXKht().Line))
+                        if (dut[j].IsVertical()) continue;
+                        if (dut[i].GetLocationLine().IsLineOnLine(dut[j].GetLocationLine().Line))
                         {
                             if (!eleHaveSamePulyLine.Contains(dut[j]))
                                 eleHaveSamePulyLine.Add(dut[j]);
@@ -2558,7 +2558,7 @@ namespace WelviVio.HVAC
                 {
                     for (int j = i + 1; j < wall.Count; j++)
                     {
-                        if (wall[i].tukZ9OXKht().IsLineOnLine(wall[j].tukZ9OXKht().Line))
+                        if (wall[i].GetLocationLine().IsLineOnLine(wall[j].GetLocationLine().Line))
                         {
                             if (!eleHaveSamePulyLine.Contains(wall[j]))
                                 eleHaveSamePulyLine.Add(wall[j]);
@@ -2576,11 +2576,11 @@ namespace WelviVio.HVAC
                 eleHaveSamePulyLine.Clear();
                 for (int i = 0; i < cableTray.Count; i++)
                 {
-                    if (cableTray[i].saOlEFbZVY()) continue;
+                    if (cableTray[i].IsVertical()) continue;
                     for (int j = i + 1; j < cableTray.Count; j++)
                     {
-                        if (cableTray[j].saOlEFbZVY()) continue;
-                        if (cableTray[i].tukZ9OXKht().IsLineOnLine(cableTray[j].tukZ9OXKht().Line))
+                        if (cableTray[j].IsVertical()) continue;
+                        if (cableTray[i].GetLocationLine().IsLineOnLine(cableTray[j].GetLocationLine().Line))
                         {
                             if (!eleHaveSamePulyLine.Contains(cableTray[j]))
                                 eleHaveSamePulyLine.Add(cableTray[j]);
@@ -2599,10 +2599,10 @@ namespace WelviVio.HVAC
                 // trays are passed to Remove again. Items already removed are left alone.
                 for (int i = 0; i < struFram.Count; i++)
                 {
-                    if (struFram[i].saOlEFbZVY()) continue;
+                    if (struFram[i].IsVertical()) continue;
                     for (int j = i + 1; j < struFram.Count; j++)
                     {
-                        if (struFram[i].tukZ9OXKht().IsLineOnLine(struFram[j].tukZ9OXKht().Line))
+                        if (struFram[i].GetLocationLine().IsLineOnLine(struFram[j].GetLocationLine().Line))
                         {
                             if (!eleHaveSamePulyLine.Contains(struFram[j]))
                                 eleHaveSamePulyLine.Add(struFram[j]);
@@ -2619,10 +2619,10 @@ namespace WelviVio.HVAC
             {
                 for (int i = 0; i < columns.Count; i++)
                 {
-                    if (columns[i].saOlEFbZVY()) continue;
+                    if (columns[i].IsVertical()) continue;
                     for (int j = i + 1; j < columns.Count; j++)
                     {
-                        if (columns[i].tukZ9OXKht().IsLineOnLine(columns[j].tukZ9OXKht().Line))
+                        if (columns[i].GetLocationLine().IsLineOnLine(columns[j].GetLocationLine().Line))
                         {
                             if (!eleHaveSamePulyLine.Contains(columns[j]))
                                 eleHaveSamePulyLine.Add(columns[j]);
@@ -2642,7 +2642,7 @@ namespace WelviVio.HVAC
                 {
                     for (int j = i + 1; j < holes.Count; j++)
                     {
-                        if (holes[i].tukZ9OXKht().IsLineOnLine(holes[j].tukZ9OXKht().Line))
+                        if (holes[i].GetLocationLine().IsLineOnLine(holes[j].GetLocationLine().Line))
                         {
                             if (!eleHaveSamePulyLine.Contains(holes[j]))
                                 eleHaveSamePulyLine.Add(holes[j]);
@@ -2657,10 +2657,10 @@ namespace WelviVio.HVAC
             //墙厚范围内的轴网
             if (pNum == 0)
             {
-                foreach (var item in group.Where(o => o.WOLZrDwC6p() == OperatorType.Wall).ToList())
+                foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.Wall).ToList())
                 {
-                    bgetw = ((item.Y66ZBbBLii() as Wall).Width);
-                    HYLine line = item.tukZ9OXKht();
+                    bgetw = ((item.GetElement() as Wall).Width);
+                    HYLine line = item.GetLocationLine();
                     XYZ zPoint = (line.StartPoint + line.EndPoint) / 2;
                     line.MakeUnBound();
                     XYZ middlerVer = (line.GetProject(point).Subtract(point)).Normalize();
@@ -2669,94 +2669,94 @@ namespace WelviVio.HVAC
                     // This segment crosses the run at its midpoint and is as long as the width,
                     // half on each side toward and away from the point.
                     HYLine xx = new HYLine(pPoint, pPointLeft);//这是界线
-                    foreach (var gridItem in group.Where(o => o.WOLZrDwC6p() == OperatorType.Grid).ToList())
+                    foreach (var gridItem in group.Where(o => o.GetOperatorType() == OperatorType.Grid).ToList())
                     {
-                        if (xx.IntersectionPoint(gridItem.tukZ9OXKht().Line) != null)
+                        if (xx.IntersectionPoint(gridItem.GetLocationLine().Line) != null)
                         {
                             // Items are matched by their Element, so every entry that wraps the
                             // same element is removed.
-                            group.Remove(group.FirstOrDefault(o => o.Y66ZBbBLii() == gridItem.Y66ZBbBLii()));
+                            group.Remove(group.FirstOrDefault(o => o.GetElement() == gridItem.GetElement()));
                         }
                     }
                 }
             }
             //风管宽度范围内的构件
-            foreach (var itemp in group.Where(o => o.WOLZrDwC6p() == OperatorType.Duct).ToList())
+            foreach (var itemp in group.Where(o => o.GetOperatorType() == OperatorType.Duct).ToList())
             {
                 // Vertical ducts are neither used to remove others nor removed by duct ones.
-                if (itemp.saOlEFbZVY()) continue;
-                bgetw = HYRevitTools.GetDuctWidthorDiameter(itemp.Y66ZBbBLii() as Duct);
-                HYLine line = itemp.tukZ9OXKht();
+                if (itemp.IsVertical()) continue;
+                bgetw = HYRevitTools.GetDuctWidthorDiameter(itemp.GetElement() as Duct);
+                HYLine line = itemp.GetLocationLine();
                 XYZ zPoint = (line.StartPoint + line.EndPoint) / 2;
                 line.MakeUnBound();
                 XYZ middlerVer = (line.GetProject(point).Subtract(point)).Normalize();
                 XYZ pPoint = zPoint.Add(bgetw / 2 * (-middlerVer));
                 XYZ pPointLeft = zPoint.Add(bgetw / 2 * (middlerVer));
                 HYLine xx = new HYLine(pPoint, pPointLeft);//这是界线
-                foreach (var item in group.Where(o => o.WOLZrDwC6p() == OperatorType.Grid).ToList())
+                foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.Grid).ToList())
                 {
-                    if (xx.IntersectionPoint(item.tukZ9OXKht().Line) != null)
+                    if (xx.IntersectionPoint(item.GetLocationLine().Line) != null)
                     {
-                        group.Remove(group.FirstOrDefault(o => o.Y66ZBbBLii() == item.Y66ZBbBLii()));
+                        group.Remove(group.FirstOrDefault(o => o.GetElement() == item.GetElement()));
                     }
                 }
-                foreach (var item in group.Where(o => o.WOLZrDwC6p() == OperatorType.Pipe).ToList())
+                foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.Pipe).ToList())
                 {
-                    if (!item.saOlEFbZVY() && xx.IntersectionPoint(item.tukZ9OXKht().Line) != null)
+                    if (!item.IsVertical() && xx.IntersectionPoint(item.GetLocationLine().Line) != null)
                     {
-                        group.Remove(group.FirstOrDefault(o => o.Y66ZBbBLii() == item.Y66ZBbBLii()));
+                        group.Remove(group.FirstOrDefault(o => o.GetElement() == item.GetElement()));
                     }
                 }
                 // The duct doing the removing is left out by element, so it never removes itself.
-                foreach (var item in group.Where(o => o.WOLZrDwC6p() == OperatorType.Duct && o.Y66ZBbBLii() != itemp.Y66ZBbBLii()).ToList())
+                foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.Duct && o.GetElement() != itemp.GetElement()).ToList())
                 {
-                    if (!item.saOlEFbZVY() && xx.IntersectionPoint(item.tukZ9OXKht().Line) != null)
+                    if (!item.IsVertical() && xx.IntersectionPoint(item.GetLocationLine().Line) != null)
                     {
-                        group.Remove(group.FirstOrDefault(o => o.Y66ZBbBLii() == item.Y66ZBbBLii()));
+                        group.Remove(group.FirstOrDefault(o => o.GetElement() == item.GetElement()));
                     }
                 }
             }
             //桥架宽度范围内的构件
-            foreach (var itemp in group.Where(o => o.WOLZrDwC6p() == OperatorType.CableTray).ToList())
+            foreach (var itemp in group.Where(o => o.GetOperatorType() == OperatorType.CableTray).ToList())
             {
                 // The cast happens before the vertical check, but the width is only read for runs
                 // that are not vertical.
-                CableTray tempX = (itemp.Y66ZBbBLii() as CableTray);
-                if (itemp.saOlEFbZVY()) continue;
+                CableTray tempX = (itemp.GetElement() as CableTray);
+                if (itemp.IsVertical()) continue;
                 bgetw = tempX.Width;
-                HYLine line = itemp.tukZ9OXKht();
+                HYLine line = itemp.GetLocationLine();
                 XYZ zPoint = (line.StartPoint + line.EndPoint) / 2;
                 line.MakeUnBound();
                 XYZ middlerVer = (line.GetProject(point).Subtract(point)).Normalize();
                 XYZ pPoint = zPoint.Add(bgetw / 2 * (-middlerVer));
                 XYZ pPointLeft = zPoint.Add(bgetw / 2 * (middlerVer));
                 HYLine xx = new HYLine(pPoint, pPointLeft);//这是界线
-                foreach (var item in group.Where(o => o.WOLZrDwC6p() == OperatorType.Grid).ToList())
+                foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.Grid).ToList())
                 {
-                    if (xx.IntersectionPoint(item.tukZ9OXKht().Line) != null)
+                    if (xx.IntersectionPoint(item.GetLocationLine().Line) != null)
                     {
-                        group.Remove(group.FirstOrDefault(o => o.Y66ZBbBLii() == item.Y66ZBbBLii()));
+                        group.Remove(group.FirstOrDefault(o => o.GetElement() == item.GetElement()));
                     }
                 }
-                foreach (var item in group.Where(o => o.WOLZrDwC6p() == OperatorType.Pipe).ToList())
+                foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.Pipe).ToList())
                 {
-                    if (!item.saOlEFbZVY() && xx.IntersectionPoint(item.tukZ9OXKht().Line) != null)
+                    if (!item.IsVertical() && xx.IntersectionPoint(item.GetLocationLine().Line) != null)
                     {
-                        group.Remove(group.FirstOrDefault(o => o.Y66ZBbBLii() == item.Y66ZBbBLii()));
+                        group.Remove(group.FirstOrDefault(o => o.GetElement() == item.GetElement()));
                     }
                 }
-                foreach (var item in group.Where(o => o.WOLZrDwC6p() == OperatorType.Duct).ToList())
+                foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.Duct).ToList())
                 {
-                    if (!item.saOlEFbZVY() && xx.IntersectionPoint(item.tukZ9OXKht().Line) != null)
+                    if (!item.IsVertical() && xx.IntersectionPoint(item.GetLocationLine().Line) != null)
                     {
-                        group.Remove(group.FirstOrDefault(o => o.Y66ZBbBLii() == item.Y66ZBbBLii()));
+                        group.Remove(group.FirstOrDefault(o => o.GetElement() == item.GetElement()));
                     }
                 }
-                foreach (var item in group.Where(o => o.WOLZrDwC6p() == OperatorType.CableTray && o.Y66ZBbBLii() != itemp.Y66ZBbBLii()).ToList())
+                foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.CableTray && o.GetElement() != itemp.GetElement()).ToList())
                 {
-                    if (!item.saOlEFbZVY() && xx.IntersectionPoint(item.tukZ9OXKht().Line) != null)
+                    if (!item.IsVertical() && xx.IntersectionPoint(item.GetLocationLine().Line) != null)
                     {
-                        group.Remove(group.FirstOrDefault(o => o.Y66ZBbBLii() == item.Y66ZBbBLii()));
+                        group.Remove(group.FirstOrDefault(o => o.GetElement() == item.GetElement()));
                     }
                 }
             }

@@ -15,14 +15,9 @@ namespace WelviVio.HVAC
         private bool m_isLinked;
         private List<XYZ> m_points = new List<XYZ>();
 
-        public OperatorType WOLZrDwC6p()
+        public OperatorType GetOperatorType()
         {
             return m_type;
-        }
-
-        public Element Y66ZBbBLii()
-        {
-            return m_element;
         }
 
         public Element GetElement()
@@ -33,7 +28,7 @@ namespace WelviVio.HVAC
         /// <summary>
         /// 是否垂直
         /// </summary>
-        public bool saOlEFbZVY()
+        public bool IsVertical()
         {
             return m_isVertical;
         }
@@ -41,7 +36,7 @@ namespace WelviVio.HVAC
         /// <summary>
         /// 是否为链接模型中的构件
         /// </summary>
-        public bool dDklyuvon2()
+        public bool IsLinked()
         {
             return m_isLinked;
         }
@@ -49,7 +44,7 @@ namespace WelviVio.HVAC
         /// <summary>
         /// 构件的定位线（轴网线或定位曲线），每次新建
         /// </summary>
-        public HYLine tukZ9OXKht()
+        public HYLine GetLocationLine()
         {
             Curve curve = m_element is Grid ? (m_element as Grid).Curve : (m_element.Location as LocationCurve).Curve;
             return new HYLine(curve.GetEndPoint(0), curve.GetEndPoint(1));
@@ -58,32 +53,32 @@ namespace WelviVio.HVAC
         /// <summary>
         /// 标记点
         /// </summary>
-        public List<XYZ> wqyZzSEaPV()
+        public List<XYZ> GetPoints()
         {
             return m_points;
         }
 
-        public void mrLldmPgNS(bool isVertical)
+        public void SetVertical(bool isVertical)
         {
             m_isVertical = isVertical;
         }
 
-        public void n2TZRenMN5(Element element)
+        public void SetElement(Element element)
         {
             m_element = element;
         }
 
-        public void DIpZwrgA1v(OperatorType type)
+        public void SetOperatorType(OperatorType type)
         {
             m_type = type;
         }
 
-        public void aDllVXIVx5(List<XYZ> points)
+        public void SetPoints(List<XYZ> points)
         {
             m_points = points;
         }
 
-        public void OgTlfwNC3i(bool isLinked)
+        public void SetLinked(bool isLinked)
         {
             m_isLinked = isLinked;
         }
