@@ -339,12 +339,12 @@ namespace WelviVio.HVAC
         /// </summary>
         /// <param name="doc"></param>
         /// <param name="elems"></param>
-        /// <param name="ptLineStart"></param>
+        /// <param name="datumDir"></param>
         /// <param name="elemStart"></param>
         /// <param name="elemEnd"></param>
         /// <param name="bIsSection"></param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool GetVecDim(Document doc, List<Element> elems, XYZ ptLineStart,
+        private bool GetVecDim(Document doc, List<Element> elems, XYZ datumDir,
             ref Element elemStart, ref Element elemEnd, bool bIsSection)
         {
             XYZ ptViewDir = doc.ActiveView.ViewDirection;
@@ -361,7 +361,7 @@ namespace WelviVio.HVAC
             {
                 // In section views with floors or levels, sorting is forced to run along Z
                 // regardless of the passed direction.
-                ptLineStart = new XYZ(0, 0, 1);
+                datumDir = new XYZ(0, 0, 1);
             }
 
             Dictionary<ElementId, XYZ> dicElemPoints = new Dictionary<ElementId, XYZ>();
@@ -452,49 +452,49 @@ namespace WelviVio.HVAC
                 // the host's axis. Only the first such element is used.
                 if (elem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_GenericModel)
                 {
-                    Element elemNoHost = (elem as FamilyInstance).Document.GetElement(
+                    Element elemHost = elem.Document.GetElement(
                         (elem as FamilyInstance).Host.Id);
 
-                    if (elemNoHost.Location is LocationCurve)
+                    if (elemHost.Location is LocationCurve)
                     {
-                        ptLineStart = ((elemNoHost.Location as LocationCurve).Curve as Line).Direction;
+                        datumDir = ((elemHost.Location as LocationCurve).Curve as Line).Direction;
                         break;
                     }
                 }
             }
 
-            bool flag = false;
+            bool bReverse = false;
             // Points are sorted along the dominant axis of the direction. When that component is
             // negative the order is reversed, so the first point is always nearest the direction's
             // tail.
-            if (Math.Abs(ptLineStart.X) >= Math.Abs(ptLineStart.Y)
-                   && Math.Abs(ptLineStart.X) >= Math.Abs(ptLineStart.Z))
+            if (Math.Abs(datumDir.X) >= Math.Abs(datumDir.Y)
+                   && Math.Abs(datumDir.X) >= Math.Abs(datumDir.Z))
             {
                 listPoint = listPoint.OrderBy(x => x.X).ToList<XYZ>();
-                if (ptLineStart.X * -1 > 0)
+                if (datumDir.X * -1 > 0)
                 {
-                    flag = true;
+                    bReverse = true;
                 }
             }
-            else if (Math.Abs(ptLineStart.Y) >= Math.Abs(ptLineStart.X)
-                   && Math.Abs(ptLineStart.Y) >= Math.Abs(ptLineStart.Z))
+            else if (Math.Abs(datumDir.Y) >= Math.Abs(datumDir.X)
+                   && Math.Abs(datumDir.Y) >= Math.Abs(datumDir.Z))
             {
                 listPoint = listPoint.OrderBy(x => x.Y).ToList<XYZ>();
-                if (ptLineStart.Y * -1 > 0)
+                if (datumDir.Y * -1 > 0)
                 {
-                    flag = true;
+                    bReverse = true;
                 }
             }
             else
             {
                 listPoint = listPoint.OrderBy(x => x.Z).ToList<XYZ>();
-                if (ptLineStart.Z * -1 > 0)
+                if (datumDir.Z * -1 > 0)
                 {
-                    flag = true;
+                    bReverse = true;
                 }
             }
 
-            if (flag)//需要反向
+            if (bReverse)//需要反向
             {
                 listPoint.Reverse();
             }
@@ -796,7 +796,7 @@ namespace WelviVio.HVAC
                 // is 1 mm or shorter gets no location line. For example, a riser seen end-on
                 // projects to 0.002 ft × 304.8 ≈ 0.6 mm and is left without one. Callers must
                 // allow locationLine to stay unset while the method still returns true.
-                if (pt1.DistanceTo(pt2) * 304.8 > 1)
+                if (Common.FeetToMM(pt1.DistanceTo(pt2)) > 1)
                 {
                     locationLine = new HYLine(pt1, pt2);
                 }
@@ -966,7 +966,7 @@ namespace WelviVio.HVAC
 
                     // Only geometry instances can yield a line here. Plain solids or curves at the
                     // top level leave lineFind null and are skipped.
-                    if (lineFind != null || lineFind != null)
+                    if (lineFind != null)
                     {
                         string strRefId = lineFind.Reference.ConvertToStableRepresentation(baseMark.element.Document);
                         // The stable string is wrapped with the link prefix and fixed segments so
@@ -1424,21 +1424,21 @@ namespace WelviVio.HVAC
             // A single reference-key list is shared by all five collections. A face claimed by an
             // earlier collection is not added again by a later one.
             List<string> repeatRefStrArrs = new List<string>();
-            bool bIsExistFloor = IsSectionView(doc);
+            bool bIsSectionView = IsSectionView(doc);
             List<SectionDimData> listSectionDimData = SectionDimBuilder.CollectSectionDims(doc, false, lstElements,
                                                                ptStart, ptEnd, workPlane, formQuickLocateSetting,
-                                                              ref repeatRefStrArrs, bIsExistFloor);
+                                                              ref repeatRefStrArrs, bIsSectionView);
             List<SectionDimData> listSectionDimDataElevator = SectionDimBuilder.CollectSectionDims(doc, true, elevatorE,
-                                                                ptStart, ptEnd, workPlane, formQuickLocateSetting, ref repeatRefStrArrs, bIsExistFloor);
+                                                                ptStart, ptEnd, workPlane, formQuickLocateSetting, ref repeatRefStrArrs, bIsSectionView);
 
             List<SectionDimData> listSectionDimDataElevator1 = SectionDimBuilder.CollectSectionDims(doc, true, elevatorE1,
-                                                                 ptStart, ptEnd, workPlane, formQuickLocateSetting, ref repeatRefStrArrs, bIsExistFloor);
+                                                                 ptStart, ptEnd, workPlane, formQuickLocateSetting, ref repeatRefStrArrs, bIsSectionView);
 
             List<SectionDimData> listSectionDimDataElevatorSection = SectionDimBuilder.CollectSectionDims(doc, true, flrList,
-                                                                 ptStart, ptEnd, workPlane, formQuickLocateSetting, ref repeatRefStrArrs, bIsExistFloor);
+                                                                 ptStart, ptEnd, workPlane, formQuickLocateSetting, ref repeatRefStrArrs, bIsSectionView);
 
             List<SectionDimData> listSectionDimDataElevator2 = SectionDimBuilder.CollectSectionDims(doc, true, elevatorE2,
-                                                                 ptStart, ptEnd, workPlane, formQuickLocateSetting, ref repeatRefStrArrs, bIsExistFloor);
+                                                                 ptStart, ptEnd, workPlane, formQuickLocateSetting, ref repeatRefStrArrs, bIsSectionView);
 
             // Collinear duplicates are removed before grouping. Entries without a location line
             // are dropped here.
@@ -1446,23 +1446,23 @@ namespace WelviVio.HVAC
 
             List<SectionDimData> lstMaxGroup = SectionDimBuilder.LongestSectionDimList(SectionDimBuilder.GroupParallelSectionDims(listSectionDimData));
 
-            List<ElementId> lstOtherElementId = new List<ElementId>();
+            List<ElementId> lstMaxGroupIds = new List<ElementId>();
 
-            foreach (SectionDimData sUniqueeE in lstMaxGroup)
+            foreach (SectionDimData sMaxGroupE in lstMaxGroup)
             {
-                if (!lstOtherElementId.Contains(sUniqueeE.Element.Id))
+                if (!lstMaxGroupIds.Contains(sMaxGroupE.Element.Id))
                 {
-                    lstOtherElementId.Add(sUniqueeE.Element.Id);
+                    lstMaxGroupIds.Add(sMaxGroupE.Element.Id);
                 }
             }
 
-            List<ElementId> lstMaxElementId = new List<ElementId>();
+            List<ElementId> lstElevatorIds = new List<ElementId>();
 
             foreach (SectionDimData sElevatorE in listSectionDimDataElevator)
             {
-                if (!lstMaxElementId.Contains(sElevatorE.Element.Id))
+                if (!lstElevatorIds.Contains(sElevatorE.Element.Id))
                 {
-                    lstMaxElementId.Add(sElevatorE.Element.Id);
+                    lstElevatorIds.Add(sElevatorE.Element.Id);
                 }
             }
 
@@ -1472,7 +1472,7 @@ namespace WelviVio.HVAC
             // When the special set holds more distinct elements than the largest parallel group,
             // the special set's line becomes the common line. Otherwise the group's first line is
             // used.
-            if (lstMaxElementId.Count > lstOtherElementId.Count)
+            if (lstElevatorIds.Count > lstMaxGroupIds.Count)
             {
                 if (listSectionDimDataElevator1.Count > 0)
                 {
@@ -1575,7 +1575,7 @@ namespace WelviVio.HVAC
 
                     // Line entries without a projected point are left unprojected, because
                     // projecting a null point throws.
-                    if (lstMaxGroup[i].Type != OperatorType.Line || (object)lstMaxGroup[i].PointPro != null)
+                    if (lstMaxGroup[i].Type != OperatorType.Line || lstMaxGroup[i].PointPro != null)
                     {
                         lstMaxGroup[i].PointPro = lineLimit.Project(lstMaxGroup[i].PointPro).XYZPoint;
                         lstMaxGroup[i].PointProNew = lineLimit.Project(lstMaxGroup[i].PointProNew).XYZPoint;
@@ -1787,7 +1787,7 @@ namespace WelviVio.HVAC
                     HYLine hylineSection = new HYLine(GetProjectPointByPlane(ptStart, walPlane), GetProjectPointByPlane(ptEnd, walPlane));
                     XYZ dirSection = hylineSection.LineVector;
 
-                    XYZ lowestPoint = null;
+                    XYZ axisDir = null;
                     Plane planeProject = null;
 
                     // Views that look along a world axis get a projection plane behind the model;
@@ -1835,23 +1835,23 @@ namespace WelviVio.HVAC
 
                     if (Math.Abs(dirSection.X) >= Math.Abs(dirSection.Y) && Math.Abs(dirSection.X) >= Math.Abs(dirSection.Z))
                     {
-                        lowestPoint = new XYZ(1, 0, 0);
+                        axisDir = new XYZ(1, 0, 0);
                     }
                     else if (Math.Abs(dirSection.Y) >= Math.Abs(dirSection.X) && Math.Abs(dirSection.Y) >= Math.Abs(dirSection.Z))
                     {
-                        lowestPoint = new XYZ(0, 1, 0);
+                        axisDir = new XYZ(0, 1, 0);
                     }
                     else
                     {
-                        lowestPoint = new XYZ(0, 0, 1);
+                        axisDir = new XYZ(0, 0, 1);
                     }
 
                     // A vertical chain replaces line with an unbound line along Z through its
                     // origin.
                     if (bIsExistFloor && IsSectionView(doc))
                     {
-                        lowestPoint = new XYZ(0, 0, 1);
-                        line = Line.CreateUnbound(line.Origin, lowestPoint);
+                        axisDir = new XYZ(0, 0, 1);
+                        line = Line.CreateUnbound(line.Origin, axisDir);
                     }
 
                     GetVecDim(doc, listSection, ptTagDir, ref elemS, ref elemE, bIsExistFloor);
@@ -1923,8 +1923,7 @@ namespace WelviVio.HVAC
                                     }
                                     else
                                     {
-                                        Reference lineFindRef = new Reference(elem);
-                                        lstReferences.Append(lineFindRef);
+                                        lstReferences.Append(new Reference(elem));
                                     }
 
                                     continue;
@@ -2071,8 +2070,7 @@ namespace WelviVio.HVAC
                                 }
                                 else
                                 {
-                                    Reference lineFindRef = new Reference(elem);
-                                    lstReferences.Append(lineFindRef);
+                                    lstReferences.Append(new Reference(elem));
                                 }
                             }
                         }
@@ -2175,7 +2173,7 @@ namespace WelviVio.HVAC
         public void AddSecReference(ref ReferenceArray refArray, SectionDimData sectionDimData, bool VercialPipe,
                            Document doc, Plane plane, HYLine hyline, XYZ datumPoint, ref Line line,
                            ref Line lineSec, ref List<string> lstLinkRefsIds, Element elemS, Element elemE
-                           , FormQuickLocate frmQuickLocate, bool bIsExistFloor, bool bIsVertical, bool bExistLine
+                           , FormQuickLocate frmQuickLocate, bool bIsExistFloor, bool bIsshift, bool bIsVertical
                            , XYZ ptJudge, List<SectionDimData> lstMaxGroup)
         {
             XYZ ptViewRight = doc.ActiveView.RightDirection;
@@ -2217,23 +2215,23 @@ namespace WelviVio.HVAC
 
             if (nInxOther != -1)
             {
-                Element elemIng = lstMaxGroup[nInxOther].Element;
-                if (elemIng.Location is LocationCurve && (elemIng.Location as LocationCurve).Curve is Line)
+                Element elemOther = lstMaxGroup[nInxOther].Element;
+                if (elemOther.Location is LocationCurve && (elemOther.Location as LocationCurve).Curve is Line)
                 {
-                    pointSec = ((elemIng.Location as LocationCurve).Curve as Line).Origin;
+                    pointSec = ((elemOther.Location as LocationCurve).Curve as Line).Origin;
                 }
-                else if (elemIng.Location is LocationPoint)
+                else if (elemOther.Location is LocationPoint)
                 {
-                    pointSec = (elemIng.Location as LocationPoint).Point;
+                    pointSec = (elemOther.Location as LocationPoint).Point;
                 }
-                else if (elemIng is Grid)
+                else if (elemOther is Grid)
                 {
-                    pointSec = ((elemIng as Grid).Curve as Line).Origin;
+                    pointSec = ((elemOther as Grid).Curve as Line).Origin;
                 }
-                else if (elemIng is Level)
+                else if (elemOther is Level)
                 {
-                    pointSec = ((elemIng as Level).get_BoundingBox(doc.ActiveView).Max
-                        + ((elemIng as Level).get_BoundingBox(doc.ActiveView).Min)) * 0.5;
+                    pointSec = (elemOther.get_BoundingBox(doc.ActiveView).Max
+                        + (elemOther.get_BoundingBox(doc.ActiveView).Min)) * 0.5;
                 }
             }
 
@@ -2242,14 +2240,14 @@ namespace WelviVio.HVAC
             // after it, and -2 means undecided, as it stays when there is no other element or it
             // has no position.
             if (pointSec != null && sectionDimData.Element is Wall && (sectionDimData.Element.Location as LocationCurve).Curve is Line
-                && ((((sectionDimData.Element as Wall).Location as LocationCurve).Curve as Line).Direction).IsParallelTo(doc.ActiveView.ViewDirection))
+                && (((sectionDimData.Element.Location as LocationCurve).Curve as Line).Direction).IsParallelTo(doc.ActiveView.ViewDirection))
             {
-                XYZ viewOriginInt = (((sectionDimData.Element as Wall).Location as LocationCurve).Curve as Line).Origin;
+                XYZ wallOrigin = ((sectionDimData.Element.Location as LocationCurve).Curve as Line).Origin;
 
                 switch (nVecIndex)
                 {
                     case 1:
-                        if (pointSec.X <= viewOriginInt.X)
+                        if (pointSec.X <= wallOrigin.X)
                         {
                             ptDirInt = -1;
                         }
@@ -2259,7 +2257,7 @@ namespace WelviVio.HVAC
                         }
                         break;
                     case 2:
-                        if (pointSec.Y <= viewOriginInt.Y)
+                        if (pointSec.Y <= wallOrigin.Y)
                         {
                             ptDirInt = -1;
                         }
@@ -2339,7 +2337,7 @@ namespace WelviVio.HVAC
                         PlanarFace plannerface = face as PlanarFace;
                         // Curved faces, such as a round column's, are skipped.
                         if (plannerface == null) continue;
-                        XYZ planFace = plannerface.FaceNormal;
+                        XYZ faceNormal = plannerface.FaceNormal;
 
                         // The start element keeps only faces on one side. When ptDirInt is -1 that
                         // is the negative side. For other decided values it is the positive side.
@@ -2350,22 +2348,22 @@ namespace WelviVio.HVAC
                             {
                                 if (ptDirInt == -1)
                                 {
-                                    if (planFace.X > 0 || planFace.Y > 0)
+                                    if (faceNormal.X > 0 || faceNormal.Y > 0)
                                     {
                                         continue;
                                     }
-                                    if (planFace.Z > 0)
+                                    if (faceNormal.Z > 0)
                                     {
                                         continue;
                                     }
                                 }
                                 else if (ptDirInt != -2)
                                 {
-                                    if (planFace.X < 0 || planFace.Y < 0)
+                                    if (faceNormal.X < 0 || faceNormal.Y < 0)
                                     {
                                         continue;
                                     }
-                                    if (planFace.Z < 0)
+                                    if (faceNormal.Z < 0)
                                     {
                                         continue;
                                     }
@@ -2373,7 +2371,7 @@ namespace WelviVio.HVAC
                             }
                             else
                             {
-                                if (planFace.X < 0 || planFace.Y < 0 || planFace.Z < 0)
+                                if (faceNormal.X < 0 || faceNormal.Y < 0 || faceNormal.Z < 0)
                                 {
                                     continue;
                                 }
@@ -2388,22 +2386,22 @@ namespace WelviVio.HVAC
                             {
                                 if (ptDirInt == -1)
                                 {
-                                    if (planFace.X > 0 || planFace.Y > 0)
+                                    if (faceNormal.X > 0 || faceNormal.Y > 0)
                                     {
                                         continue;
                                     }
-                                    if (planFace.Z > 0)
+                                    if (faceNormal.Z > 0)
                                     {
                                         continue;
                                     }
                                 }
                                 else if (ptDirInt != -2)
                                 {
-                                    if (planFace.X < 0 || planFace.Y < 0)
+                                    if (faceNormal.X < 0 || faceNormal.Y < 0)
                                     {
                                         continue;
                                     }
-                                    if (planFace.Z < 0)
+                                    if (faceNormal.Z < 0)
                                     {
                                         continue;
                                     }
@@ -2411,7 +2409,7 @@ namespace WelviVio.HVAC
                             }
                             else
                             {
-                                if (planFace.X > 0 || planFace.Y > 0 || planFace.Z > 0)
+                                if (faceNormal.X > 0 || faceNormal.Y > 0 || faceNormal.Z > 0)
                                 {
                                     continue;
                                 }
@@ -2420,7 +2418,7 @@ namespace WelviVio.HVAC
 
                         // 0.6 rad (about 34°) of the judging axis, in either sense, keeps faces
                         // that cross the chain.
-                        if (ptJudge.AngleTo(planFace) < 0.6 || ptJudge.AngleTo(planFace * -1) < 0.6)
+                        if (ptJudge.AngleTo(faceNormal) < 0.6 || ptJudge.AngleTo(faceNormal * -1) < 0.6)
                         {
                             if (plannerface.Reference != null)
                             {
@@ -2837,26 +2835,26 @@ namespace WelviVio.HVAC
         public List<Element> GetElemsOfComprhsivPipeline(Document doc, BuiltInCategory buildInCategory)
         {
             List<Element> lstElemsRes = new List<Element>();
-            List<Element> lstHost = new List<Element>();
+            List<Element> lstLinks = new List<Element>();
             List<Element> lstElemsNew = new List<Element>();
             // Only link instances in the active view are searched. Host elements come from the
             // whole document, not just the view.
-            lstHost = new FilteredElementCollector(doc, doc.ActiveView.Id)
+            lstLinks = new FilteredElementCollector(doc, doc.ActiveView.Id)
             .OfCategory(BuiltInCategory.OST_RvtLinks).WhereElementIsNotElementType().ToElements().ToList<Element>();
 
             FilteredElementCollector col = new FilteredElementCollector(doc);
             lstElemsNew = col.OfCategory(buildInCategory).WhereElementIsNotElementType().ToElements().ToList<Element>();
             lstElemsRes.AddRange(lstElemsNew);
 
-            if (lstHost.Count > 0)
+            if (lstLinks.Count > 0)
             {
                 List<Element> lstElemLink = new List<Element>();
-                foreach (Element elemHost in lstHost)
+                foreach (Element elemLink in lstLinks)
                 {
                     lstElemLink.Clear();
                     // An unloaded link returns a null document and is skipped.
-                    if ((elemHost as RevitLinkInstance).GetLinkDocument() == null) continue;
-                    FilteredElementCollector fec = new FilteredElementCollector((elemHost as RevitLinkInstance).GetLinkDocument());
+                    if ((elemLink as RevitLinkInstance).GetLinkDocument() == null) continue;
+                    FilteredElementCollector fec = new FilteredElementCollector((elemLink as RevitLinkInstance).GetLinkDocument());
                     lstElemLink = fec.OfCategory(buildInCategory).WhereElementIsNotElementType().ToElements().ToList<Element>();
                     lstElemsRes.AddRange(lstElemLink);
                 }
@@ -3049,7 +3047,7 @@ namespace WelviVio.HVAC
             }
 
             Curve curElement = null;
-            string strArrowDir = string.Empty;
+            string strMidPt = string.Empty;
             string strJson = string.Empty;
             string strjsonOut = string.Empty;
             IList<int> dimIds = null;
@@ -3072,10 +3070,10 @@ namespace WelviVio.HVAC
                 // The dimension ids are joined with a fixed separator. Readers must split on
                 // exactly this string.
                 strjsonOut = string.Join("@h8%n9)", dimIds);
-                strArrowDir = SectionDimBuilder.FormatXYZ(midPt);
+                strMidPt = SectionDimBuilder.FormatXYZ(midPt);
                 // The key has the form "<element id>[]<formatted midpoint>". The midpoint records
                 // where the element was when the dimensions were made.
-                strJson = string.Format("{0}[]{1}", lineEle.Id.IntegerValue.ToString(), strArrowDir);
+                strJson = string.Format("{0}[]{1}", lineEle.Id.IntegerValue.ToString(), strMidPt);
                 dictrs.Add(strJson, strjsonOut);
 
                 SectionDimBuilder.StoreStringMap(lineEle, dictrs, true);
