@@ -115,7 +115,7 @@ namespace WelviVio.HVAC
                         lstElement.Clear();
                     }
                     count++;
-                    MultipePipeDimData lst = null;
+                    MultipePipeDimData formData = null;
                     if (multipeForm.rdoSelect.Checked) //选择对象
                     {
                         entQuickSel = new EntQuickSel();
@@ -137,36 +137,36 @@ namespace WelviVio.HVAC
                     }
                     if (!GetElementByTwoPoint(ref lstElement, ref pStartPoint, ref pEndPoint, lstEle, workPlane, nMark, multipeForm))
                         continue;
-                    lst = multipeForm.FormDataStruct;
+                    formData = multipeForm.FormDataStruct;
                     // At least one of system type, diameter or level must be on, otherwise nothing
                     // would appear in the tag.
-                    if (!lst.SystemType && !lst.PipeDiameter && !lst.Level)
+                    if (!formData.SystemType && !formData.PipeDiameter && !formData.Level)
                     {
                         HYMessageBox.Show("至少要选择一种标注样式！");
                         continue;
                     }
                     //设置标注样式
-                    SetDataStyle(lstElement, lst);
+                    SetDataStyle(lstElement, formData);
                     // Cross-section pipes cannot take the bent-leader style. The style is switched
                     // for this tag and switched back after drawing, so the form's choice carries
                     // into the next loop.
-                    if (lstElement.Count > 0 && lstElement[0].VercialPipe && lst.LineType == "带折线标注")
+                    if (lstElement.Count > 0 && lstElement[0].VercialPipe && formData.LineType == "带折线标注")
                     {
-                        lst.LineType = "不带折线标注";
+                        formData.LineType = "不带折线标注";
                     }
-                    bool sh1 = false;
-                    if (!DrawTag(ref markOperation, lstElement, pStartPoint, pEndPoint, lst, ref sh1, bShowLine, basePoint))
+                    bool tagFailed = false;
+                    if (!DrawTag(ref markOperation, lstElement, pStartPoint, pEndPoint, formData, ref tagFailed, bShowLine, basePoint))
                     {
                         continue;
                     }
-                    // sh1 is set when SetDuctsTag fails; the transaction was rolled back and the
-                    // loop asks for a new selection.
-                    if (sh1)
+                    // tagFailed is set when SetDuctsTag fails; the transaction was rolled back and
+                    // the loop asks for a new selection.
+                    if (tagFailed)
                         continue;
                     //还原
-                    if (lstElement.Count > 0 && lstElement[0].VercialPipe && lst.LineType == "不带折线标注")
+                    if (lstElement.Count > 0 && lstElement[0].VercialPipe && formData.LineType == "不带折线标注")
                     {
-                        lst.LineType = "带折线标注";
+                        formData.LineType = "带折线标注";
                     }
                 }
                 catch (Autodesk.Revit.Exceptions.OperationCanceledException)
@@ -225,10 +225,10 @@ namespace WelviVio.HVAC
                     if (elem is PlumbingPipe)
                     {
                         double tuoWenCeng = 0;
-                        Parameter ceng_001 = elem.get_Parameter(BuiltInParameter.RBS_INSULATION_THICKNESS);
-                        if (ceng_001 != null)
+                        Parameter insulationParam = elem.get_Parameter(BuiltInParameter.RBS_INSULATION_THICKNESS);
+                        if (insulationParam != null)
                         {
-                            tuoWenCeng = ceng_001.AsDouble();
+                            tuoWenCeng = insulationParam.AsDouble();
                         }
                         Parameter para1 = elem.get_Parameter(BuiltInParameter.RBS_START_OFFSET_PARAM);
                         b_level = para1.AsDouble();
@@ -247,16 +247,16 @@ namespace WelviVio.HVAC
                             string strceng = ceng.ToString("f4");//上标高文本值
                             string strNgceng = ngceng.ToString("f4");//下标高文本值
 
-                            Guid aaa = new Guid("9A76A8B1-C360-48D9-9062-AA31260D1104");//上层管底
-                            para1 = elem.get_Parameter(aaa);
+                            Guid upperBottomGuid = new Guid("9A76A8B1-C360-48D9-9062-AA31260D1104");//上层管底
+                            para1 = elem.get_Parameter(upperBottomGuid);
                             if (para1 != null) para1.Set(strceng);
 
-                            Guid bbb = new Guid("0ec71cb9-553f-41ec-a316-5483baae77a7");//下层管底
-                            para1 = elem.get_Parameter(bbb);
+                            Guid lowerBottomGuid = new Guid("0ec71cb9-553f-41ec-a316-5483baae77a7");//下层管底
+                            para1 = elem.get_Parameter(lowerBottomGuid);
                             if (para1 != null) para1.Set(strNgceng);
                         }
 
-                        string materialstr = GetPreicindex((elem as PlumbingPipe));
+                        string materialstr = GetMaterialPrefix((elem as PlumbingPipe));
                         Guid material = new Guid("A2E0F9E0-4416-4315-BAFF-AC9D78D931F4");//管段材质
                         para1 = elem.get_Parameter(material);
                         if (para1 != null) para1.Set(materialstr);
@@ -399,14 +399,14 @@ namespace WelviVio.HVAC
         /// </summary>
         /// <param name="e"></param>
         /// <returns></returns>
-        private string GetPreicindex(PlumbingPipe e)
+        private string GetMaterialPrefix(PlumbingPipe e)
         {
             UserSetting userSetting = new UserSetting();
             List<PrefixSetting> prefixsettings = userSetting.GetAllPrefixSetting();
             // The default when no setting's material name appears in the pipe type name; the first
             // matching setting in list order wins.
             string prefix = "PVC";
-            string typeName = GetElemTypeInstance(e);
+            string typeName = GetPipeTypeName(e);
             foreach (PrefixSetting set in prefixsettings)
             {
                 if (typeName.Contains(set.MaterialName))
@@ -422,11 +422,9 @@ namespace WelviVio.HVAC
         /// </summary>
         /// <param name="e"></param>
         /// <returns></returns>
-        private string GetElemTypeInstance(PlumbingPipe e)
+        private string GetPipeTypeName(PlumbingPipe e)
         {
-            Document document = e.Document;
-            PipeType pipeType = e.PipeType;
-            return pipeType.Name;
+            return e.PipeType.Name;
         }
         /// <summary>
         /// 绘制标注
@@ -436,20 +434,20 @@ namespace WelviVio.HVAC
         /// <param name="pSelStart"></param>
         /// <param name="p1"></param>
         /// <param name="multilayer">多层标注参数值</param>
-        /// <param name="sh"></param>
+        /// <param name="tagFailed"></param>
         /// <param name="hyLine"></param>
         /// <param name="basePoint"></param>
         /// <returns></returns>        
-        private bool DrawTag(ref MarkOperation markOperation, List<DimData> lstElement, XYZ pSelStart, XYZ p1, MultipePipeDimData multilayer, ref bool sh, HYLine hyLine, XYZ basePoint)
+        private bool DrawTag(ref MarkOperation markOperation, List<DimData> lstElement, XYZ pSelStart, XYZ p1, MultipePipeDimData multilayer, ref bool tagFailed, HYLine hyLine, XYZ basePoint)
         {
             Transaction trans = new Transaction(document, "多管标注");
             trans.Start();
             try
             {
-                sh = false;
+                tagFailed = false;
                 //p1引线点
                 HYLine endPDLine = null;
-                HYLine hyPyLine = new HYLine(pSelStart, p1);
+                HYLine pickLine = new HYLine(pSelStart, p1);
                 // Text height in model units is the form's paper height times the view scale times
                 // 1.8 for spacing. It throws on non-numeric input, which the catch below turns
                 // into false.
@@ -492,7 +490,6 @@ namespace WelviVio.HVAC
                     }
 
                 }
-                XYZ basePointElem = new XYZ();
                 // Pipe-size units lose their symbol so diameters read as numbers. This edits
                 // project units inside the tag transaction and is rolled back with it.
                 SetDiameterUnit(document);
@@ -503,11 +500,11 @@ namespace WelviVio.HVAC
                     SecondLine = endPDLine
                 };
                 // On failure, the temporary curves are deleted and the transaction rolled back,
-                // and true is returned with sh set, so the loop retries.
-                if (!drawltag.SetDuctsTag(hyPyLine))
+                // and true is returned with tagFailed set, so the loop retries.
+                if (!drawltag.SetDuctsTag(pickLine))
                 {
                     DeleteDetailCurve(multilayer);
-                    sh = true;
+                    tagFailed = true;
                     trans.RollBack();
                     return true;
                 }
@@ -596,8 +593,7 @@ namespace WelviVio.HVAC
                 return;
             foreach (HYLine line in hylines)
             {
-                DetailCurve detailCurve1 = document.CreatHYDetailCurve(line.Line);
-                elementSet.Insert(detailCurve1);
+                elementSet.Insert(document.CreatHYDetailCurve(line.Line));
             }
         }
         /// <summary>
@@ -669,7 +665,7 @@ namespace WelviVio.HVAC
         public bool GetElementByTwoPoint(ref List<DimData> lstEle, ref XYZ ptSelStart, ref XYZ pEndPoint, List<Element> lstEleInViewParallel, Plane workPlane, int nMark, MultipePipeForm multipeForm)
         {
             //不属于拾取平面的元素移除
-            List<Element> elemsOffFiles = RemoveEleInPlane(document, ref lstEleInViewParallel);
+            List<Element> crossSectionElems = RemoveEleInPlane(document, ref lstEleInViewParallel);
             try
             {
                 if (multipeForm.rdoSelect.Checked)
@@ -707,16 +703,16 @@ namespace WelviVio.HVAC
                     }
                     else
                     {
-                        if (elemsOffFiles.Count > 0)
+                        if (crossSectionElems.Count > 0)
                         {
-                            if (elemsOffFiles[0].Location is LocationPoint)
+                            if (crossSectionElems[0].Location is LocationPoint)
                             {
-                                ptSelStart = (elemsOffFiles[0].Location as LocationPoint).Point;
+                                ptSelStart = (crossSectionElems[0].Location as LocationPoint).Point;
                             }
                             else
                             {
-                                XYZ point1 = (elemsOffFiles[0].Location as LocationCurve).Curve.GetEndPoint(0);
-                                XYZ point2 = (elemsOffFiles[0].Location as LocationCurve).Curve.GetEndPoint(1);
+                                XYZ point1 = (crossSectionElems[0].Location as LocationCurve).Curve.GetEndPoint(0);
+                                XYZ point2 = (crossSectionElems[0].Location as LocationCurve).Curve.GetEndPoint(1);
                                 ptSelStart = new XYZ((point1.X + point2.X) / 2.0, (point1.Y + point2.Y) / 2.0, (point1.Z + point2.Z) / 2.0);
                             }
                             ptSelStart = GetProject(ptSelStart, this.workPlane);
@@ -756,13 +752,13 @@ namespace WelviVio.HVAC
                 // off-axis branch and the section group uses the cross-section branch. The larger
                 // result wins and the smaller is dropped; on a tie the cross-section result is
                 // kept.
-                List<DimData> elem_off = GetElementByTwoPoint(document, false, lstEleInViewParallel, ptSelStart, pEndPoint, workPlane, nMark, multipeForm);
-                List<DimData> elem = GetElementByTwoPoint(document, true, elemsOffFiles, ptSelStart, pEndPoint, workPlane, nMark, multipeForm);
+                List<DimData> inPlaneDims = GetElementByTwoPoint(document, false, lstEleInViewParallel, ptSelStart, pEndPoint, workPlane, nMark, multipeForm);
+                List<DimData> crossSectionDims = GetElementByTwoPoint(document, true, crossSectionElems, ptSelStart, pEndPoint, workPlane, nMark, multipeForm);
 
-                if (elem_off.Count > elem.Count)
-                    lstEle.AddRange(elem_off);
+                if (inPlaneDims.Count > crossSectionDims.Count)
+                    lstEle.AddRange(inPlaneDims);
                 else
-                    lstEle.AddRange(elem);
+                    lstEle.AddRange(crossSectionDims);
                 if (lstEle.Count < 1)
                 {
                     HYMessageBox.Information("未找到可标注的管线！");
@@ -918,7 +914,6 @@ namespace WelviVio.HVAC
         //获取视图
         public static Autodesk.Revit.DB.Line GetViewData(Autodesk.Revit.DB.View sectionView)
         {
-            XYZ viewDir = sectionView.ViewDirection;
             BoundingBoxXYZ bbxyz = sectionView.CropBox;
             XYZ maxPt = bbxyz.Max;
             XYZ minPt = bbxyz.Min;
@@ -926,8 +921,6 @@ namespace WelviVio.HVAC
             BoundingBoxXYZ newBBxy = transformMinAndMaxPt(minPt, maxPt, transform);
             XYZ maxPt2 = newBBxy.Max;
             XYZ mimPt2 = newBBxy.Min;
-            double pMax_nz = mimPt2.Z;
-            double pMax_yz = maxPt2.Z;
             XYZ p1 = mimPt2;
             XYZ p3 = new XYZ(maxPt2.X, maxPt2.Y, mimPt2.Z);
             Autodesk.Revit.DB.Line l1 = Autodesk.Revit.DB.Line.CreateUnbound(p1, sectionView.RightDirection);
@@ -971,8 +964,6 @@ namespace WelviVio.HVAC
         {
             List<DimData> lstEle = new List<DimData>();
             HYLine hyLine = new HYLine(GetProject(pStartPoint, workPlane), GetProject(pEndPoint, workPlane));
-            // The angle is computed and discarded.
-            hyLine.LineVector.AngleTo(document.ActiveView.RightDirection);
             // These are the pick line snapped to the view's right axis and to its up axis.
             // Near-horizontal or near-vertical picks, within 0.1, use the snapped line as the
             // reference, so tags align with the view.
@@ -1047,8 +1038,8 @@ namespace WelviVio.HVAC
                                         {
                                             continue;
                                         }
-                                        XYZ xS = hyLine.IntersectionPoint(Intersectionline);
-                                        if (!multipeForm.rdoSelect.Checked && xS == null)//rdoSelect选择对象
+                                        XYZ crossPoint = hyLine.IntersectionPoint(Intersectionline);
+                                        if (!multipeForm.rdoSelect.Checked && crossPoint == null)//rdoSelect选择对象
                                         {
                                             continue;//框选选中的管道和起点做的垂线没有交点
                                         }
@@ -1073,13 +1064,13 @@ namespace WelviVio.HVAC
                     }
                     else
                     {
-                        bool isWith = false;
+                        bool crossesPickLine = false;
                         foreach (Curve c in lstLoops)
                         {
                             HYLine line = new HYLine(GetProject(c.GetEndPoint(0), workPlane), GetProject(c.GetEndPoint(1), workPlane));
                             if (line.Line != null && hyLine.IntersectionPoint(line.Line) != null)
                             {
-                                isWith = true;
+                                crossesPickLine = true;
                                 break;
                             }
                         }
@@ -1087,7 +1078,7 @@ namespace WelviVio.HVAC
                         // the pick line. In pick mode every selected element is kept.
                         if (!multipeForm.rdoSelect.Checked)//框选
                         {
-                            if (isWith)
+                            if (crossesPickLine)
                             {
                                 List<XYZ> lstX = new List<XYZ>();
                                 //垂足
@@ -1135,13 +1126,13 @@ namespace WelviVio.HVAC
                 else
                 {
                     HYLine lineTemp = GetElementLine_OFF(elem, workPlane);
-                    XYZ xSS = hyLine.IntersectionPoint(lineTemp.Line);
+                    XYZ crossPoint = hyLine.IntersectionPoint(lineTemp.Line);
                     //框选
-                    if (nMark == 0 && xSS == null) continue;
+                    if (nMark == 0 && crossPoint == null) continue;
                     DimData dataEle = new DimData();
                     dataEle.Element = elem;
                     dataEle.VercialPipe = false;
-                    dataEle.PointPro = xSS;
+                    dataEle.PointPro = crossPoint;
                     lstEle.Add(dataEle);
                 }
             }
@@ -1209,31 +1200,29 @@ namespace WelviVio.HVAC
                     useP = p1;
                     disP = p;
                     ds = point1.DistanceTo(p1);
-                    point.DistanceTo(p);
                 }
                 else
                 {
                     useP = p;
                     disP = p1;
                     ds = point.DistanceTo(p);
-                    point1.DistanceTo(p1);
-                    XYZ xx = point;
+                    XYZ swap = point;
                     point = point1;
-                    point1 = xx;
+                    point1 = swap;
                 }
                 // ds·tan(angle) is the in-plane run matching a depth of ds along the tilted axis.
                 // Example: with ds 2 and angle 45°, dis is 2.
                 double dis = ds * Math.Tan(angle);
                 XYZ dir1 = (disP - useP).Normalize();
-                XYZ vvvv = useP + dir1 * dis;
+                XYZ axisOnPlane = useP + dir1 * dis;
                 XYZ dir2 = (point - disP).Normalize();
                 XYZ dir3 = (point1 - useP).Normalize();
                 XYZ point2 = point;
-                XYZ pointVV = vvvv;
+                XYZ lineStart = axisOnPlane;
 
                 if (dir2.IsAlmostEqualTo(dir3))
                 {
-                    pointVV = disP;
+                    lineStart = disP;
                     point2 = point1;
                 }
                 else if (document.ActiveView.ViewDirection.IsAlmostEqualTo(dir2))
@@ -1247,10 +1236,10 @@ namespace WelviVio.HVAC
                 //超下限
                 if (Geometry.LessThan(FarA, ds))
                 {
-                    dir1 = (point2 - vvvv).Normalize();
-                    point2 = vvvv + dir1 * (FarA / Math.Cos(angle));
+                    dir1 = (point2 - axisOnPlane).Normalize();
+                    point2 = axisOnPlane + dir1 * (FarA / Math.Cos(angle));
                 }
-                point = GetProject(pointVV, plane);
+                point = GetProject(lineStart, plane);
                 point1 = GetProject(point2, plane);
                 //移动线
                 point = point + (point - point1).Normalize() * arcRadius;
@@ -1397,14 +1386,14 @@ namespace WelviVio.HVAC
                 {
                     Autodesk.Revit.DB.GeometryInstance gInstance = source as Autodesk.Revit.DB.GeometryInstance;
                     //获得transform
-                    Autodesk.Revit.DB.Transform geometricpoly = gInstance.Transform;
+                    Autodesk.Revit.DB.Transform instanceTransform = gInstance.Transform;
                     if (useTransform != null)
                     {
                         // Multiplying the outer transform by the instance transform applies the
                         // inner one first, which is needed for nested instances.
-                        geometricpoly = useTransform.Multiply(geometricpoly);
+                        instanceTransform = useTransform.Multiply(instanceTransform);
                     }
-                    GetLstSolid(gInstance.SymbolGeometry, ref lstSolid, geometricpoly);
+                    GetLstSolid(gInstance.SymbolGeometry, ref lstSolid, instanceTransform);
                 }
             }
         }
@@ -1497,13 +1486,10 @@ namespace WelviVio.HVAC
             if (plane == null)
                 return null;
             XYZ pOrigion = plane.Origin;
-            XYZ pXVec = plane.XVec;
-            XYZ pYvec = plane.YVec;
             XYZ pNormal = plane.Normal;
             // Orthogonal projection of p onto the plane, expanded per coordinate and divided by
             // |n|², so a normal that is not unit length still gives the foot of the perpendicular.
-            // Example: normal (0,0,2), origin (0,0,5), p (1,2,9) gives (1,2,5). The plane's XVec
-            // and YVec are read but do not enter the result.
+            // Example: normal (0,0,2), origin (0,0,5), p (1,2,9) gives (1,2,5).
             double x = (pNormal.X * pNormal.Y * pOrigion.Y + pNormal.Y * pNormal.Y * p.X - pNormal.X * pNormal.Y * p.Y + pNormal.X * pNormal.Z * pOrigion.Z + pNormal.Z * pNormal.Z * p.X - pNormal.X * pNormal.Z * p.Z + pNormal.X * pNormal.X * pOrigion.X) / (pNormal.X * pNormal.X + pNormal.Y * pNormal.Y + pNormal.Z * pNormal.Z);
             double y = (pNormal.Y * pNormal.Z * pOrigion.Z + pNormal.Z * pNormal.Z * p.Y - pNormal.Y * pNormal.Z * p.Z + pNormal.Y * pNormal.X * pOrigion.X + pNormal.X * pNormal.X * p.Y - pNormal.X * pNormal.Y * p.X + pNormal.Y * pNormal.Y * pOrigion.Y) / (pNormal.X * pNormal.X + pNormal.Y * pNormal.Y + pNormal.Z * pNormal.Z);
             double z = (pNormal.X * pOrigion.X * pNormal.Z + pNormal.X * pNormal.X * p.Z - pNormal.X * p.X * pNormal.Z + pNormal.Y * pOrigion.Y * pNormal.Z + pNormal.Y * pNormal.Y * p.Z - pNormal.Y * p.Y * pNormal.Z + pNormal.Z * pNormal.Z * pOrigion.Z) / (pNormal.X * pNormal.X + pNormal.Y * pNormal.Y + pNormal.Z * pNormal.Z);
@@ -1516,29 +1502,29 @@ namespace WelviVio.HVAC
         {
             //得到当前系统的字体，并保存，下拉框数据源
             DimDate.FontFamily = new List<string>();
-            InstalledFontCollection MyFont =
+            InstalledFontCollection installedFonts =
                 new InstalledFontCollection();
 
-            foreach (System.Drawing.FontFamily VARIABLE in MyFont.Families)
+            foreach (System.Drawing.FontFamily fontFamily in installedFonts.Families)
             {
-                DimDate.FontFamily.Add(VARIABLE.Name);
+                DimDate.FontFamily.Add(fontFamily.Name);
             }
 
             //filteredElement将族加载进来
             FilteredElementCollector allCollector = new FilteredElementCollector(document);
-            IList<Element> lines = allCollector.OfClass(typeof(ElementType)).ToElements();
+            IList<Element> elementTypes = allCollector.OfClass(typeof(ElementType)).ToElements();
             List<string> arrowType = new List<string>();
-            foreach (ElementType lineType in lines)
+            foreach (ElementType elementType in elementTypes)
             {
                 // Lists the types of the two annotation symbol families, skipping types named
                 // after the family itself and duplicates. "<无>" is placed first after sorting as
                 // the no-arrow choice.
-                if (lineType.get_Parameter(BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM).AsString() == "线性符号" ||
-                    lineType.get_Parameter(BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM).AsString() == "建筑符号")
+                if (elementType.get_Parameter(BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM).AsString() == "线性符号" ||
+                    elementType.get_Parameter(BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM).AsString() == "建筑符号")
                 {
-                    if (lineType.Name != "建筑符号" && lineType.Name != "线性符号" && !arrowType.Contains(lineType.Name))
+                    if (elementType.Name != "建筑符号" && elementType.Name != "线性符号" && !arrowType.Contains(elementType.Name))
                     {
-                        arrowType.Add(lineType.Name);
+                        arrowType.Add(elementType.Name);
                     }
                 }
             }
