@@ -1421,24 +1421,24 @@ namespace WelviVio.HVAC
                 }
             }
 
-            // A single reference-key list is shared by all five collections. A face claimed by an
-            // earlier collection is not added again by a later one.
-            List<string> repeatRefStrArrs = new List<string>();
+            // A single list of handled elements' UniqueIds is shared by all five collections. An
+            // element handled by an earlier collection is not added again by a later one.
+            List<string> handledUniqueIds = new List<string>();
             bool bIsSectionView = IsSectionView(doc);
             List<SectionDimData> listSectionDimData = SectionDimBuilder.CollectSectionDims(doc, false, lstElements,
                                                                ptStart, ptEnd, workPlane, formQuickLocateSetting,
-                                                              ref repeatRefStrArrs, bIsSectionView);
+                                                              ref handledUniqueIds, bIsSectionView);
             List<SectionDimData> listSectionDimDataElevator = SectionDimBuilder.CollectSectionDims(doc, true, elevatorE,
-                                                                ptStart, ptEnd, workPlane, formQuickLocateSetting, ref repeatRefStrArrs, bIsSectionView);
+                                                                ptStart, ptEnd, workPlane, formQuickLocateSetting, ref handledUniqueIds, bIsSectionView);
 
             List<SectionDimData> listSectionDimDataElevator1 = SectionDimBuilder.CollectSectionDims(doc, true, elevatorE1,
-                                                                 ptStart, ptEnd, workPlane, formQuickLocateSetting, ref repeatRefStrArrs, bIsSectionView);
+                                                                 ptStart, ptEnd, workPlane, formQuickLocateSetting, ref handledUniqueIds, bIsSectionView);
 
             List<SectionDimData> listSectionDimDataElevatorSection = SectionDimBuilder.CollectSectionDims(doc, true, flrList,
-                                                                 ptStart, ptEnd, workPlane, formQuickLocateSetting, ref repeatRefStrArrs, bIsSectionView);
+                                                                 ptStart, ptEnd, workPlane, formQuickLocateSetting, ref handledUniqueIds, bIsSectionView);
 
             List<SectionDimData> listSectionDimDataElevator2 = SectionDimBuilder.CollectSectionDims(doc, true, elevatorE2,
-                                                                 ptStart, ptEnd, workPlane, formQuickLocateSetting, ref repeatRefStrArrs, bIsSectionView);
+                                                                 ptStart, ptEnd, workPlane, formQuickLocateSetting, ref handledUniqueIds, bIsSectionView);
 
             // Collinear duplicates are removed before grouping. Entries without a location line
             // are dropped here.

@@ -55,13 +55,13 @@ namespace WelviVio.HVAC
         public static List<SectionDimData> LongestSectionDimList(List<List<SectionDimData>> group)
         {
             //统计符合类型的数量
-            int firstTypeNum = 0;
+            int maxCount = 0;
             List<SectionDimData> returnGroupEle = new List<SectionDimData>();
             foreach (var subGourp in group)
             {
-                if (firstTypeNum < subGourp.Count)
+                if (maxCount < subGourp.Count)
                 {
-                    firstTypeNum = subGourp.Count;
+                    maxCount = subGourp.Count;
                     returnGroupEle = subGourp;
                 }
             }
@@ -75,13 +75,13 @@ namespace WelviVio.HVAC
         public static IList<SectionElement> LongestElementList(IList<IList<SectionElement>> group)
         {
             //统计符合类型的数量
-            int firstTypeNum = 0;
+            int maxCount = 0;
             IList<SectionElement> returnGroupEle = new List<SectionElement>();
             foreach (var subGourp in group)
             {
-                if (firstTypeNum < subGourp.Count)
+                if (maxCount < subGourp.Count)
                 {
-                    firstTypeNum = subGourp.Count;
+                    maxCount = subGourp.Count;
                     returnGroupEle = subGourp;
                 }
             }
@@ -101,7 +101,7 @@ namespace WelviVio.HVAC
             IList<IList<BaseMark>> baseMarks = new List<IList<BaseMark>>();
             // Position-based marking is used only when the group has both a grid and a wall.
             // Otherwise every neighbour pair is marked.
-            if (HasGridAndOtherElements(group))
+            if (HasGridAndWall(group))
             {
                 baseMarks = BuildMarksByPosition(group, projectingPoint, pointNum, doc);
             }
@@ -419,7 +419,7 @@ namespace WelviVio.HVAC
                     {
                         if (!dictLevel.ContainsKey(item.Name))
                         {
-                            dictLevel.Add(item.Name, item.Elevation * 304.8);
+                            dictLevel.Add(item.Name, Transfer.Utils.Common.FeetToMM(item.Elevation));
                         }
                     }
                 }
@@ -796,13 +796,13 @@ namespace WelviVio.HVAC
         /// </summary>
         /// <param name="group"></param>
         /// <returns></returns>
-        public static bool HasGridAndOtherElements(IList<SectionElement> group)
+        public static bool HasGridAndWall(IList<SectionElement> group)
         {
-            // Needs at least two items. "Other" here means walls only.
+            // Needs at least two items.
             if (group == null || group.Count < 2)
                 return false;
             bool hasGrid = false; // 是否有轴网
-            bool hasOther = false; // 是否有墙
+            bool hasWall = false; // 是否有墙
             foreach (var ele in group)
             {
                 if (ele.GetOperatorType() == OperatorType.Grid)
@@ -811,10 +811,10 @@ namespace WelviVio.HVAC
                 }
                 else if (ele.GetOperatorType() == OperatorType.Wall)
                 {
-                    hasOther = true;
+                    hasWall = true;
                 }
             }
-            if (hasGrid && hasOther)
+            if (hasGrid && hasWall)
                 return true;
             return false;
 
@@ -884,20 +884,20 @@ namespace WelviVio.HVAC
         /// 获得墙体底部和顶部高度
         /// </summary>
         /// <param name="ele"></param>
-        /// <param name="topPo"></param>
-        /// <param name="codePo"></param>
-        public static void GetWallElevations(Wall ele, ref double topPo, ref double codePo)
+        /// <param name="bottomElevation"></param>
+        /// <param name="topElevation"></param>
+        public static void GetWallElevations(Wall ele, ref double bottomElevation, ref double topElevation)
         {
-            topPo = 0;
-            codePo = 0;
-            // topPo receives the base level's elevation plus the base offset, and codePo that
-            // value plus the user height.
-            ElementId idX = ele.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT).AsElementId();
-            Level levelX = (ele.Document.GetElement(idX) as Level);
-            double out1 = ele.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble();
-            double out2 = ele.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsDouble();
-            topPo = levelX.Elevation + out1;
-            codePo = topPo + out2;
+            bottomElevation = 0;
+            topElevation = 0;
+            // bottomElevation receives the base level's elevation plus the base offset, and
+            // topElevation that value plus the user height.
+            ElementId baseLevelId = ele.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT).AsElementId();
+            Level baseLevel = (ele.Document.GetElement(baseLevelId) as Level);
+            double baseOffset = ele.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble();
+            double unconnectedHeight = ele.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsDouble();
+            bottomElevation = baseLevel.Elevation + baseOffset;
+            topElevation = bottomElevation + unconnectedHeight;
         }
 
         /// <summary>
@@ -910,11 +910,11 @@ namespace WelviVio.HVAC
         /// <param name="final"></param>
         /// <param name="plane"></param>
         /// <param name="form"></param>
-        /// <param name="pointLines"></param>
+        /// <param name="handledUniqueIds"></param>
         /// <param name="allPoint"></param>
         /// <returns></returns>
         public static List<SectionDimData> CollectSectionDims(Document document, bool rectSelect, List<Element> elements, XYZ start, XYZ final,
-            Plane plane, FormQuickLocate form, ref List<string> pointLines, bool allPoint)
+            Plane plane, FormQuickLocate form, ref List<string> handledUniqueIds, bool allPoint)
         {
             //返回的点集数据
             List<SectionDimData> returnIntersection = new List<SectionDimData>();
@@ -932,21 +932,21 @@ namespace WelviVio.HVAC
             //对这些构件求距离
             foreach (var element in elements)
             {
-                // pointLines holds the UniqueIds of elements already handled and is shared with the
-                // caller. Each processed element's UniqueId is added, so calling again skips it; a
+                // handledUniqueIds holds the UniqueIds of elements already handled and is shared with
+                // the caller. Each processed element's UniqueId is added, so calling again skips it; a
                 // linked element may share a host element's id, never its UniqueId.
-                if (!pointLines.Contains(element.UniqueId))
+                if (!handledUniqueIds.Contains(element.UniqueId))
                 {
                     //墙体
                     if (element is Wall)
                     {
                         Wall walli = element as Wall;
-                        double topPo = 0;
-                        double codePo = 0;
-                        GetWallElevations(element as Wall, ref topPo, ref codePo);
+                        double bottomElevation = 0;
+                        double topElevation = 0;
+                        GetWallElevations(walli, ref bottomElevation, ref topElevation);
                         XYZ piPoint = ProjectPointToPlane(((element.Location) as LocationCurve).Curve.GetEndPoint(0), plane);
-                        piPoint = new XYZ(piPoint.X, piPoint.Y, topPo);
-                        XYZ downPoiT = new XYZ(piPoint.X, piPoint.Y, codePo);
+                        piPoint = new XYZ(piPoint.X, piPoint.Y, bottomElevation);
+                        XYZ downPoiT = new XYZ(piPoint.X, piPoint.Y, topElevation);
                         HYLine highPipeLine = new HYLine(piPoint, downPoiT);
                         if (!form.rdoTwoPoint.Checked || strLine.IntersectionPoint(highPipeLine.Line) != null)
                         {
@@ -971,7 +971,7 @@ namespace WelviVio.HVAC
                             sectionData.PointPro = pPointProNew;
                             sectionData.PointProNew = pPointProNewDown;
                             returnIntersection.Add(sectionData);
-                            pointLines.Add(element.UniqueId);
+                            handledUniqueIds.Add(element.UniqueId);
                         }
                     }
                     else if (element is Floor)
@@ -986,8 +986,8 @@ namespace WelviVio.HVAC
                         // the floor's span along the section.
                         points.Sort(new PointSort());
                         if (points.Count == 0) continue;
-                        HYLine endPoint = new HYLine(points[0], points[points.Count - 1]);
-                        if (!form.rdoTwoPoint.Checked || strLine.IntersectionPoint(endPoint.Line) != null)
+                        HYLine spanLine = new HYLine(points[0], points[points.Count - 1]);
+                        if (!form.rdoTwoPoint.Checked || strLine.IntersectionPoint(spanLine.Line) != null)
                         {
                             if (points.Count > 0)
                             {
@@ -1008,7 +1008,7 @@ namespace WelviVio.HVAC
                                 sectionData.PointPro = pPointPro;
                                 sectionData.PointProNew = pPointProTop;
                                 returnIntersection.Add(sectionData);
-                                pointLines.Add(element.UniqueId);
+                                handledUniqueIds.Add(element.UniqueId);
                             }
                         }
 
@@ -1045,13 +1045,13 @@ namespace WelviVio.HVAC
                             sectionData.PointPro = intersection;
                             sectionData.PointProNew = intersection;
                             returnIntersection.Add(sectionData);
-                            pointLines.Add(element.UniqueId);
+                            handledUniqueIds.Add(element.UniqueId);
                         }
                     }
                     //模型线
                     else if (element is ModelLine)
                     {
-                        Curve modelLine = ((element as ModelLine).Location as LocationCurve).Curve as Line;
+                        Curve modelLine = (element.Location as LocationCurve).Curve as Line;
                         XYZ piPoint = ProjectPointToPlane(modelLine.GetEndPoint(0), plane);
                         XYZ downPoiT = ProjectPointToPlane(modelLine.GetEndPoint(1), plane);
                         HYLine highPipeLine = new HYLine(piPoint, downPoiT);
@@ -1072,12 +1072,12 @@ namespace WelviVio.HVAC
                         sectionData.PointPro = intersection;
                         sectionData.PointProNew = intersection;
                         returnIntersection.Add(sectionData);
-                        pointLines.Add(element.UniqueId);
+                        handledUniqueIds.Add(element.UniqueId);
                     }
                     //详细线
                     else if (element is DetailLine)
                     {
-                        Curve detailCurve = ((element as DetailLine).Location as LocationCurve).Curve as Line;
+                        Curve detailCurve = (element.Location as LocationCurve).Curve as Line;
                         XYZ piPoint = ProjectPointToPlane(detailCurve.GetEndPoint(0), plane);
                         XYZ downPoiT = ProjectPointToPlane(detailCurve.GetEndPoint(1), plane);
                         HYLine highPipeLine = new HYLine(piPoint, downPoiT);
@@ -1098,7 +1098,7 @@ namespace WelviVio.HVAC
                         sectionData.PointPro = intersection;
                         sectionData.PointProNew = intersection;
                         returnIntersection.Add(sectionData);
-                        pointLines.Add(element.UniqueId);
+                        handledUniqueIds.Add(element.UniqueId);
                     }
                     //标高
                     else if (element is Level)
@@ -1143,7 +1143,7 @@ namespace WelviVio.HVAC
                             sectionData.PointPro = intersection;
                             sectionData.PointProNew = intersection;
                             returnIntersection.Add(sectionData);
-                            pointLines.Add(element.UniqueId);
+                            handledUniqueIds.Add(element.UniqueId);
                         }
                     }
                     else
@@ -1176,7 +1176,7 @@ namespace WelviVio.HVAC
                                         {
                                             if (!dictLevel.ContainsKey(item.Name))
                                             {
-                                                dictLevel.Add(item.Name, item.Elevation * 304.8);
+                                                dictLevel.Add(item.Name, Transfer.Utils.Common.FeetToMM(item.Elevation));
                                             }
                                         }
                                     }
@@ -1302,7 +1302,7 @@ namespace WelviVio.HVAC
                                     sectionData.PointPro = center;
                                     sectionData.PointProNew = center;
                                     returnIntersection.Add(sectionData);
-                                    pointLines.Add(element.UniqueId);
+                                    handledUniqueIds.Add(element.UniqueId);
                                 }
                             }
                             else
@@ -1342,7 +1342,7 @@ namespace WelviVio.HVAC
                                             sectionData.PointPro = originPoints[0];
                                             sectionData.PointProNew = originPoints[originPoints.Count - 1];
                                             returnIntersection.Add(sectionData);
-                                            pointLines.Add(element.UniqueId);
+                                            handledUniqueIds.Add(element.UniqueId);
                                         }
                                     }
                                 }
@@ -1437,12 +1437,11 @@ namespace WelviVio.HVAC
                                         height1 = boxMaxLeft1.DistanceTo(boxMinRight1);
                                     }
 
-                                    XYZ pPointPro = lineCenter;
                                     // The height line runs downward from the beam's center by
                                     // twice height1, the distance measured between the two box
                                     // corners after they are projected onto the mid-plane.
                                     XYZ pPointProDown = lineCenter - height1 * 2 * XYZ.BasisZ;
-                                    HYLine frameHeightLine = new HYLine(pPointPro, pPointProDown);
+                                    HYLine frameHeightLine = new HYLine(lineCenter, pPointProDown);
                                     HYLine pipsNearHLineFinal = new HYLine(piPoint, downPoiT);
                                     SectionDimData sectionData = new SectionDimData();
                                     sectionData.Element = element;
@@ -1450,10 +1449,10 @@ namespace WelviVio.HVAC
                                     sectionData.Type = OperatorType.StructuralFraming;
                                     sectionData.LocationLine = pipsNearHLineFinal;
                                     sectionData.VercialPipe = true;
-                                    sectionData.PointPro = pPointPro;
+                                    sectionData.PointPro = lineCenter;
                                     sectionData.PointProNew = pPointProDown;
                                     returnIntersection.Add(sectionData);
-                                    pointLines.Add(element.UniqueId);
+                                    handledUniqueIds.Add(element.UniqueId);
                                 }
                             }
                         }
@@ -1476,8 +1475,8 @@ namespace WelviVio.HVAC
                                 //没有交点时取中点
                                 if (intersection == null)
                                 {
-                                    XYZ origin = ((x.Line as Curve)).GetEndPoint(0);
-                                    XYZ end = ((x.Line as Curve)).GetEndPoint(1);
+                                    XYZ origin = x.Line.GetEndPoint(0);
+                                    XYZ end = x.Line.GetEndPoint(1);
                                     intersection = (origin + end) / 2;
                                 }
                                 double elementWidth = GetElementWidth(element, document, plane);
@@ -1533,7 +1532,7 @@ namespace WelviVio.HVAC
                                     sectionData.PointProNew = intersection;
                                     sectionData.Type = type;
                                     returnIntersection.Add(sectionData);
-                                    pointLines.Add(element.UniqueId);
+                                    handledUniqueIds.Add(element.UniqueId);
                                 }
                                 else
                                 {
@@ -1546,7 +1545,7 @@ namespace WelviVio.HVAC
                                     sectionData.PointProNew = pPointProDown;
                                     sectionData.Type = type;
                                     returnIntersection.Add(sectionData);
-                                    pointLines.Add(element.UniqueId);
+                                    handledUniqueIds.Add(element.UniqueId);
                                 }
                             }
                         }
@@ -1618,7 +1617,7 @@ namespace WelviVio.HVAC
             List<Curve> curves = new List<Curve>();
             foreach (CurveLoop loop in loops)
             {
-                curves.AddRange(loop.Cast<Curve>().ToList());
+                curves.AddRange(loop);
             }
             return curves;
         }
@@ -1846,7 +1845,7 @@ namespace WelviVio.HVAC
         public static double GetDistanceMm(HYLine line, XYZ point)
         {
             // Feet to millimetres: a perpendicular distance of 1.5 ft gives 457.2.
-            return line.GetProject(point).DistanceTo(point) * 304.8;
+            return Transfer.Utils.Common.FeetToMM(line.GetProject(point).DistanceTo(point));
         }
 
         /// <summary>
@@ -1958,7 +1957,7 @@ namespace WelviVio.HVAC
             }
             // Distances in feet are multiplied by 304.8 to give millimetres. For example, 2 ft
             // gives 609.6.
-            return point.DistanceTo(markPoint) * 304.8;
+            return Transfer.Utils.Common.FeetToMM(point.DistanceTo(markPoint));
         }
         
         #endregion
@@ -2014,7 +2013,7 @@ namespace WelviVio.HVAC
             List<XYZ> rptPData = new List<XYZ>();
             List<Line> rptLine = new List<Line>();
             List<int> sameeles = new List<int>();
-            bool flag = false;
+            bool isNearStoredPoint = false;
             Plane plane = null;
             XYZ viewDirection = doc.ActiveView.ViewDirection;
             if (viewDirection.IsParallelTo(XYZ.BasisX))
@@ -2041,7 +2040,7 @@ namespace WelviVio.HVAC
                     XYZ pointInView = ProjectPointToPlane((eles[k].GetElement().Location as LocationPoint).Point, plane);
                     if (rptPData.Count > 0)
                     {
-                        flag = false;
+                        isNearStoredPoint = false;
                         foreach (var pp in rptPData)
                         {
                             // 0.01 feet is about 3.05 mm. Point-located items closer than that
@@ -2049,22 +2048,22 @@ namespace WelviVio.HVAC
                             if (pp.DistanceTo(pointInView) < 0.01)
                             {
                                 sameeles.Add(k);
-                                flag = true;
+                                isNearStoredPoint = true;
                                 break;
                             }
                         }
                     }
-                    if (!flag)
+                    if (!isNearStoredPoint)
                         rptPData.Add(pointInView);
                 }
                 else
                 {
-                    XYZ xyz3 = new XYZ();
-                    XYZ xyz4 = new XYZ();
+                    XYZ curveStart = new XYZ();
+                    XYZ curveEnd = new XYZ();
                     if (eles[k].GetElement() is Grid)
                     {
-                        xyz3 = (eles[k].GetElement() as Grid).Curve.GetEndPoint(0);
-                        xyz4 = (eles[k].GetElement() as Grid).Curve.GetEndPoint(1);
+                        curveStart = (eles[k].GetElement() as Grid).Curve.GetEndPoint(0);
+                        curveEnd = (eles[k].GetElement() as Grid).Curve.GetEndPoint(1);
                     }
                     else
                     {
@@ -2073,55 +2072,55 @@ namespace WelviVio.HVAC
                             // Floors are neither recorded nor removed by this pass.
                             continue;
                         }
-                        xyz3 = ((eles[k].GetElement().Location as LocationCurve).Curve.GetEndPoint(0));
-                        xyz4 = ((eles[k].GetElement().Location as LocationCurve).Curve.GetEndPoint(1));
+                        curveStart = ((eles[k].GetElement().Location as LocationCurve).Curve.GetEndPoint(0));
+                        curveEnd = ((eles[k].GetElement().Location as LocationCurve).Curve.GetEndPoint(1));
                     }
-                    XYZ xyz5 = ProjectPointToPlane(xyz3, plane);
-                    XYZ xyz6 = ProjectPointToPlane(xyz4, plane);
+                    XYZ projectedStart = ProjectPointToPlane(curveStart, plane);
+                    XYZ projectedEnd = ProjectPointToPlane(curveEnd, plane);
                     // A curve that projects to a single point, such as one seen end-on, is
                     // compared with the stored points instead of the stored lines.
-                    if (xyz5.DistanceTo(xyz6) < 0.0001)
+                    if (projectedStart.DistanceTo(projectedEnd) < 0.0001)
                     {
                         if (rptPData.Count > 0)
                         {
-                            flag = false;
+                            isNearStoredPoint = false;
                             foreach (var pp in rptPData)
                             {
-                                if (pp.DistanceTo(xyz5) < 0.01)
+                                if (pp.DistanceTo(projectedStart) < 0.01)
                                 {
                                     sameeles.Add(k);
-                                    flag = true;
+                                    isNearStoredPoint = true;
                                     break;
                                 }
                             }
                         }
-                        if (flag) continue;
-                        rptPData.Add(xyz5);
+                        if (isNearStoredPoint) continue;
+                        rptPData.Add(projectedStart);
                     }
                     else
                     {
-                        HYLine aaa = new HYLine(Line.CreateBound(xyz5, xyz6));
-                        bool f = false;
+                        HYLine projectedLine = new HYLine(Line.CreateBound(projectedStart, projectedEnd));
+                        bool isOnStoredLine = false;
                         if (rptLine.Count > 0)
                         {
                             foreach (var item in rptLine)
                             {
                                 // Only the first line of each overlapping set is kept. Later items
                                 // lying on an earlier line are marked for removal.
-                                if (aaa.IsLineOnLine(item))
+                                if (projectedLine.IsLineOnLine(item))
                                 {
-                                    f = true;
+                                    isOnStoredLine = true;
                                     break;
                                 }
                             }
                         }
-                        if (f)
+                        if (isOnStoredLine)
                         {
                             sameeles.Add(k);
                         }
                         else
                         {
-                            rptLine.Add(Line.CreateBound(xyz5, xyz6));
+                            rptLine.Add(Line.CreateBound(projectedStart, projectedEnd));
                         }
                     }
                 }
@@ -2142,7 +2141,7 @@ namespace WelviVio.HVAC
         /// 计算构件与标记线的标记点并加入集合
         /// </summary>
         /// <returns></returns>
-        public static bool TryAddElementMark(ref IList<SectionElement> eles, ElemAndDoc pipePointData, bool isLinked, HYLine line, OperatorType operatorType,
+        public static bool TryAddElementMark(ref IList<SectionElement> eles, ElemAndDoc elemAndDoc, bool isLinked, HYLine line, OperatorType operatorType,
     Document doc, FormQuickLocate form, Dictionary<string, double> dictLevelHeigt, Plane pPlane)
         {
             //垂直直线 对水平没有影响
@@ -2150,38 +2149,38 @@ namespace WelviVio.HVAC
 
             // Faces are looked up with a fixed +Z normal, so this works from the top face whatever
             // the active view is.
-            XYZ viewDirection = XYZ.BasisZ;
-            Element ele = pipePointData.elem;
+            XYZ upDirection = XYZ.BasisZ;
+            Element ele = elemAndDoc.elem;
 
             //计算宽度 有多种情况
             List<Curve> edges = new List<Curve>();
             if (ele is CableTray)
             {
-                edges = GetFaceEdges(ele, viewDirection);
+                edges = GetFaceEdges(ele, upDirection);
             }
             else if (ele is Duct)
             {
-                edges = GetFaceEdges(ele, viewDirection);
+                edges = GetFaceEdges(ele, upDirection);
             }
             else if (ele is Pipe)
             {
-                edges = GetFaceEdges(ele, viewDirection);
+                edges = GetFaceEdges(ele, upDirection);
             }
             else if (ele is Floor)
             {
-                edges = GetFaceEdges(ele, viewDirection);
+                edges = GetFaceEdges(ele, upDirection);
             }
             else if (ele.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFraming)
             {
-                edges = GetFaceEdges(ele, viewDirection);
+                edges = GetFaceEdges(ele, upDirection);
             }
             else if (ele.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralColumns)
             {
-                edges = GetFaceEdges(ele, viewDirection);
+                edges = GetFaceEdges(ele, upDirection);
             }
             else if (ele.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Columns)
             {
-                edges = GetFaceEdges(ele, viewDirection);
+                edges = GetFaceEdges(ele, upDirection);
             }
             Curve x = null;
             if (ele is Grid)
@@ -2245,7 +2244,7 @@ namespace WelviVio.HVAC
                 }
                 // An element counts as vertical when its location curve runs along Z. Floors are
                 // always treated as vertical.
-                isVerLine = x.GetEndPoint(1).Subtract(x.GetEndPoint(0)).IsParallelTo(viewDirection);
+                isVerLine = x.GetEndPoint(1).Subtract(x.GetEndPoint(0)).IsParallelTo(upDirection);
             }
             else
             {
@@ -2261,10 +2260,9 @@ namespace WelviVio.HVAC
                 {
                     // Edges from a linked model are moved into host coordinates with the link
                     // transform. Without a link document no edges are kept at all.
-                    if (pipePointData.LinkDoc != null)
+                    if (elemAndDoc.LinkDoc != null)
                     {
-                        Transform trans = pipePointData.LinkDoc.Transform;
-                        newEdges.Add(c.CreateTransformed(trans));
+                        newEdges.Add(c.CreateTransformed(elemAndDoc.LinkDoc.Transform));
                     }
                 }
             }
@@ -2439,8 +2437,7 @@ namespace WelviVio.HVAC
                         string orginValue = orginFieldValue[orginKey];
                         string valueKey = value.Keys.FirstOrDefault();
                         string valueValue = value[valueKey];
-                        string orginAndNewString = string.Join(StringResources.Strings.GetString(1470), new[] { orginValue, valueValue });
-                        value[valueKey] = orginAndNewString;
+                        value[valueKey] = string.Join(StringResources.Strings.GetString(1470), new[] { orginValue, valueValue });
                     }
                 }
             }
@@ -2453,9 +2450,8 @@ namespace WelviVio.HVAC
 
         public static string FormatXYZ(XYZ orginPoint)
         {
-            string result = string.Empty;
             // A null point gives an empty string, never null.
-            if (orginPoint == null) return result;
+            if (orginPoint == null) return string.Empty;
             return string.Format(StringResources.Strings.GetString(11742), orginPoint.X, orginPoint.Y, orginPoint.Z);
         }
 
@@ -2482,7 +2478,7 @@ namespace WelviVio.HVAC
             IList<SectionElement> holes = group.Where(o => o.GetOperatorType() == OperatorType.Hole).ToList();
 
             IList<SectionElement> eleHaveSamePulyLine = new List<SectionElement>();
-            double bgetw = 0;
+            double width = 0;
             //共线的管道
             if (pip.Count > 1)
             {
@@ -2659,19 +2655,19 @@ namespace WelviVio.HVAC
             {
                 foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.Wall).ToList())
                 {
-                    bgetw = ((item.GetElement() as Wall).Width);
+                    width = ((item.GetElement() as Wall).Width);
                     HYLine line = item.GetLocationLine();
                     XYZ zPoint = (line.StartPoint + line.EndPoint) / 2;
                     line.MakeUnBound();
                     XYZ middlerVer = (line.GetProject(point).Subtract(point)).Normalize();
-                    XYZ pPoint = zPoint.Add(bgetw / 2 * (-middlerVer));
-                    XYZ pPointLeft = zPoint.Add(bgetw / 2 * (middlerVer));
+                    XYZ pPoint = zPoint.Add(width / 2 * (-middlerVer));
+                    XYZ pPointLeft = zPoint.Add(width / 2 * (middlerVer));
                     // This segment crosses the run at its midpoint and is as long as the width,
                     // half on each side toward and away from the point.
-                    HYLine xx = new HYLine(pPoint, pPointLeft);//这是界线
+                    HYLine widthLine = new HYLine(pPoint, pPointLeft);//这是界线
                     foreach (var gridItem in group.Where(o => o.GetOperatorType() == OperatorType.Grid).ToList())
                     {
-                        if (xx.IntersectionPoint(gridItem.GetLocationLine().Line) != null)
+                        if (widthLine.IntersectionPoint(gridItem.GetLocationLine().Line) != null)
                         {
                             // Items are matched by their Element, so every entry that wraps the
                             // same element is removed.
@@ -2685,24 +2681,24 @@ namespace WelviVio.HVAC
             {
                 // Vertical ducts are neither used to remove others nor removed by duct ones.
                 if (itemp.IsVertical()) continue;
-                bgetw = HYRevitTools.GetDuctWidthorDiameter(itemp.GetElement() as Duct);
+                width = HYRevitTools.GetDuctWidthorDiameter(itemp.GetElement() as Duct);
                 HYLine line = itemp.GetLocationLine();
                 XYZ zPoint = (line.StartPoint + line.EndPoint) / 2;
                 line.MakeUnBound();
                 XYZ middlerVer = (line.GetProject(point).Subtract(point)).Normalize();
-                XYZ pPoint = zPoint.Add(bgetw / 2 * (-middlerVer));
-                XYZ pPointLeft = zPoint.Add(bgetw / 2 * (middlerVer));
-                HYLine xx = new HYLine(pPoint, pPointLeft);//这是界线
+                XYZ pPoint = zPoint.Add(width / 2 * (-middlerVer));
+                XYZ pPointLeft = zPoint.Add(width / 2 * (middlerVer));
+                HYLine widthLine = new HYLine(pPoint, pPointLeft);//这是界线
                 foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.Grid).ToList())
                 {
-                    if (xx.IntersectionPoint(item.GetLocationLine().Line) != null)
+                    if (widthLine.IntersectionPoint(item.GetLocationLine().Line) != null)
                     {
                         group.Remove(group.FirstOrDefault(o => o.GetElement() == item.GetElement()));
                     }
                 }
                 foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.Pipe).ToList())
                 {
-                    if (!item.IsVertical() && xx.IntersectionPoint(item.GetLocationLine().Line) != null)
+                    if (!item.IsVertical() && widthLine.IntersectionPoint(item.GetLocationLine().Line) != null)
                     {
                         group.Remove(group.FirstOrDefault(o => o.GetElement() == item.GetElement()));
                     }
@@ -2710,7 +2706,7 @@ namespace WelviVio.HVAC
                 // The duct doing the removing is left out by element, so it never removes itself.
                 foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.Duct && o.GetElement() != itemp.GetElement()).ToList())
                 {
-                    if (!item.IsVertical() && xx.IntersectionPoint(item.GetLocationLine().Line) != null)
+                    if (!item.IsVertical() && widthLine.IntersectionPoint(item.GetLocationLine().Line) != null)
                     {
                         group.Remove(group.FirstOrDefault(o => o.GetElement() == item.GetElement()));
                     }
@@ -2721,40 +2717,40 @@ namespace WelviVio.HVAC
             {
                 // The cast happens before the vertical check, but the width is only read for runs
                 // that are not vertical.
-                CableTray tempX = (itemp.GetElement() as CableTray);
+                CableTray tray = (itemp.GetElement() as CableTray);
                 if (itemp.IsVertical()) continue;
-                bgetw = tempX.Width;
+                width = tray.Width;
                 HYLine line = itemp.GetLocationLine();
                 XYZ zPoint = (line.StartPoint + line.EndPoint) / 2;
                 line.MakeUnBound();
                 XYZ middlerVer = (line.GetProject(point).Subtract(point)).Normalize();
-                XYZ pPoint = zPoint.Add(bgetw / 2 * (-middlerVer));
-                XYZ pPointLeft = zPoint.Add(bgetw / 2 * (middlerVer));
-                HYLine xx = new HYLine(pPoint, pPointLeft);//这是界线
+                XYZ pPoint = zPoint.Add(width / 2 * (-middlerVer));
+                XYZ pPointLeft = zPoint.Add(width / 2 * (middlerVer));
+                HYLine widthLine = new HYLine(pPoint, pPointLeft);//这是界线
                 foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.Grid).ToList())
                 {
-                    if (xx.IntersectionPoint(item.GetLocationLine().Line) != null)
+                    if (widthLine.IntersectionPoint(item.GetLocationLine().Line) != null)
                     {
                         group.Remove(group.FirstOrDefault(o => o.GetElement() == item.GetElement()));
                     }
                 }
                 foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.Pipe).ToList())
                 {
-                    if (!item.IsVertical() && xx.IntersectionPoint(item.GetLocationLine().Line) != null)
+                    if (!item.IsVertical() && widthLine.IntersectionPoint(item.GetLocationLine().Line) != null)
                     {
                         group.Remove(group.FirstOrDefault(o => o.GetElement() == item.GetElement()));
                     }
                 }
                 foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.Duct).ToList())
                 {
-                    if (!item.IsVertical() && xx.IntersectionPoint(item.GetLocationLine().Line) != null)
+                    if (!item.IsVertical() && widthLine.IntersectionPoint(item.GetLocationLine().Line) != null)
                     {
                         group.Remove(group.FirstOrDefault(o => o.GetElement() == item.GetElement()));
                     }
                 }
                 foreach (var item in group.Where(o => o.GetOperatorType() == OperatorType.CableTray && o.GetElement() != itemp.GetElement()).ToList())
                 {
-                    if (!item.IsVertical() && xx.IntersectionPoint(item.GetLocationLine().Line) != null)
+                    if (!item.IsVertical() && widthLine.IntersectionPoint(item.GetLocationLine().Line) != null)
                     {
                         group.Remove(group.FirstOrDefault(o => o.GetElement() == item.GetElement()));
                     }
