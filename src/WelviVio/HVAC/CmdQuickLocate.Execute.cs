@@ -89,7 +89,7 @@ namespace WelviVio.HVAC
             XYZ depth = doc.ActiveView.ViewDirection * 10000;
             Outline outline = OutlineOf(new List<XYZ> { box.Min + depth, box.Min - depth, box.Max + depth, box.Max - depth });
             Dictionary<string, double> dicLevelElv = new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>()
-                .ToDictionary(level => level.Name, level => Math.Round(level.Elevation * 304.8));
+                .ToDictionary(level => level.Name, level => Math.Round(Transfer.Utils.Common.FeetToMM(level.Elevation)));
 
             List<ElemAndDoc> elemAndDocs = new FilteredElementCollector(doc, doc.ActiveView.Id).WherePasses(new BoundingBoxIntersectsFilter(outline))
                 .Select(elem => new ElemAndDoc { elem = elem }).ToList();
